@@ -1,0 +1,16 @@
+namespace TellyPlugin
+{
+	public enum CallStatusMode
+	{
+		Nothing,
+		Confirming,
+		Connecting,
+		Talking,
+		Ringing,
+
+		VMConnecting,
+		VMMainMenu,
+		VMListening,
+		VMManual
+	}
+}

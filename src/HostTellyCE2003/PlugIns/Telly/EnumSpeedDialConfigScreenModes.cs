@@ -1,0 +1,13 @@
+namespace TellyPlugin
+{
+	public enum SpeedDialConfigScreenModes
+	{
+		SelectList,
+		AddList,
+		AddEntry,
+		EditList,
+		ConfirmDeleteList,
+		ConfirmDeleteEntry,
+		TestScreen
+	}
+}

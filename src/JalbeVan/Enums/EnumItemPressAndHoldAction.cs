@@ -1,0 +1,9 @@
+namespace JalbeVan
+{
+	public enum ItemPressAndHoldAction
+	{
+		Nothing,
+		SignalPressAndHold,
+		SignalTap
+	}
+}

@@ -1,0 +1,10 @@
+namespace JalbeVan
+{
+	/// <summary>
+	/// Summary description for EnumLanguageTypes.
+	/// </summary>
+	public enum LanguageTypes
+	{
+		English
+	}
+}

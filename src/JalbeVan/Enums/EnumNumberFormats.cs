@@ -1,0 +1,10 @@
+using System;
+namespace JalbeVan
+{
+	public enum NumberFormats
+	{
+		Plain,
+		Decorated,
+		Type
+	}
+}

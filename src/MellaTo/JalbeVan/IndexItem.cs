@@ -1,0 +1,17 @@
+using System;
+using System.Windows.Forms;
+
+namespace JalbeVan
+{
+	public class VertScrollIndexer : Item
+	{
+		public VertScrollIndexer(string name, int recnum, bool hasChildren, ItemCollection parent)
+			: base(hasChildren, null, parent, name, recnum)
+		{ }
+
+		public override Item.Types Type
+		{
+			get { return Item.Types.VertScrollIndexer; }
+		}
+	}
+}

@@ -1,0 +1,159 @@
+using System;
+using System.Drawing;
+using WinCE;
+using WinCE.Windows;
+using WinCE.Controls.PocketPCExtended.Painters;
+
+using JalbeVan;
+
+namespace TellyPlugin
+{
+	//=============================================================================
+	public class EditSpeedDialListScreen : View
+	{
+        public event SpeedDialScreenCloseEventDelegate SpeedDialScreenCloseEvent;
+
+		private	ListBrowse m_listBrowse;
+		private	Rectangle m_rectListBrowse;
+
+		private	Rectangle m_rectAddButton;
+		private	Rectangle m_rectDeleteButton;
+		private	Rectangle m_rectDoneButton;
+
+		private	Button m_DoneButton;
+		private	Button m_AddButton;
+		private	Button m_DeleteButton;
+		
+		private	string m_help;
+		
+		//the list we are working on
+		private	SpeedDialList m_sdl;
+
+		//-------------------------------------------------------------------------
+        public	SpeedDialList CurrentSpeedDialList
+		{
+			get{return m_sdl;}
+			set
+			{ 
+				m_sdl = value;
+                m_listBrowse.Items = m_sdl.Data;
+			}
+		}
+		//-------------------------------------------------------------------------
+		public string CurrentContact
+		{
+			get
+			{
+                if (m_listBrowse.SelectedIndex == -1) return null;
+
+                SpeedDialEntry entry = (SpeedDialEntry)m_sdl.Entry(m_listBrowse.SelectedIndex);
+
+                return (string)entry.Name;
+			}
+		}
+		//-------------------------------------------------------------------------
+		public void DeleteCurrentContact()
+		{
+			m_sdl.DeleteEntryByIndex(m_listBrowse.SelectedIndex);
+		}
+		//-------------------------------------------------------------------------
+		public override void RecalcSizes()
+		{
+			//listbrowse:
+			m_rectListBrowse.X = 5;
+			m_rectListBrowse.Width = ClientDX - (5*2);
+			m_rectListBrowse.Y = 50;
+			m_rectListBrowse.Height = 140;
+			m_listBrowse.Size = m_rectListBrowse;
+			
+			//addButton
+			m_rectAddButton.X       = 16;
+			m_rectAddButton.Width   = 96;
+			m_rectAddButton.Y       = 200;
+			m_rectAddButton.Height  = 36;
+			m_AddButton.Size        = m_rectAddButton;
+
+			//deleteButton
+			m_rectDeleteButton.X       = 128;
+			m_rectDeleteButton.Width   = 96;
+			m_rectDeleteButton.Y       = 200;
+			m_rectDeleteButton.Height  = 36;
+			m_DeleteButton.Size        = m_rectDeleteButton;
+			
+			//doneButton
+			m_rectDoneButton.X       = 72;
+			m_rectDoneButton.Width   = 96;
+			m_rectDoneButton.Y       = 245;
+			m_rectDoneButton.Height  = 36;
+			m_DoneButton.Size        = m_rectDoneButton;
+		}
+		//-------------------------------------------------------------------------
+		void FireButtonCloseEvent(TellyTapTypes tt)
+		{			
+            if (SpeedDialScreenCloseEvent != null)
+            {
+                SpeedDialScreenCloseEvent(new SpeedDialScreenCloseEventArgs(tt));
+            }
+		}
+
+		//-------------------------------------------------------------------------
+		void m_AddButton_ButtonClickEvent(int ID)
+		{
+			FireButtonCloseEvent(TellyTapTypes.AddButton);
+		}
+		//-------------------------------------------------------------------------
+		void m_DoneButton_ButtonClickEvent(int ID)
+		{
+			FireButtonCloseEvent(TellyTapTypes.DoneButton);
+		}
+		//-------------------------------------------------------------------------
+		void m_DeleteButton_ButtonClickEvent(int ID)
+		{
+			FireButtonCloseEvent(TellyTapTypes.DeleteButton);
+		}
+
+		//=============================================================================
+		public override void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY) 
+		{
+			//draw basic background
+			Background bckgnd = Theme.ThemeElement(BckgrndNames.ElementSettings).Background;
+			bckgnd.TileBlt(hdc, StartX, StartY, ClipRect.Width, ClipRect.Height);
+
+			using(Gdi gdi = Gdi.FromHdc(hdc))
+			{
+				gdi.Font =  CachedFonts.GetFont(FontNames.ContactBrowser_Alphabar);
+				gdi.TextColor = CachedColors.GetColor(ColorNames.ContactBrowser_Alphabar);
+				WinCE.Win32.RECT rt = new WinCE.Win32.RECT(StartX, StartY, ClipRect.Width, 75);
+				string txt = m_help + " \"" + m_sdl.Name + "\"";
+				gdi.DrawText(txt, rt, WinCE.Win32.DT.WORDBREAK | WinCE.Win32.DT.CENTER );					
+			}
+		}
+		//-------------------------------------------------------------------------
+		void m_listBrowse_ItemTapEvent(TapArgs ta)
+		{
+			
+            int selectedIndex = m_listBrowse.SelectedIndex;
+			
+			switch(ta.TapType)
+			{
+				case (int)TellyTapTypes.BelowButton:
+					if(selectedIndex != m_sdl.Data.Count -1)
+					{
+                        m_sdl.Data.Swap(selectedIndex, selectedIndex + 1);
+						m_listBrowse.SelectedIndex = selectedIndex + 1;
+					}
+                    Refresh();
+					break;
+					
+				case (int)TellyTapTypes.AboveButton:
+					if(selectedIndex != 0)
+					{
+                        m_sdl.Data.Swap(selectedIndex, selectedIndex - 1);
+						m_listBrowse.SelectedIndex = selectedIndex - 1;
+					}
+                    Refresh();
+					break;
+			}
+		}
+	}
+}

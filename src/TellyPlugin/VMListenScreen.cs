@@ -1,0 +1,238 @@
+using System;
+using System.Drawing;
+using System.Collections;
+using JalbeVan;
+
+namespace TellyPlugin
+{
+	/// <summary>
+	/// The voice mail message listening screen.
+	/// </summary>
+	public class VMListenScreen : View
+	{
+		#region Members
+
+		Rectangle	m_rectTB;
+		PhoneCalls	m_phoneCalls;
+		VMDriver	m_voiceMailDriver;
+		#endregion
+
+		#region Events
+		public event ConfirmWindowCloseDelegate ConfirmWindowCloseEvent;
+		public event VMSetToManualModeDelegate	VMSetToManualModeEvent;
+		public event VMSetConnectingCallModeDelegate	VMSetConnectingCallModeEvent;
+		#endregion
+
+		#region Child Controls
+		ArrayList					m_buttons;
+		Button						m_exitButton;
+		Button						m_playButton;
+		Button						m_buttonStartOver;
+		Button						m_buttonMoveBackwardsInMessage;
+		Button						m_buttonMoveForwardInMessage;
+		Button						m_buttonSkipMessage;
+		Button						m_buttonSaveMessage;
+		Button						m_buttonDeleteMessage;
+		Button						m_buttonCallSender;
+		Button						m_buttonReplyToMessage;
+		Button						m_pauseButton;
+		#endregion
+
+		#region Member Functions
+		#region Overrides of View
+		/// <summary>
+		/// Recalcs all the child view windows.
+		/// </summary>
+		override public void RecalcSizes()
+		{
+			SizeView(m_exitButton,							157);
+			SizeView(m_playButton,							156);
+			SizeView(m_buttonStartOver,						140);
+			SizeView(m_buttonMoveBackwardsInMessage,		142);
+			SizeView(m_buttonMoveForwardInMessage,			144);
+			SizeView(m_buttonSkipMessage,					146);
+			SizeView(m_buttonSaveMessage,					148);
+			SizeView(m_buttonDeleteMessage,					150);
+			SizeView(m_buttonCallSender,					152);
+			SizeView(m_buttonReplyToMessage,				154);
+			SizeView(m_pauseButton,							156);
+		}
+		
+		public override void OnGettingVisibility()
+		{
+			if(m_pauseButton != null)
+			{
+				RemoveChildView(m_playButton);
+				AddChildView(m_pauseButton);
+			}
+
+		}
+		#endregion
+
+		/// <summary>
+		/// Adds the main buttons to the stuff we look at.
+		/// </summary>
+		Button AddButton(ViewCreate vc, string command, int renderType)
+		{	
+			if (command == null)
+				return null;
+			Button b = new Button(renderType, vc);
+			b.ButtonClickEvent	+= new ButtonClickDelegate(OnButtonClickEvent);
+			m_buttons.Add(b);
+			AddChildView(b);
+			return b;
+		}
+
+		/// <summary>
+		/// Builds up all of the buttons.
+		/// </summary>
+		void BuildButtons(ViewCreate vc)
+		{
+			m_buttons = new ArrayList();
+
+
+			m_buttonStartOver				= AddButton(vc, m_voiceMailDriver.StartOver,							10048);
+			m_buttonMoveBackwardsInMessage	= AddButton(vc, m_voiceMailDriver.MoveBackwardsInMessage,				10049);
+			m_buttonMoveForwardInMessage	= AddButton(vc, m_voiceMailDriver.MoveForwardInMessage,					10052);
+			m_buttonSkipMessage				= AddButton(vc, m_voiceMailDriver.SkipMessage,							10053);
+			m_buttonSaveMessage				= AddButton(vc, m_voiceMailDriver.SaveMessage,							10054);
+			m_buttonDeleteMessage			= AddButton(vc, m_voiceMailDriver.DeleteMessage,						10055);
+			m_buttonCallSender				= AddButton(vc, m_voiceMailDriver.CallSender,							10057);
+			m_buttonReplyToMessage			= AddButton(vc, m_voiceMailDriver.ReplyToMessage,						10056);
+			
+			if(m_voiceMailDriver.Pause != null)
+			{
+				m_playButton					= new Button(10051, vc);
+				m_playButton.ButtonClickEvent	+= new ButtonClickDelegate(OnButtonClickEvent);
+
+				m_pauseButton					= new Button(10050, vc);
+				m_pauseButton.ButtonClickEvent	+= new ButtonClickDelegate(OnButtonClickEvent);
+				AddChildView(m_pauseButton);	
+			}
+
+			RecalcSizes();
+		}
+
+		/// <summary>
+		/// Handles painting the client area.
+		/// </summary>
+		override public void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY)
+		{
+			Win32Bitmap b = BitmapCache.GetBitmap(154);
+			if (b != null)
+			{
+				b.BitBlt(hdc, StartX, StartY);
+			} 
+			else
+			{
+				Win32Bitmap.Fill(hdc, Color.Black, StartX, StartY, ClipRect.Width, ClipRect.Height);
+			}
+		}
+
+		#region Event Handlers
+		/// <summary>
+		/// The exit button has been pressed.  Forward the event to the parent.
+		/// </summary>
+		private void m_exitButton_ButtonClickEvent(int ID)
+		{
+			if (ConfirmWindowCloseEvent != null)
+				ConfirmWindowCloseEvent(false);
+		}
+		/// <summary>
+		/// A button has been pressed.  Distribute that onto the
+		/// proper screens.
+		/// </summary>
+		/// <param name="ID">The ID of the button that was pressed.</param>
+		private void OnButtonClickEvent(int ID)
+		{
+			TellyTapTypes tellyTapType = (TellyTapTypes)ID;
+			switch (tellyTapType)
+			{
+				default:
+					break;
+				case TellyTapTypes.VMStartOverButton:
+				{
+					GenerateTones(m_voiceMailDriver.StartOver);
+					break;
+				}
+				case TellyTapTypes.VMMoveBackwardsInMessageButton:
+				{
+					GenerateTones(m_voiceMailDriver.MoveBackwardsInMessage);
+					break;
+				}
+				case TellyTapTypes.VMMoveForwardInMessageButton:
+				{
+					GenerateTones(m_voiceMailDriver.MoveForwardInMessage);
+					break;
+				}
+				case TellyTapTypes.VMSkipMessageButton:
+				{
+					GenerateTones(m_voiceMailDriver.SkipMessage);
+					break;
+				}
+				case TellyTapTypes.VMSaveMessageButton:
+				{
+					GenerateTones(m_voiceMailDriver.SaveMessage);
+					break;
+				}
+				case TellyTapTypes.VMDeleteMessageButton:
+				{
+					GenerateTones(m_voiceMailDriver.DeleteMessage);
+					break;
+				}
+				case TellyTapTypes.VMReplyToMessageButton:
+				{
+					GenerateTones(m_voiceMailDriver.ReplyToMessage);
+
+					if(VMSetToManualModeEvent != null)
+						VMSetToManualModeEvent();
+
+					break;
+				}
+				case TellyTapTypes.VMCallSenderButton:
+				{
+					GenerateTones(m_voiceMailDriver.CallSender);
+
+					if(VMSetConnectingCallModeEvent != null)
+						VMSetConnectingCallModeEvent();
+
+					break;
+				}
+				case TellyTapTypes.VMExitButton:
+				{
+					if(ConfirmWindowCloseEvent != null)
+						ConfirmWindowCloseEvent(false);
+	
+					break;
+				}
+				case TellyTapTypes.VMPauseButton:
+				{
+					GenerateTones(m_voiceMailDriver.Pause);
+					RemoveChildView(m_pauseButton);
+					AddChildView(m_playButton);
+					Refresh();
+					break;
+				}
+				case TellyTapTypes.VMResumeButton:
+				{
+					GenerateTones(m_voiceMailDriver.Resume);
+					RemoveChildView(m_playButton);
+					AddChildView(m_pauseButton);
+					Refresh();
+					break;
+				}
+			}
+		}
+		#endregion
+
+		/// <summary>
+		/// Generic tone generation for entering text.
+		/// </summary>
+		void GenerateTones(string tones)
+		{
+			m_phoneCalls.GenerateDigitTones(tones, false);
+		}
+		
+		#endregion
+	}
+}

@@ -1,0 +1,153 @@
+using System;
+using System.Drawing;
+using System.Collections;
+using JalbeVan;
+
+namespace TellyPlugin
+{
+	/// <summary>
+	/// The voice mail main menu.
+	/// </summary>
+	public class VMMainMenuScreen : View
+	{
+		#region Members
+		Rectangle					m_rectTB;
+		ArrayList					m_buttons;
+		VMDriver					m_voiceMailDriver;
+		PhoneCalls					m_phoneCalls;
+		#endregion
+
+		#region Events
+		public event VMSetToManualModeDelegate VMSetToManualModeEvent;
+		public event VMSetToListenModeDelegate VMSetToListenModeEvent;
+		public event ConfirmWindowCloseDelegate ConfirmWindowCloseEvent;
+		#endregion
+
+		#region Child Controls
+		#endregion
+
+		#region Member Functions
+
+		/// <summary>
+		/// Adds the main buttons to the stuff we look at.
+		/// </summary>
+		void AddButton(ViewCreate vc, string command, int renderType)
+		{	
+			if (command == null)
+				return;
+			Button b = new Button(renderType, vc);
+			b.ButtonClickEvent	+= new ButtonClickDelegate(OnButtonClickEvent);
+			m_buttons.Add(b);
+			AddChildView(b);
+		}
+
+		/// <summary>
+		/// Builds up all of the buttons.
+		/// </summary>
+		void BuildButtons(ViewCreate vc)
+		{
+			AddButton(vc, m_voiceMailDriver.Listen,			10043);
+			AddButton(vc, m_voiceMailDriver.Record,			10044);
+			AddButton(vc, m_voiceMailDriver.Greetings,		10045);
+			AddButton(vc, m_voiceMailDriver.PersonalOptions,10046);
+			AddButton(vc, "Tom loves Ann!",					10047);
+			RecalcSizes();
+
+		}
+		#region Overrides of View
+		/// <summary>
+		/// Recalcs all the child view windows.
+		/// </summary>
+		override public void RecalcSizes()
+		{
+			m_rectTB.X		= PointCache.GetPoint(170).X;
+			m_rectTB.Y		= PointCache.GetPoint(170).Y;
+			m_rectTB.Width	= SizeCache.GetSize(170).Width;
+			m_rectTB.Height	= SizeCache.GetSize(170).Height;
+
+			int count = m_buttons.Count;
+			for (int index = 0;index < count;index++)
+			{
+				Button mmb = (Button)m_buttons[index];
+				mmb.Size = m_rectTB;
+				m_rectTB.Y += SizeCache.GetSize(172).Height;
+			}
+		}
+		/// <summary>
+		/// Handles painting the client area.
+		/// </summary>
+		override public void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY)
+		{
+			Win32Bitmap b = BitmapCache.GetBitmap(154);
+			if (b != null)
+			{
+				b.BitBlt(hdc, StartX, StartY);
+			} 
+			else
+			{
+				Win32Bitmap.Fill(hdc, Color.Black, StartX, StartY, ClipRect.Width, ClipRect.Height);
+			}
+		}
+		#endregion
+
+		#region Event Handlers
+		/// <summary>
+		/// A button has been pressed.  Distribute that onto the
+		/// proper screens.
+		/// </summary>
+		/// <param name="ID">The ID of the button that was pressed.</param>
+		private void OnButtonClickEvent(int ID)
+		{
+			TellyTapTypes tellyTapType = (TellyTapTypes)ID;
+			switch (tellyTapType)
+			{
+				default:
+					break;
+				case TellyTapTypes.VMListenButton:
+				{
+					m_phoneCalls.GenerateDigitTones(m_voiceMailDriver.Listen, false);
+					SetToListenMode();
+					break;
+				}
+				case TellyTapTypes.VMRecordButton:
+				{
+					m_phoneCalls.GenerateDigitTones(m_voiceMailDriver.Record, false);
+					SetToManualMode();
+					break;
+				}
+				case TellyTapTypes.VMGreetingsButton:
+				{
+					m_phoneCalls.GenerateDigitTones(m_voiceMailDriver.Greetings, false);
+					SetToManualMode();
+					break;
+				}
+				case TellyTapTypes.VMPersonalOptionsButton:
+				{
+					m_phoneCalls.GenerateDigitTones(m_voiceMailDriver.PersonalOptions, false);
+					SetToManualMode();
+					break;
+				}
+				case TellyTapTypes.VMBigExitButton:
+				{
+					if(ConfirmWindowCloseEvent != null)
+						ConfirmWindowCloseEvent(false);
+					break;
+				}
+			}
+		}
+		#endregion
+
+		void SetToManualMode()
+		{
+			if(VMSetToManualModeEvent != null)
+				VMSetToManualModeEvent();
+		}
+
+		void SetToListenMode()
+		{
+			if(VMSetToListenModeEvent != null)
+				VMSetToListenModeEvent();
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,71 @@
+using System;
+using System.Drawing;
+using JalbeVan;
+
+namespace TellyPlugin
+{
+	/// <summary>
+	/// The voice mail manual entry screen.
+	/// </summary>
+	public class VMManualScreen : View
+	{
+		#region Members
+		Rectangle					m_rectTB;
+		PhoneCalls					m_phoneCalls;
+		VMDriver					m_voiceMailDriver;
+		#endregion
+
+		#region Events
+		public event ConfirmWindowCloseDelegate ConfirmWindowCloseEvent;
+		#endregion
+
+		#region Child Controls
+		JalbeVan.Button			m_exitButton;
+		KeyPad						m_keyPad;
+		#endregion
+
+		#region Member Functions
+		#region Overrides of View
+		/// <summary>
+		/// Recalcs all the child view windows.
+		/// </summary>
+		override public void RecalcSizes()
+		{
+			m_rectTB.X		= DX - m_keyPad.DefaultWidth;
+			m_rectTB.Width	= m_keyPad.DefaultWidth;
+			m_rectTB.Y		= PointCache.GetPoint(180).Y;
+			m_rectTB.Height = m_keyPad.DefaultHeight;
+			m_keyPad.Size = m_rectTB;
+		}
+
+		/// <summary>
+		/// Handles painting the client area.
+		/// </summary>
+		override public void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY)
+		{
+			Win32Bitmap b = BitmapCache.GetBitmap(154);
+			if (b != null)
+			{
+				b.BitBlt(hdc, StartX, StartY);
+			} 
+			else
+			{
+				Win32Bitmap.Fill(hdc, Color.Black, StartX, StartY, ClipRect.Width, ClipRect.Height);
+			}
+		}
+		
+		#endregion
+		#region Event Handlers
+		private void m_exitButton_ButtonClickEvent(int ID)
+		{
+			if(ConfirmWindowCloseEvent != null)
+				ConfirmWindowCloseEvent(false);
+		}
+		private void m_keyPad_KeyPadEvent(KeyPadArgs vca)
+		{
+			m_phoneCalls.GenerateDigitTones(Convert.ToString(vca.Digit), true);
+		}
+		#endregion
+		#endregion
+	}
+}

@@ -1,0 +1,256 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using WinCE.Forms;
+using WinCE;
+using WinCE.Win32;
+using JalbeVan;
+
+namespace TellyPlugin
+{
+	public class SpeedDialItemThemeElement : ThemeElement
+	{
+		private Win32Bitmap m_bitmapCategoryItem;
+		private Win32Bitmap m_bitmapContactItem;
+		private Win32Bitmap m_bitmapAlternateItem;
+
+		private Win32Bitmap m_bitmapCategoryItemSelected;
+		private Win32Bitmap m_bitmapContactItemSelected;
+		private Win32Bitmap m_bitmapAlternateItemSelected;
+
+		private Win32Bitmap m_bitmapExpandButton;
+
+		private FontGdi m_listFont;
+		private FontGdi m_nameFont;
+		private FontGdi m_phonenumberFont;
+		private FontGdi m_phonenumberTypeFont;
+
+		private FontGdi m_listFontSelected;
+		private FontGdi m_nameFontSelected;
+		private FontGdi m_phonenumberFontSelected;
+		private FontGdi m_phonenumberTypeFontSelected;
+
+		private PenGdi m_pen;
+		private int m_height;
+		private Color m_listColor;
+		private Color m_nameColor;
+		private Color m_phonenumberColor;
+		private Color m_phonenumberTypeColor;
+		
+		private Color m_listColorSelected;
+		private Color m_nameColorSelected;
+		private Color m_phonenumberColorSelected;
+		private Color m_phonenumberTypeColorSelected;
+		
+		public SpeedDialItemThemeElement(ThemeElementCreate tec):base(tec)
+		{
+
+			m_bitmapCategoryItem = BitmapCache.GetBitmap(103);
+			m_bitmapContactItem = BitmapCache.GetBitmap(103);
+			m_bitmapAlternateItem = BitmapCache.GetBitmap(103);
+
+			m_bitmapCategoryItemSelected = BitmapCache.GetBitmap(147);
+			m_bitmapContactItemSelected = BitmapCache.GetBitmap(147);
+			m_bitmapAlternateItemSelected = BitmapCache.GetBitmap(147);
+			m_bitmapExpandButton  = BitmapCache.GetBitmap(23);
+			m_listFont  = CachedFonts.GetFont(18);
+			m_nameFont  = CachedFonts.GetFont(15);
+			m_phonenumberFont = CachedFonts.GetFont(16);
+			m_phonenumberTypeFont = CachedFonts.GetFont(17);
+			m_listColor = CachedColors.GetColor(18);
+			m_nameColor = CachedColors.GetColor(15);
+			m_phonenumberColor = CachedColors.GetColor(16);
+			m_phonenumberTypeColor = CachedColors.GetColor(17);
+
+			m_listFontSelected  = CachedFonts.GetFont(55);
+			m_nameFontSelected  = CachedFonts.GetFont(52);
+			m_phonenumberFontSelected = CachedFonts.GetFont(53);
+			m_phonenumberTypeFontSelected = CachedFonts.GetFont(54);
+
+			m_listColorSelected = CachedColors.GetColor(55);
+			m_nameColorSelected = CachedColors.GetColor(52);
+			m_phonenumberColorSelected = CachedColors.GetColor(53);
+			m_phonenumberTypeColorSelected = CachedColors.GetColor(54);
+			m_height = Win32Bitmap.FontHeight(m_nameFont,tec.hWnd) + Win32Bitmap.FontHeight(m_phonenumberFont,tec.hWnd) + 5;
+		}
+		~SpeedDialItemThemeElement()
+		{
+			if(m_pen != null)m_pen.Dispose();
+		}
+
+		public int ItemHeight(IItem item)
+		{
+			Win32Bitmap b = WhichBitmap(item,true);
+			if(b != null)return b.Height;
+			return m_height;
+		}
+		private Win32Bitmap WhichBitmap(IItem item,bool selected)
+		{
+			switch(item.Type)
+			{
+				case RowItemType.Children:
+					if(selected)return m_bitmapCategoryItemSelected;
+					return m_bitmapCategoryItem;
+				case RowItemType.RefPath:
+					if(selected)return m_bitmapContactItemSelected;
+					return m_bitmapContactItem;
+				case RowItemType.AlternateNumbers:
+					if(selected)return m_bitmapAlternateItemSelected;
+					return m_bitmapAlternateItem;
+
+			}
+			if(selected)return m_bitmapCategoryItemSelected;
+			return m_bitmapCategoryItem;
+	
+		}
+		public void DrawCategory(Gdi gdi,int index,bool selected,IItem item, Rectangle r)
+		{
+			RECT rtext = new RECT(r.X + 5,r.Y,r.Width - 10, r.Height);
+
+			if(selected)
+			{
+				gdi.Font = m_listFontSelected;
+				gdi.TextColor = m_listColorSelected;
+			}
+			else
+			{
+				gdi.Font = m_listFont;
+				gdi.TextColor = m_listColor;
+			}
+
+			gdi.DrawText(item.Name,rtext,WinCE.Win32.DT.TOP);
+
+		}
+		public void DrawName(Gdi gdi,int index,bool selected,IItem item, Rectangle r)
+		{
+			string name = item.Name.Trim();
+			RECT rname = new RECT(r.X+10,r.Y,r.Width-15,r.Height);
+			if(selected)
+			{
+				gdi.Font = m_nameFontSelected;
+				gdi.TextColor = m_nameColorSelected;
+			}
+			else
+			{
+				gdi.Font = m_nameFont;
+				gdi.TextColor = m_nameColor;
+			}
+			gdi.DrawText(name,rname,WinCE.Win32.DT.TOP);
+			Size s = gdi.GetTextExtent(name);
+			rname.Y +=s.Height;
+			if(selected)
+			{
+				gdi.Font = m_phonenumberFontSelected;
+				gdi.TextColor = m_phonenumberColorSelected;
+			}
+			else
+			{
+				gdi.Font = m_phonenumberFont;
+				gdi.TextColor = m_phonenumberColor;
+			}
+			
+			gdi.DrawText(((SpeedDialEntry)item).Number,rname,WinCE.Win32.DT.TOP);
+			rname.X = 160;
+			if(selected)
+			{
+				gdi.Font = m_phonenumberTypeFontSelected;
+				gdi.TextColor = m_phonenumberTypeColorSelected;
+			}
+			else
+			{
+				gdi.Font = m_phonenumberTypeFont;
+				gdi.TextColor = m_phonenumberTypeColor;
+			}
+			gdi.DrawText(((SpeedDialEntry)item).NumberType,rname,WinCE.Win32.DT.TOP);
+			if(item.Children != null)
+			{
+				m_bitmapExpandButton.BitBlt(gdi.hDC,r.X+r.Width-m_bitmapExpandButton.Width-8,r.Y + 8);
+			}
+			
+
+		}
+
+		public void DrawAlternate(Gdi gdi,int index,bool selected,IItem item, Rectangle r)
+		{
+			RECT rname = new RECT(r.X+25,r.Y,r.Width-20,r.Height);
+			if(selected)
+			{
+				gdi.Font = m_phonenumberFontSelected;
+				gdi.TextColor = m_phonenumberColorSelected;
+			}
+			else
+			{
+				gdi.Font = m_phonenumberFont;
+				gdi.TextColor = m_phonenumberColor;
+			}
+			gdi.DrawText(((SpeedDialAlternateNumbers)item).Number,rname,WinCE.Win32.DT.VCENTER);
+			rname.X = 160;
+			if(selected)
+			{
+				gdi.Font = m_phonenumberTypeFontSelected;
+				gdi.TextColor = m_phonenumberColorSelected;
+			}
+			else
+			{
+				gdi.Font = m_phonenumberTypeFont;
+				gdi.TextColor = m_phonenumberColor;
+			}
+			gdi.DrawText(((SpeedDialAlternateNumbers)item).NumberType,rname,WinCE.Win32.DT.VCENTER);
+
+		}
+
+		public override void DrawText(Gdi gdi,int index,bool selected,IItem item, Rectangle r)
+		{
+
+			int width = 0;
+			int xposition = 0;
+			Win32Bitmap bitmap = WhichBitmap(item,selected);
+			switch(item.Type)
+			{
+				case RowItemType.RefPath:
+					width += 5;
+					break;
+				case RowItemType.AlternateNumbers:
+					width += 10;
+					break;
+				case RowItemType.Children:
+					break;
+			}
+			xposition = width;
+			if(bitmap != null)
+			{
+				if(bitmap.Width > r.Width)width += bitmap.Width-r.Width;
+				bitmap.BltWithVertSliceRemoved(gdi.hDC,r.X+xposition ,r.Y ,width);
+			}
+			else
+			{
+				Win32Bitmap.Fill(gdi.hDC,Color.LightBlue,r);
+				
+				if(m_pen == null)m_pen = gdi.CreatePen(Color.White,Gdi.PenMode.Solid);
+				gdi.Pen = m_pen;
+				gdi.DrawRectangle(r);
+			}
+			switch(item.Type)
+			{
+				case RowItemType.RefPath:
+					DrawName(gdi,index,selected,item,r);
+					return;
+				case RowItemType.AlternateNumbers:
+					DrawAlternate(gdi,index,selected,item,r);
+					return;
+			}
+			DrawCategory(gdi,index,selected,item,r);
+
+
+		}
+
+		public override void EraseBackground(Gdi gdi, bool selected, Rectangle r)
+		{
+		}
+		public override void Render(JalbeVan.IItem item, int index, int tapindex, IntPtr hDC, Rectangle r, bool selected,int tappedButton,bool pressed)
+		{
+			base.RenderRawItem(item,index,hDC,r,selected,tappedButton,pressed);
+		}
+
+	}
+}
