@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.IO;
 using System.Reflection;
 using WinCE;
+using HacksAndHelpers;
 
 namespace TellyPlugin
 {

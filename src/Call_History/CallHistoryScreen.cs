@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using WinCE;
-using PInvoke;
 
 using JalbeVan;
 

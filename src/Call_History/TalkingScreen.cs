@@ -3,7 +3,7 @@ using System.Drawing;
 
 using JalbeVan;
 using WinCE;
-using Win32=PInvoke.Win32;
+using Win32=WinCE.Win32;
 
 
 namespace TellyPlugin

@@ -121,8 +121,8 @@ namespace JalbeVan
 
 		public ButtonThemeElement (int buttonimage, int RenderType, int TapType, int x, int y, int dx, int dy)
 		{
-			BitmapNormal  = BitmapCache.GetBitmap ((int) Bitmaps.AlphaBarButtonNormal) ;
-			BitmapPressed = BitmapCache.GetBitmap ((int) Bitmaps.AlphaBarButtonPressed) ;
+			BitmapNormal  = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.ButtonUp) ;
+			BitmapPressed = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.ButtonDown) ;
 			BitmapImage   = BitmapCache.GetBitmap (buttonimage) ;
 			iBitmapNormal  = -1 ;
 			iBitmapPressed = -1 ;
@@ -144,8 +144,8 @@ namespace JalbeVan
 
 		public ButtonThemeElement (Language langauge, int textid, int RenderType, int TapType, int x, int y, int dx, int dy, FontGdi font, Color color)
 		{
-			BitmapNormal  = BitmapCache.GetBitmap ((int) Bitmaps.AlphaBarButtonNormal) ;
-			BitmapPressed = BitmapCache.GetBitmap ((int) Bitmaps.AlphaBarButtonPressed) ;
+			BitmapNormal  = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.ButtonUp) ;
+			BitmapPressed = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.ButtonDown) ;
 			BitmapImage   = null ;
 			iBitmapNormal  = -1 ;
 			iBitmapPressed = -1 ;
@@ -190,9 +190,9 @@ namespace JalbeVan
 
 		public ButtonThemeElement (bool tagforcheckbox, Language langauge, int textid, int RenderType, int TapType, int x, int y, int dx, int dy, FontGdi font, Color color)
 		{
-			BitmapNormal  = BitmapCache.GetBitmap ((int) Bitmaps.CheckBoxNormal) ;
-			BitmapPressed = BitmapCache.GetBitmap ((int) Bitmaps.CheckBoxPressed) ;
-			BitmapGrayed  = BitmapCache.GetBitmap ((int) Bitmaps.CheckBoxGrayed) ;
+			BitmapNormal  = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.CheckboxClear) ;
+			BitmapPressed = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.CheckboxChecked) ;
+			BitmapGrayed  = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.CheckboxGrayed) ;
 			BitmapImage   = null ;
 			m_isCheckBox = true;
 			iBitmapNormal  = -1 ;
@@ -252,9 +252,9 @@ namespace JalbeVan
 
 			if(m_isCheckBox)
 			{
-				BitmapNormal = BitmapCache.GetBitmap ((int) Bitmaps.CheckBoxNormal) ;
-				BitmapPressed = BitmapCache.GetBitmap ((int) Bitmaps.CheckBoxPressed) ;
-				BitmapGrayed = BitmapCache.GetBitmap ((int) Bitmaps.CheckBoxGrayed) ;
+				BitmapNormal = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.CheckboxClear) ;
+				BitmapPressed = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.CheckboxChecked) ;
+				BitmapGrayed = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.CheckboxGrayed) ;
 			}
 		}
 

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Collections;
 using System.Drawing;
-using WinCE.AppGlobals;
 using WinCE;
 
 namespace JalbeVan

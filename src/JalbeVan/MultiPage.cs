@@ -61,8 +61,8 @@ namespace JalbeVan
 			else
 				m_RenderType = vc.RenderType;
 
-			m_bmBar = Theme.ThemeElement((int)ThemeElementDiv.thInactivePageTab).Background;
-			m_bmBarSel = Theme.ThemeElement((int)ThemeElementDiv.thActivePageTab).Background;
+			m_bmBar = Theme.ThemeElement((int)RenderTypes.MultiPageBar).Background;
+			m_bmBarSel = Theme.ThemeElement((int)RenderTypes.MultiPageBarSel).Background;
 			m_currentBrowserActive = -1;
 			m_zoomed = false;
 
@@ -112,7 +112,7 @@ namespace JalbeVan
 			m_borderWidthy = 0;
 			ViewCreate new_vc = vc.MakeCopy;
 			new_vc.RenderType = this.m_RenderType;
-			if (HasStyle(JalbeVan.View.StyleType.Caption))
+			if (HasStyle(StyleType.Caption))
 				new_vc.Style -= (int)StyleType.Caption;
 
 			for (i = 0; i < m_actualHeights.Count; i++)
@@ -133,12 +133,12 @@ namespace JalbeVan
 				}
 				browser.ItemTapEvent += new ItemTapDelegate(LocalItemTapEvent);
 				browser.SelChangedEvent += new SelChangedDelegate(LocalSelChangedEvent);
-				if(HasStyle(JalbeVan.View.StyleType.SendMouseEvents))
+				if(HasStyle(StyleType.SendMouseEvents))
 				{
 					browser.GestureActionEvent +=
 						new GestureActionDelegate(LocalGestureActionEvent);
 				}
-				if(HasStyle(JalbeVan.View.StyleType.SendRenderEvents))
+				if(HasStyle(StyleType.SendRenderEvents))
 				{
 					browser.RenderItemEvent +=
 						new RenderItemDelegate(LocalRenderItemEvent);

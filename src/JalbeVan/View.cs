@@ -53,6 +53,27 @@ namespace JalbeVan
 
 		private Rectangle m_windowRect;
 
+		public View(ViewCreate vc)
+		{
+			m_childControls = new System.Collections.ArrayList();
+			m_renderType = vc.RenderType;
+			m_style = (uint)vc.Style;
+			m_screenRenderManager = vc.PelrorenPagesManager;
+			m_theme = vc.Theme;
+			m_name = vc.Name;
+			m_visible = vc.Visible;
+			m_redraw = true;
+			m_clientX = vc.Coordinates.X;
+			m_clientY = vc.Coordinates.Y;
+			m_width = vc.Coordinates.Width;
+			m_height = vc.Coordinates.Height;
+			if(m_screenRenderManager != null)
+			{
+				m_screenRenderManager.AddViewToAllViews(this);
+				m_screenRenderManager.Heartbeat25.Tick += new EventHandler(Heartbeat25_Tick);
+			}
+		}
+
 		~View()
 		{
 			PelrorenPagesManager.RemoveViewFromAllViews(this);

@@ -5,7 +5,7 @@ namespace TellyPlugin
     using System.Drawing;
     using JalbeVan;
     using WinCE;
-    using WinCE.Win32;
+    using static WinCE.Win32;
 
     public class CallHistoryHeaderThemeElement : JalbeVan.ThemeElement
     {

@@ -3,18 +3,10 @@ using System.Security.Cryptography;
 using Microsoft.WindowsCE.Forms;
 
 
-using Telly.Bl;
 
-using Telly.Plugin.UI;
-using Telly.Plugin.UI.Controls;
 
-using Telly.Collections;
 
-using Telly.Plugin.UI.Controls.Keypad;
-using Telly.Plugin.UI.Controls.SpeedDial;
-using Telly.Plugin.UI.Controls.ContactsBrowser;
 
-using YazUI;
 
 namespace TellyPlugin
 {

@@ -2,13 +2,11 @@ using System;
 using TapiLib;
 using System.Collections;
 
-using SpecialData;
 using JalbeVan;
 using HacksAndHelpers;
 
 namespace TellyPlugin
 {
-	public delegate void PhoneCallsEventDelegate(PhoneCallsEventArgs e);
 
 	public class PotentialCall
 	{
@@ -74,12 +72,12 @@ namespace TellyPlugin
 
 		public static string StripPhoneNumber(string number)
 		{
-			return SpecialData.Number.StripPhoneNumber(number);
+			return Number.StripPhoneNumber(number);
 		}
 
 		public static string FormatPhoneNumber(string number)
 		{
-			return SpecialData.Number.FormatPhoneNumber(number);
+			return Number.FormatPhoneNumber(number);
 		}
 
 		public SinglePhoneCall(PhoneCall pc)

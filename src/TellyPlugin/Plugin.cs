@@ -1,6 +1,5 @@
 using JalbeVan;
 using System.Windows.Forms;
-using SpecialData;
 using System.IO;
 using Microsoft.WindowsCE.Forms;
 using HacksAndHelpers;

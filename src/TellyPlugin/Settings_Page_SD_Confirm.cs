@@ -1,8 +1,6 @@
 using System;
 using System.Drawing;
 using WinCE;
-using WinCE.Windows;
-using WinCE.Controls.PocketPCExtended.Painters;
 
 using JalbeVan;
 

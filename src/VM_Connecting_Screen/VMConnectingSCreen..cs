@@ -3,7 +3,6 @@ using System.Drawing;
 
 using JalbeVan;
 using WinCE;
-using PInvoke;
 
 namespace TellyPlugin
 {

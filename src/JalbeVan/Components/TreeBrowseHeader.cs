@@ -81,7 +81,7 @@ namespace JalbeVan
         {
             // We render with either LinearTab, this pops back to ActivityTab if appropriate
 
-            m_ria = new RenderItemArgs(null, IntPtr.Zero, new Rectangle(0, 0, 0, 0), false, null, RenderTypes.ActivityTab, false);
+            m_ria = new RenderItemArgs(null, IntPtr.Zero, new Rectangle(0, 0, 0, 0), false, null, (int)RenderTypes.ActivityTab, false);
 
             m_items = items;
             m_selectedIndex = selindex;
@@ -89,9 +89,9 @@ namespace JalbeVan
 
             m_item = item;
 
-            if (vc.RenderType == RenderTypes.Tab)
+            if (vc.RenderType == (int)RenderTypes.Tab)
             {
-                m_renderType = RenderTypes.LinearTab;
+                m_renderType = (int)RenderTypes.LinearTab;
             }
             else
             {

@@ -1,6 +1,6 @@
 namespace JalbeVan 
 {
-	using WinCE.Win32;
+	using static WinCE.Win32;
 
 	public delegate void IdleDelegate();
 	
@@ -24,4 +24,19 @@ namespace JalbeVan
 	public delegate void RenderItemDelegate(RenderItemArgs ria);
 	public delegate void RefreshChooserListDelegate();
 	public delegate void PluginDoneLoadingDelegate();
+}
+
+namespace JalbeVan
+{
+	public delegate void AddChooserItemDelegate(ChooserItem item);
+	public delegate void DeleteChooserItemDelegate(ChooserItem item);
+	public delegate void BoolEventHandler(object sender, BoolEventArgs e);
+	public delegate void BuildPageDelegate(BuildPageArgs args);
+	public delegate void ClickedOnTabDelegate(ClickedOnTabArgs args);
+	public delegate void ButtonClickDelegate(int id);
+	public delegate void ButtonClickReturnRenderTypeDelegate(int renderType);
+	public delegate void DataChangedDelegate(Item item);
+	public delegate void DisposingDelegate();
+	public delegate void FocusChangedDelegate(MultiPageFocusChangedArgs args);
+	public delegate void FigureResizeBrowserDelegate(MultiPageFigureResizeBrowserArgs args);
 }

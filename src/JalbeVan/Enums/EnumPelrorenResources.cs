@@ -1,4 +1,4 @@
-using WinCE.Win32;
+using static WinCE.Win32;
 namespace JalbeVan
 {
 

@@ -2,7 +2,7 @@ namespace JalbeVan
 {
 	using System;
 	using System.Collections;
-	using WinCE.Win32;
+	using static WinCE.Win32;
 	using wce = WinCE.Win32;
 	using System.Drawing;
 

@@ -1,6 +1,6 @@
 namespace JalbeVan 
 {
-	using WinCE.Win32;
+	using static WinCE.Win32;
 	using System.Windows.Forms;
 	
 	public enum RenderTypes: int
@@ -29,6 +29,9 @@ namespace JalbeVan
 		ScrollContactSmall = 21,
 		HelpButton = 22,
 		HelpButtonPressed = 23,
+		Tab = 24,
+		LinearTab = 25,
+		ActivityTab = 26,
 		StartHere = 10000
 	}
  	public interface IPlugIn

@@ -2,7 +2,7 @@ namespace JalbeVan
 {
 	using System;
 	using System.Drawing;
-	using WinCE.Win32;
+	using static WinCE.Win32;
 	/// <summary>
 	/// Summary description for IThemeElement.
 	/// </summary>

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Microsoft.WindowsCE.Forms;
 using WinCE;
 using WinCE.Database;
-using WinCE.Core;
 
 namespace JalbeVan
 {

@@ -37,8 +37,8 @@ namespace JalbeVan
 
 		public AlphaBarThemeElement (ThemeElementCreate tec) : base (tec)
 		{
-			m_leftTab  = BitmapCache.GetBitmap ((int) Bitmaps.AlphaTabLeft) ;
-			m_rightTab = BitmapCache.GetBitmap ((int) Bitmaps.AlphaTabRight) ;
+			m_leftTab  = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.AlphabarTabLeft) ;
+			m_rightTab = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.AlphabarTabRight) ;
 							
 			m_hwnd = tec.hWnd ;
 

@@ -29,9 +29,9 @@ namespace JalbeVan
 			set { m_ready = value; }
 		}
 
-		public override Item.Types Type
+		public override Types Type
 		{
-			get { return Item.Types.ChooserItem; }
+			get { return Types.ChooserItem; }
 		}
 
 		public View View

@@ -239,9 +239,9 @@ namespace JalbeVan
 			return b;
 		}
 
-		public override Item.Types Type
+		public override Types Type
 		{
-			get { return Item.Types.OutlookContact; }
+			get { return Types.OutlookContact; }
 		}
 
 		void MakeFirstAndLastNames(string FileAs, ref string FirstName, ref string LastName)

@@ -9,9 +9,9 @@ namespace JalbeVan
 			: base(hasChildren, null, parent, name, recnum)
 		{ }
 
-		public override Item.Types Type
+		public override Types Type
 		{
-			get { return Item.Types.VertScrollIndexer; }
+			get { return Types.VertScrollIndexer; }
 		}
 	}
 }

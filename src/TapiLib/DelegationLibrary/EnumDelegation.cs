@@ -58,6 +58,7 @@ namespace TapiLib
 
 		// Alias for above - based on what registration allows.
 		CanCall	        = 0x00000005,
+		RoamHome	    = 0x00000005,
 	}
 
 

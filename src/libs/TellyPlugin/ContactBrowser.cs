@@ -3,6 +3,7 @@ using System.Collections;
 using JalbeVan;
 using System.Windows.Forms;
 using System.Drawing;
+using View = JalbeVan.View;
 
 namespace TellyPlugin
 {

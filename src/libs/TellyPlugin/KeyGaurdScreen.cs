@@ -4,7 +4,7 @@ using System.Drawing;
 using HacksAndHelpers;
 using System.Windows.Forms;
 using WinCE;
-using WinCE.Windows.Forms;
+using View = JalbeVan.View;
 
 
 namespace TellyPlugin

@@ -1,9 +1,8 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using WinCE.Forms;
 using WinCE;
-using WinCE.Win32;
+using static WinCE.Win32;
 using JalbeVan;
 
 namespace TellyPlugin

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Windows.Forms;
 
 using WinCE;
-using WinCE.Forms;
 
 namespace JalbeVan
 {

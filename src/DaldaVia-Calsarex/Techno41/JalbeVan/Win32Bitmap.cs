@@ -277,6 +277,93 @@ namespace JalbeVan
 
 
 
+	// an empty bitmap to draw on
+	public Win32Bitmap(IntPtr hwnd, int dx, int dy)
+	{
+	    m_hwnd = hwnd;
+	    m_dx = dx;
+	    m_dy = dy;
+	    IntPtr hDC = Win32.GetDC(hwnd);
+	    m_hBmp = Win32.CreateCompatibleBitmap(hDC, dx, dy);
+	    Win32.ReleaseDC(hwnd, hDC);
+	    m_hMemDC = DC(hwnd);
+	    m_hOld = Win32.SelectObject(m_hMemDC, m_hBmp);
+	    m_loaded = true;
+	}
+
+	// wraps a bitmap that is already loaded
+	public Win32Bitmap(IntPtr hbmp, IntPtr hwnd, int x, int y, int dx, int dy)
+	{
+	    m_hwnd = hwnd;
+	    m_x = x;
+	    m_y = y;
+	    m_dx = dx;
+	    m_dy = dy;
+	    m_hBmp = hbmp;
+	    m_hMemDC = DC(hwnd);
+	    m_hOld = Win32.SelectObject(m_hMemDC, m_hBmp);
+	    m_loaded = true;
+	}
+
+	public Win32Bitmap(IntPtr hbmp, IntPtr hwnd, int x, int y, int dx, int dy, int r, int g, int b)
+	    : this(hbmp, hwnd, x, y, dx, dy)
+	{
+	    m_transparent = true;
+	    m_rt = r;
+	    m_gt = g;
+	    m_bt = b;
+	    MakeTransparent(r, g, b);
+	}
+
+	// a part of a master bitmap, drawn from the master's DC
+	public Win32Bitmap(Win32Bitmap master, int left, int top, int dx, int dy, bool horizOrVert)
+	{
+	    m_isSubBitmap = true;
+	    m_subBitmap = master;
+	    m_hwnd = master.m_hwnd;
+	    m_hBmp = master.m_hBmp;
+	    m_hMemDC = master.m_hMemDC;
+	    m_mask = master.m_mask;
+	    m_positionInBigBitmap = new Point(left, top);
+	    m_dx = dx;
+	    m_dy = dy;
+	    m_loaded = true;
+	}
+
+	// a bitmap file in the res folder
+	public Win32Bitmap(string filename, IntPtr hwnd)
+	{
+	    m_hwnd = hwnd;
+	    m_filename = FullFileName(filename);
+	    m_hBmp = GetWin32Bitmap(m_filename, hwnd, ref m_dx, ref m_dy);
+	    m_hMemDC = DC(hwnd);
+	    m_hOld = Win32.SelectObject(m_hMemDC, m_hBmp);
+	    m_loaded = true;
+	}
+
+	// a resource of a DLL, loaded when first drawn
+	public Win32Bitmap(string dll, IntPtr hwnd, UInt32 id, string type, int x, int y, int dx, int dy)
+	{
+	    m_dll = dll;
+	    m_hwnd = hwnd;
+	    m_ID = id;
+	    m_type = type;
+	    m_x = x;
+	    m_y = y;
+	    m_dx = dx;
+	    m_dy = dy;
+	    m_discardable = true;
+	}
+
+	public Win32Bitmap(string dll, IntPtr hwnd, UInt32 id, string type, int x, int y, int dx, int dy, int r, int g, int b)
+	    : this(dll, hwnd, id, type, x, y, dx, dy)
+	{
+	    m_transparent = true;
+	    m_rt = r;
+	    m_gt = g;
+	    m_bt = b;
+	}
+
 	~Win32Bitmap()
 	{
 	    Dispose();

@@ -21,6 +21,28 @@ namespace JalbeVan
         Form m_form;
         bool m_onlyOneApp;
 
+        public ChooserWindow(Form form, ChooserItem defaultChooserItem, ViewCreate vc) : base(vc)
+        {
+            m_form = form;
+            m_renderType = (int)RenderTypes.ListBrowse;
+            m_DefaultChooserItem = defaultChooserItem;
+            if (m_DefaultChooserItem == null)
+            {
+                m_DefaultChooserItem = new ChooserItem(vc.Name, vc.Name, null, true);
+            }
+            m_items = new ItemCollection((int)Types.ChooserItem, vc.Name, null);
+            CalcRects();
+
+            ViewCreate vclist = vc.MakeCopy;
+            vclist.RenderType = m_renderType;
+            vclist.Coordinates = m_rectList;
+            vclist.Visible = true;
+            m_list = new ListBrowse(m_items, vclist);
+            m_list.ItemTapEvent += new ItemTapDelegate(m_list_ItemTapEvent);
+            AddChildView(m_list);
+            ConstructorComplete();
+        }
+
         public override void RecalcSizes()
         {
             CalcRects();

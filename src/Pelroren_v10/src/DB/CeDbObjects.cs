@@ -123,6 +123,36 @@ namespace WinCE.Database
 			this.val.dw1 = (int)fileTime.lowDateTime;
 			this.val.dw2 = (int)fileTime.highDateTime;
 		}
+		public object Value
+		{
+			get
+			{
+				switch (propid.Type)
+				{
+					case EPropType.I2:
+						return (short)val.dw1;
+					case EPropType.UI2:
+						return (ushort)val.dw1;
+					case EPropType.I4:
+						return val.dw1;
+					case EPropType.UI4:
+						return (uint)val.dw1;
+					case EPropType.BOOL:
+						return val.dw1 != 0;
+					case EPropType.R8:
+						return BitConverter.Int64BitsToDouble(((long)val.dw2 << 32) | (uint)val.dw1);
+					case EPropType.FILETIME:
+						return new FileTime((uint)val.dw1, (uint)val.dw2).GetDate();
+					case EPropType.LPWSTR:
+						return Marshal.PtrToStringUni((IntPtr)val.dw1);
+					case EPropType.BLOB:
+						byte[] blob = new byte[val.dw1];
+						Marshal.Copy((IntPtr)val.dw2, blob, 0, val.dw1);
+						return blob;
+				}
+				return null;
+			}
+		}
 	}
 	public struct CePropId
 	{

@@ -2,7 +2,6 @@ using System;
 using TapiLib;
 
 using JalbeVan;
-using TheLazyCowgod;
 
 namespace TellyPlugin
 {

@@ -3,10 +3,8 @@ using System.IO;
 using System.Windows.Forms;
 
 using JalbeVan;
-using CommonCode;
 
 using WinCE;
-using TheLazyCowgod;
 
 
 using Microsoft.WindowsCE.Forms;

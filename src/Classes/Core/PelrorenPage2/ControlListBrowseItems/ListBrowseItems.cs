@@ -8,9 +8,7 @@ using System.Drawing;
 
 namespace JalbeVan
 {
-    public delegate void SayHintDelegate( string sz );
 
-    public delegate void SelChangedViaScrollDelegate( Item aSelectedItem);
 
     public delegate void EnterKeyPressedDelegate( Item item );
 
@@ -309,8 +307,8 @@ namespace JalbeVan
             m_lastCalculatedTappedIndex=0;
             m_dave=(IntPtr)0;
             m_textWhenEmpty="";
-            if (vc.RenderType==(int)Renderings.RenderingTypes.TreeBrowseCenter){
-                m_renderType=(int)Renderings.RenderingTypes.TwoLineHeightMixed;
+            if (vc.RenderType==(int)RenderTypes.TreeBrowse){
+                m_renderType=(int)RenderTypes.ListBrowse;
             }
             else{
                 m_renderType=vc.RenderType;
@@ -1089,9 +1087,9 @@ namespace JalbeVan
                 else{
                     if (HasStyle(StyleType.VertScroll) && NeedsScrollbar)
                     {
-                        r.Width = r.Width - Theme.ThemeElement((int)Renderings.RenderingTypes.ScrollbarDownNormal).Width;
+                        r.Width = r.Width - Theme.ThemeElement((int)RenderTypes.VertScrollPageDown).Width;
                         if (HasStyle(StyleType.ScrollOnLeft)){
-                            r.X = r.X + Theme.ThemeElement((int)Renderings.RenderingTypes.ScrollbarDownNormal).Width;
+                            r.X = r.X + Theme.ThemeElement((int)RenderTypes.VertScrollPageDown).Width;
                         }
                     }
 
@@ -1147,7 +1145,7 @@ namespace JalbeVan
 
                 if (m_showHint){
                     // display hint?
-                    ThemeElement te2=Theme.ThemeElement((int)Renderings.RenderingTypes.Hint);
+                    ThemeElement te2=Theme.ThemeElement((int)RenderTypes.HintBox);
                     Rectangle rdraw=new Rectangle(StartX+DX/2-te2.Width/2,StartY+ClientDY/2-te2.Height/2,te2.Width,te2.Height);
                     te2.Render(((Item)m_items[TopIndex]).Name,hdc,rdraw,false,0,false);
                 }
@@ -1167,15 +1165,15 @@ namespace JalbeVan
                     Win32Bitmap w;
                     if (pressuptogo){
                         if (m_topScrollPressed){
-                            w=Theme.ThemeElement((int)Renderings.RenderingTypes.ScrollbarUpPressedTop).Background;
+                            w=Theme.ThemeElement((int)RenderTypes.VertScrollPageUpPressed).Background;
                         }
                         else{
-                            w=Theme.ThemeElement((int)Renderings.RenderingTypes.ScrollbarUpNormal).Background;
+                            w=Theme.ThemeElement((int)RenderTypes.VertScrollPageUp).Background;
                         }
 
                     }
                     else{
-                        w=Theme.ThemeElement((int)Renderings.RenderingTypes.ScrollbarUpNormal).BackgroundSelected;
+                        w=Theme.ThemeElement((int)RenderTypes.VertScrollPageUp).BackgroundSelected;
                     }
                     int ScrollbarOnLeftChange=StartX + ClientDX-w.Width;
                     if (HasStyle(StyleType.ScrollOnLeft)){
@@ -1188,21 +1186,21 @@ namespace JalbeVan
 
 
                     // blit the normal
-                    w=Theme.ThemeElement((int)Renderings.RenderingTypes.ScrollbarTrack).Background;
+                    w=Theme.ThemeElement((int)RenderTypes.VertScrollBar).Background;
                     m_scrollbarwidth=w.Width;
                     w.TileBlt(hdc,ScrollbarOnLeftChange,StartY + bottomy,w.Width,ClientDY-bottomy);
 
                     if (pressdowntogo){
                         if (m_bottomScrollPressed){
-                            w=Theme.ThemeElement((int)Renderings.RenderingTypes.ScrollbarDownPressedBottom).Background;
+                            w=Theme.ThemeElement((int)RenderTypes.VertScrollPageDownPressed).Background;
                         }
                         else{
-                            w=Theme.ThemeElement((int)Renderings.RenderingTypes.ScrollbarDownNormal).Background;
+                            w=Theme.ThemeElement((int)RenderTypes.VertScrollPageDown).Background;
                         }
 
                     }
                     else{
-                        w=Theme.ThemeElement((int)Renderings.RenderingTypes.ScrollbarDownNormal).BackgroundSelected;
+                        w=Theme.ThemeElement((int)RenderTypes.VertScrollPageDown).BackgroundSelected;
                     }
 
                     // blit the down
@@ -1521,21 +1519,21 @@ namespace JalbeVan
             // handle the scroll bars
             bool inScroll=false;
             if (HasStyle(StyleType.ScrollOnLeft)){
-                if (x<Theme.ThemeElement((int)Renderings.RenderingTypes.ScrollbarUpNormal).Width){
+                if (x<Theme.ThemeElement((int)RenderTypes.VertScrollPageUp).Width){
                     inScroll=true;
                 }
             }
             else{
-                if (x>ClientDX-Theme.ThemeElement((int)Renderings.RenderingTypes.ScrollbarUpNormal).Width){
+                if (x>ClientDX-Theme.ThemeElement((int)RenderTypes.VertScrollPageUp).Width){
                     inScroll=true;
                 }
             }
             if (inScroll){
-                if (y < Theme.ThemeElement((int)Renderings.RenderingTypes.ScrollbarUpNormal).Height){
+                if (y < Theme.ThemeElement((int)RenderTypes.VertScrollPageUp).Height){
                     m_scrollAccellerator=1;
                     m_topScrollPressed=true;
                 }
-                if (y > ClientDY-Theme.ThemeElement((int)Renderings.RenderingTypes.ScrollbarDownNormal).Height){
+                if (y > ClientDY-Theme.ThemeElement((int)RenderTypes.VertScrollPageDown).Height){
                     m_scrollAccellerator=1;
                     m_bottomScrollPressed=true;
                 }
