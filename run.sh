@@ -4,7 +4,7 @@ set -eo pipefail
 cd "$(dirname "$0")"
 
 PACKAGES="mono-runtime libmono-system-windows-forms4.0-cil libmono-system-runtime4.0-cil xvfb xauth gcc make
-  libcairo2-dev libx11-dev libxres-dev binutils-mingw-w64-i686"
+  libcairo2-dev libx11-dev libxres-dev libgdk-pixbuf-2.0-dev fonts-dejavu-core binutils-mingw-w64-i686"
 if [ "$(id -u)" = 0 ]; then
 	missing=$(for p in $PACKAGES; do dpkg -s "$p" >/dev/null 2>&1 || echo "$p"; done)
 	if [ -n "$missing" ]; then

@@ -24,7 +24,7 @@ namespace TellyPlugin
 			get
 			{
 				// find out the directory of the executing assembly
-				string dir = Path.GetDirectoryName( Assembly.GetExecutingAssembly().GetName().CodeBase );
+				string dir = Path.GetDirectoryName( Assembly.GetExecutingAssembly().Location );
 				return Path.Combine( dir, "Pelroren Telly.dll" );
 			}
 		}

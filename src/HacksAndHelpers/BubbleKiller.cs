@@ -35,7 +35,7 @@ namespace HacksAndHelpers
 		public void Start()
 		{
 			string s = Convert.ToString((int)m_hWnd);
-			string exedir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string exedir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			string runthis = Path.Combine(exedir, @"res\TellyHelperApp.exe");
 			Helpers.Spawn(runthis, s, false);
 		}

@@ -36,7 +36,7 @@ namespace TellyPlugin
 		public VMDriver()
 		{
 			string path=System.IO.Path.GetDirectoryName(
-				System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+				System.Reflection.Assembly.GetExecutingAssembly().Location);
 			string s=System.IO.Path.Combine(
 				path,
 				"voicemail.txt");

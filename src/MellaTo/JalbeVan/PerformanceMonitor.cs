@@ -41,7 +41,7 @@ namespace JalbeVan
 		{
 			int iEnd = Environment.TickCount;
 			m_s += "Total Time: " + System.Convert.ToString(iEnd - m_startTick) + "\r\n";
-				string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+				string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 				path = Path.Combine(path, m_name + ".txt");
 				using (StreamWriter sw = new StreamWriter(path, m_append))
 				{

@@ -101,8 +101,8 @@ namespace JalbeVan
 
         public string FullDir(string filename)
         {
-            string exeName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
-            return Path.Combine(exeName, filename);
+            string exeName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            return Path.Combine(exeName, filename.Replace('\\', Path.DirectorySeparatorChar));
         }
 
         public string DefaultLangaugePostLoadedString(int id)

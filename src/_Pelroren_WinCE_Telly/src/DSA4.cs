@@ -73,7 +73,7 @@ namespace JalbeVan
 
 		public void AddWave(bool silent, string wavefn)
 		{
-			string spth = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string spth = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			spth = Path.Combine(spth, "res\\" + wavefn);
 			AddWaveFullFilename(silent, spth); // <-- Give disk, dir, fn for sounds at once.
 		}
@@ -85,7 +85,7 @@ namespace JalbeVan
 			if(m_ThreadState == ThreadStates.Death || m_ThreadState == ThreadStates.Dead)
 				return;
 
-			string spth = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string spth = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			spth = Path.Combine(spth, "res\\" + wavefn);
 			
 			ClearWaves();

@@ -19,7 +19,7 @@ namespace MellaTo
 		{
 			InitializeComponent();
 
-			string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 			path = Path.Combine(path, "res\\debug.button");
 			if (File.Exists(path))
 			{

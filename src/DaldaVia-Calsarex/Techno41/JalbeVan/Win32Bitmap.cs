@@ -72,8 +72,8 @@ namespace JalbeVan
 
 	public static string FullFileName(string filename)
 	{
-	    string AssemblyDirName = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
-		return Path.Combine (AssemblyDirName,"res\\" + filename);
+	    string AssemblyDirName = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+		return Path.Combine (AssemblyDirName,("res\\" + filename).Replace('\\', Path.DirectorySeparatorChar));
 	}
 	
 
