@@ -34,6 +34,7 @@ namespace JalbeVan
          [DllImport("coredll")]
          private static extern int ShellExecuteEx(SHELLEXECUTEEX ex);
 
+         [StructLayout(LayoutKind.Sequential)]
          private class SHELLEXECUTEEX
          {
              public UInt32 cbSize;

@@ -86,6 +86,7 @@ namespace TapiLib
 	/// <summary>
 	/// one log entry
 	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
 	public class CallLogEntry
 	{
 		private class FILETIME

@@ -202,3 +202,23 @@ void wlog(const char *fmt, ...)
 	}
 	pthread_mutex_unlock(&lock);
 }
+
+#include <dlfcn.h>
+#include <limits.h>
+#include <libgen.h>
+
+const char *device_file(const char *name)
+{
+	static __thread char path[PATH_MAX];
+	const char *dir = getenv("WINCE_DEVICE");
+	char self[PATH_MAX] = ".";
+	if (!dir || !*dir) {
+		Dl_info info;
+		if (dladdr((void *)device_file, &info) && info.dli_fname)
+			strncpy(self, info.dli_fname, sizeof self - 1);
+		strncat(dirname(self), "/device", sizeof self - strlen(self) - 1);
+		dir = self;
+	}
+	snprintf(path, sizeof path, "%s/%s", dir, name);
+	return path;
+}

@@ -35,4 +35,10 @@ char *device_path(const char *path);  /* backslashes to slashes */
 
 /* the stand-in's log of what the device was asked to do */
 void wlog(const char *fmt, ...);
+
+/* the device folder beside the program (bin/device), holding the registry, databases and call log */
+const char *device_file(const char *name);
+
+/* window messages: posted by the device, fetched by Microsoft.WindowsCE.Forms' MessageWindow */
+void post_message(uint32_t hwnd, int msg, intptr_t wparam, intptr_t lparam, int free_lparam);
 #endif

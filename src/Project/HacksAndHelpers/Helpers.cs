@@ -11,6 +11,7 @@ namespace HacksAndHelpers
 	public class Helpers
 	{
 
+		[StructLayout(LayoutKind.Sequential)]
 		private class SHELLEXECUTEEX
 		{
 			public uint cbSize;

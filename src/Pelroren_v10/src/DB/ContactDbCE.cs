@@ -76,6 +76,25 @@ namespace WinCE.Database
 		
 		private DatabaseCE	m_db;
 
+		// the Contacts Database's property ids (all strings)
+		static ContactDb()
+		{
+			m_fileAs		= new CePropId(EPropType.LPWSTR, 0x4013);
+			m_workPhone		= new CePropId(EPropType.LPWSTR, 0x3A08);
+			m_workPhone2	= new CePropId(EPropType.LPWSTR, 0x3A1B);
+			m_cellPhone		= new CePropId(EPropType.LPWSTR, 0x3A1C);
+			m_carPhone		= new CePropId(EPropType.LPWSTR, 0x3A1E);
+			m_radioPhone	= new CePropId(EPropType.LPWSTR, 0x3A1D);
+			m_homePhone		= new CePropId(EPropType.LPWSTR, 0x3A09);
+			m_homePhone2	= new CePropId(EPropType.LPWSTR, 0x3A2F);
+			m_email1		= new CePropId(EPropType.LPWSTR, 0x4083);
+			m_email2		= new CePropId(EPropType.LPWSTR, 0x4093);
+			m_email3		= new CePropId(EPropType.LPWSTR, 0x40A3);
+			m_ringtoneId	= new CePropId(EPropType.LPWSTR, 0x4133);
+			m_propids = new CePropId[] { m_fileAs, m_workPhone, m_workPhone2, m_cellPhone, m_carPhone, m_radioPhone,
+				m_homePhone, m_homePhone2, m_email1, m_email2, m_email3 };
+		}
+
 		public ContactDb(DatabaseCE db, IntPtr oid) : base(oid)
 		{
 			m_db = db;
@@ -169,6 +188,17 @@ namespace WinCE.Database
 		static private CePropId m_email3;
 		
 		public event DbMessageEventHandler ContactChanged;
+
+		static ContactsDb()
+		{
+			m_fileAs	= new CePropId(EPropType.LPWSTR, 0x4013);
+			m_workPhone	= new CePropId(EPropType.LPWSTR, 0x3A08);
+			m_cellPhone	= new CePropId(EPropType.LPWSTR, 0x3A1C);
+			m_homePhone	= new CePropId(EPropType.LPWSTR, 0x3A09);
+			m_email1	= new CePropId(EPropType.LPWSTR, 0x4083);
+			m_email2	= new CePropId(EPropType.LPWSTR, 0x4093);
+			m_email3	= new CePropId(EPropType.LPWSTR, 0x40A3);
+		}
 		
 		public ContactsDb()
 		{

@@ -1,0 +1,89 @@
+using System.Collections;
+using JalbeVan;
+using NUnit.Framework;
+
+namespace Tests
+{
+	public class ContactsTests
+	{
+		[Test]
+		public void Contacts_ReadsTheDeviceContactsInFileAsOrderWithTheirNumbers()
+		{
+			Device.Fresh();
+			using (DeviceForm form = new DeviceForm())
+			{
+				PelrorenPagesEngine engine = Device.Engine(form, false);
+				int percent = 0;
+				Contacts contacts = new Contacts(ref percent, engine.PelrorenPagesManager);
+
+				ItemCollection all = contacts.Everything;
+				Assert.AreEqual(10, all.Count);
+				Contact first = (Contact)all[0], second = (Contact)all[1];
+				Assert.AreEqual("Adams, Ann", first.Name);
+				Assert.AreEqual("Baker, Bob", second.Name);
+				Assert.AreEqual("Young, Yara", ((Contact)all[9]).Name);
+				Assert.AreEqual(3, first.NumberCount);
+				Assert.IsTrue(first.HasPhoneNumber("206-555-0102"));
+				Assert.IsTrue(second.HasPhoneNumber("2065550112"));
+				engine.Dispose();
+			}
+		}
+
+		[Test]
+		public void Contacts_AlphabarPointsEachLetterAtItsFirstContact()
+		{
+			Device.Fresh();
+			using (DeviceForm form = new DeviceForm())
+			{
+				PelrorenPagesEngine engine = Device.Engine(form, false);
+				int percent = 0;
+				Contacts contacts = new Contacts(ref percent, engine.PelrorenPagesManager);
+
+				ArrayList letters = contacts.Everything.AlphaBarElements;
+				Assert.AreEqual(26, letters.Count);
+				Assert.AreEqual(0, ((AlphaBarElement)letters[0]).HostIndex);		// A: Adams
+				Assert.AreEqual(5, ((AlphaBarElement)letters[6]).HostIndex);		// G: Garcia
+				Assert.AreEqual(6, ((AlphaBarElement)letters[7]).HostIndex);		// H: no one, the next is Miller
+				Assert.AreEqual(0, ((AlphaBarElement)letters[25]).HostIndex);		// Z: past the end
+				engine.Dispose();
+			}
+		}
+	
+		[Test]
+		public void Contacts_HearOfAChangeWrittenToTheDatabase()
+		{
+			Device.Fresh();
+			using (DeviceForm form = new DeviceForm())
+			{
+				PelrorenPagesEngine engine = Device.Engine(form, false);
+				int percent = 0;
+				Contacts contacts = new Contacts(ref percent, engine.PelrorenPagesManager);
+				int changes = 0;
+				contacts.ContactChangedEvent += delegate { changes++; };
+
+				((Contact)contacts.Everything[2]).RingTone = "Ring-Jazz.wav";
+				Device.Run(200);
+
+				Assert.AreEqual(1, changes);
+				Contacts again = new Contacts(ref percent, engine.PelrorenPagesManager);
+				Assert.AreEqual("Ring-Jazz.wav", ((Contact)again.Everything[2]).RingTone);
+				engine.Dispose();
+			}
+		}
+
+		[Test]
+		public void CallLog_ReadsTheDeviceCallLog()
+		{
+			Device.Fresh();
+			TapiLib.CallLog log = new TapiLib.CallLog();
+			TapiLib.CallLogEntry missed = log.GetNext(), incoming = log.GetNext();
+			Assert.AreEqual(TapiLib.ECallType.Missed, missed.iom);
+			Assert.AreEqual("206-555-0131", missed.Number);
+			Assert.AreEqual(TapiLib.ECallType.Incoming, incoming.iom);
+			Assert.AreEqual(System.TimeSpan.FromMinutes(5), incoming.End - incoming.Start);
+			Assert.IsNotNull(log.GetNext());
+			Assert.IsNotNull(log.GetNext());
+			Assert.IsNull(log.GetNext());
+		}
+	}
+}
