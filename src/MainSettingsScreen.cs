@@ -15,6 +15,15 @@ namespace TellyPlugin
 		public event GoToSettingsScreenDelegate GoToSettingsScreenEvent;
 		public event SettingsChangedDelegate SettingsChangedEvent;
 
+		public MainSettingsScreen(ViewCreate vc, PhoneCalls phoneCalls, Registration registration) : base(vc)
+		{
+			m_phoneCalls = phoneCalls;
+			m_registration = registration;
+			m_cachedViewCreate = vc.MakeCopy;
+			m_needToInit = true;
+			ConstructorComplete();
+		}
+
 		/// <summary>
 		/// Gets called just after this view loses its visibility
 		/// </summary>
@@ -79,27 +88,27 @@ namespace TellyPlugin
 			m_confirmOutgoingCheckBox=new Button((int)TellyTapTypes.Settings_ConfirmOutgoing,false,10064,vc);
 			m_confirmOutgoingCheckBox.ButtonClickEvent+=new ButtonClickDelegate(OnButtonClickEvent);
 
-			m_themesButton = new Button( (int)TellyTapTypes.Settings_Theme,vc);
+			m_themesButton = new Button( (int)TellyRenderStyles.Settings_Theme,vc);
 			m_themesButton.ButtonClickEvent+=new ButtonClickDelegate(OnButtonClickEvent);
 
-			m_ringTonesButton = new Button( (int)TellyTapTypes.Settings_Ringtones,vc);
+			m_ringTonesButton = new Button( (int)TellyRenderStyles.Settings_Ringtones,vc);
 			m_ringTonesButton.ButtonClickEvent+=new ButtonClickDelegate(OnButtonClickEvent);
 
-			m_tellAFriendButton = new Button( (int)TellyTapTypes.Settings_TellAFriend,vc);
+			m_tellAFriendButton = new Button( (int)TellyRenderStyles.Settings_TellAFriend,vc);
 			m_tellAFriendButton.ButtonClickEvent+=new ButtonClickDelegate(OnButtonClickEvent);
 
-			m_registerButton = new Button( (int)TellyTapTypes.Settings_Register,vc);
+			m_registerButton = new Button( (int)TellyRenderStyles.Settings_Register,vc);
 			m_registerButton.ButtonClickEvent+=new ButtonClickDelegate(OnButtonClickEvent);
 
-			m_keyGuardButton = new Button( (int)TellyTapTypes.Settings_KeyGaurd,vc);
+			m_keyGuardButton = new Button( (int)TellyRenderStyles.Settings_KeyGaurd,vc);
 			m_keyGuardButton.ButtonClickEvent+=new ButtonClickDelegate(OnButtonClickEvent);
 
-			m_exitButton=new Button((int)TellyTapTypes.Settings_ExitButton,vc);
+			m_exitButton=new Button((int)TellyRenderStyles.VMExitButton,vc);
 			m_exitButton.ButtonClickEvent+=new ButtonClickDelegate(this.m_exitButton_ButtonClickEvent);
 
 			// construct the list of buttons
-			m_pagesButtons.Add(m_editSpeedDialButton = new Button((int)TellyTapTypes.Settings_SettingsSpeedDial,vc));
-			m_pagesButtons.Add(m_editContactsButton = new Button((int)TellyTapTypes.Settings_SettingsContactBrowser,vc));
+			m_pagesButtons.Add(m_editSpeedDialButton = new Button((int)TellyRenderStyles.Settings_SettingsSpeedDial,vc));
+			m_pagesButtons.Add(m_editContactsButton = new Button((int)TellyRenderStyles.Settings_SettingsContactBrowser,vc));
 
 			AddChildView(m_makeSoundsCheckBox);
 			AddChildView(m_confirmOutgoingCheckBox);
@@ -134,7 +143,7 @@ namespace TellyPlugin
 		/// </summary>
 		public override void OnPaintClientArea(IntPtr hdc, System.Drawing.Rectangle ClipRect, int StartX, int StartY)
 		{
-			ThemeElement	e=Theme.ThemeElement((int)TellyTapTypes.Settings_Foreground);
+			ThemeElement	e=Theme.ThemeElement((int)TellyRenderStyles.MainSettingsScreen);
 		
 			Win32Bitmap bmpBackground=BitmapCache.GetBitmap(156);
 			if (bmpBackground!=null)
@@ -147,7 +156,7 @@ namespace TellyPlugin
 				gdi.Font=e.FontNormal;
 				gdi.TextColor=e.ForeNormal;
 				WinCE.Win32.RECT rectText = new WinCE.Win32.RECT(StartX+PointCache.GetPoint(261).X,StartY+PointCache.GetPoint(261).Y,SizeCache.GetSize(261).Width,SizeCache.GetSize(261).Height);
-				gdi.DrawText(PelrorenPagesManager.Language(PelrorenPagesManager.DefaultLangauge).Text((int)LanguageIDInts.TEXT_CALL_CONFIRM),rectText,WinCE.Win32.DT.WORDBREAK);
+				gdi.DrawText(PelrorenPagesManager.Language(PelrorenPagesManager.DefaultLangauge).Text((int)TellyStrings.Instructions_MainSettings),rectText,WinCE.Win32.DT.WORDBREAK);
 			}
 		}
 		/// <summary>

@@ -33,7 +33,7 @@ namespace TellyPlugin
 			ViewCreate tmpViewCreate=vc.MakeCopy;
 			
 			tmpViewCreate.Visible=true;
-			tmpViewCreate.RenderType=(int)TellyTapTypes.Settings_TabList;
+			tmpViewCreate.RenderType=(int)TellyRenderStyles.RingtoneContactItem;
 			tmpViewCreate.Style|=StyleType.LeftRightMenu | StyleType.CloseMenu | StyleType.MinimizeMenu;
 			
 			if (sph.AlphabarOnLeft)
@@ -45,7 +45,7 @@ namespace TellyPlugin
 			m_browser.GestureActionEvent+=new GestureActionDelegate(m_browser_GestureActionEvent);
 			m_browser.ItemTapEvent+=new ItemTapDelegate(this.m_browser_ItemTapEvent);
 			AddChildView(m_browser);
-			m_exitButton = new Button((int)TellyTapTypes.Settings_ExitButton,vc);
+			m_exitButton = new Button((int)TellyRenderStyles.VMExitButton,vc);
 			m_exitButton.ButtonClickEvent+=new ButtonClickDelegate(this.m_exitButton_ButtonClickEvent);
 			AddChildView(m_exitButton);
 			ConstructorComplete();
@@ -137,7 +137,7 @@ namespace TellyPlugin
 			if (bmpMainTabs!=null)
 				bmpMainTabs.BitBlt(hdc,StartX,StartY);
 			else
-				BitmapCache.GetBitmap((int)LookIDInts.TILE).TileBlt(hdc,StartX,StartY,DX,DY);
+				BitmapCache.GetBitmap((int)TellyBitmaps.SettingsBackground).TileBlt(hdc,StartX,StartY,DX,DY);
 		}
 
 		public override void RecalcSizes()

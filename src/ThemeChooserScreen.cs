@@ -87,7 +87,7 @@ namespace TellyPlugin
 		/// </summary>
 		public override void OnPaintClientArea(IntPtr hdc, System.Drawing.Rectangle ClipRect, int StartX, int StartY)
 		{
-			BitmapCache.GetBitmap((int)LookIDInts.TILE).TileBlt(hdc,StartX,StartY,DX,DY);
+			BitmapCache.GetBitmap((int)TellyBitmaps.SettingsBackground).TileBlt(hdc,StartX,StartY,DX,DY);
 			using (WinCE.Gdi g=WinCE.Gdi.FromHdc(hdc))
 			{
 				g.TextColor=Color.Black;

@@ -27,6 +27,25 @@ namespace TellyPlugin
 		private int m_changeInfoCount;
 		private CallHistories m_histories;
 
+		public CallHistoryScreen(ViewCreate vc, CallHistories histories) : base(vc)
+		{
+			m_histories = histories;
+
+			ViewCreate vc2 = vc.MakeCopy;
+			vc2.Visible = true;
+			vc2.RenderType = (int)TellyRenderStyles.CallHistoryHeader;
+
+			m_treeBrowse = new TreeBrowse(histories.Data, (int)TellyRenderStyles.CallHistoryEntry, vc2);
+			m_treeBrowse.BackgroundPixelOffset = PointCache.GetPoint(120).Y;
+			m_treeBrowse.TreeBrowseQueryEmptyStringEvent += new TreeBrowseQueryEmptyStringDelegate(m_treeBrowse_TreeBrowseQueryEmptyStringEvent);
+			m_treeBrowse.ItemPressAndHoldEvent += new ItemPressAndHoldDelegate(m_treeBrowse_ItemPressAndHoldEvent);
+			AddChildView(m_treeBrowse);
+
+			PelrorenPagesManager.Heartbeat1.Tick += new EventHandler(Heartbeat1_Tick);
+
+			ConstructorComplete();
+		}
+
 		public override void OnLosingVisibility()
 		{
 			Win32Bitmap bmp =

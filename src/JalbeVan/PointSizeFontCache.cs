@@ -236,7 +236,7 @@ namespace JalbeVan
 			
 			if (index == -1)
 			{
-				return (FontGdi)FontCache.CreateFont("Tahama", 8.0f, FontStyle.Strikeout);
+				return (FontGdi)FontCache.CreateFont("Tahoma", 8.0f, FontStyle.Strikeout);
 			}
 		    
 			return ((CachedFont)CachedFonts.m_fonts[index]).Font;

@@ -39,6 +39,16 @@ namespace TellyPlugin
 		private HacksAndHelpers.BubbleKiller m_bk; //kill the damned tapi bubbles, for god's sake
 		private bool					m_needToBuildPages = true;
 
+		public CallStatusScreen(ViewCreate vc, PhoneCalls phoneCalls, Contacts contacts, HacksAndHelpers.BubbleKiller bk) : base(vc)
+		{
+			m_phoneCalls = phoneCalls;
+			m_contacts = contacts;
+			m_bk = bk;
+			m_cachedViewCreate = vc.MakeCopy;
+			m_phoneCalls.PhoneCallsEvent += new PhoneCallsEventDelegate(m_phoneCalls_PhoneCallsEvent);
+			ConstructorComplete();
+		}
+
 		private void					BuildPages()
 		{
 			if (!m_needToBuildPages)

@@ -29,6 +29,12 @@ namespace TellyPlugin
 		private ArrayList m_checkboxes;
 		private ViewCreate m_cachedViewCreate;
 
+		public ContactBrowserConfigScreen(ViewCreate vc) : base(vc)
+		{
+			m_cachedViewCreate = vc.MakeCopy;
+			ConstructorComplete();
+		}
+
 		public override void OnGettingVisibility()
 		{
 			BuildButtons(m_cachedViewCreate);
@@ -94,22 +100,22 @@ namespace TellyPlugin
 			if (m_checkboxes != null)
 			{
 
-				m_rectTB.X				= JalbeVan.PointCache.GetPoint(Points.ADMIN_BUTTON_POS11).X;
-				m_rectTB.Width			= JalbeVan.SizeCache.GetSize(Sizes.ADMIN_BUTTON_POS11).Width;
+				m_rectTB.X				= JalbeVan.PointCache.GetPoint((int)TellySizesAndPositions.ContactBrowserConfigScreenButtonsList).X;
+				m_rectTB.Width			= JalbeVan.SizeCache.GetSize((int)TellySizesAndPositions.ContactBrowserConfigScreenButtonsList).Width;
 
-				m_rectTB.Y				= JalbeVan.PointCache.GetPoint(Points.ADMIN_BUTTON_POS11).Y;
-				m_rectTB.Height			= JalbeVan.SizeCache.GetSize(Sizes.ADMIN_BUTTON_POS11).Height;
+				m_rectTB.Y				= JalbeVan.PointCache.GetPoint((int)TellySizesAndPositions.ContactBrowserConfigScreenButtonsList).Y;
+				m_rectTB.Height			= JalbeVan.SizeCache.GetSize((int)TellySizesAndPositions.ContactBrowserConfigScreenButtonsList).Height;
 
 				for (int i = 0; i < m_checkboxes.Count; i++)
 				{
 					((Button)m_checkboxes[i]).Size = m_rectTB;
-					m_rectTB.Y += JalbeVan.SizeCache.GetSize(Sizes.ETZEK_CHECKBOX).Height;
+					m_rectTB.Y += JalbeVan.SizeCache.GetSize((int)TellySizesAndPositions.ContactBrowserConfigScreenButtonsHeightWithWhiteSpace).Height;
 				}
 			}
 			
 			
 			
-			SizeView(m_exitButton, Sizes.CONTACTS_EXIT_BUTTON);
+			SizeView(m_exitButton, (int)TellySizesAndPositions.ContactBrowserConfigScreenExitButton);
 		
 		}
 		private void m_exitButton_ButtonClickEvent(int ID)

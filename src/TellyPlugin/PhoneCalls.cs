@@ -72,12 +72,12 @@ namespace TellyPlugin
 
 		public static string StripPhoneNumber(string number)
 		{
-			return Number.StripPhoneNumber(number);
+			return JalbeVan.Number.StripPhoneNumber(number);
 		}
 
 		public static string FormatPhoneNumber(string number)
 		{
-			return Number.FormatPhoneNumber(number);
+			return JalbeVan.Number.FormatPhoneNumber(number);
 		}
 
 		public SinglePhoneCall(PhoneCall pc)
@@ -654,7 +654,7 @@ namespace TellyPlugin
 					
 					if (m_missedCallIconVisible == false)
 					{
-						Helpers.RemoveMissedCallIcon();
+						HacksAndHelpers.Helpers.RemoveMissedCallIcon();
 					}
 					if (e.Call.IsVoiceCall == true)
 					{
@@ -668,7 +668,7 @@ namespace TellyPlugin
 				{
 					if (e.Call.IsVoiceCall == true)
 					{
-						m_missedCallIconVisible = Helpers.MissedCallIconVisible();
+						m_missedCallIconVisible = HacksAndHelpers.Helpers.MissedCallIconVisible();
 
 						if (Count < 2)
 						{

@@ -25,7 +25,31 @@ namespace TellyPlugin
 		#endregion
 
 		#region Child Controls
+		Button						m_AnswerButton;
+		Button						m_IgnoreButton;
 		#endregion
+
+		public RingingScreen(ViewCreate vc, PhoneCalls phoneCalls) : base(vc)
+		{
+			m_phoneCalls = phoneCalls;
+
+			ViewCreate vc1 = vc.MakeCopy;
+			vc1.Visible = true;
+
+			m_AnswerButton = new Button((int)TellyTapTypes.AnswerButton, (int)TellyRenderStyles.AnswerButton, vc1);
+			m_AnswerButton.ButtonClickEvent += new ButtonClickDelegate(m_AnswerButton_ButtonClickEvent);
+			AddChildView(m_AnswerButton);
+
+			m_IgnoreButton = new Button((int)TellyTapTypes.IgnoreButton, (int)TellyRenderStyles.IgnoreButton, vc1);
+			m_IgnoreButton.ButtonClickEvent += new ButtonClickDelegate(m_IgnoreButton_ButtonClickEvent);
+			AddChildView(m_IgnoreButton);
+
+			PelrorenPagesManager.Heartbeat10.Tick += new EventHandler(Heartbeat10_Tick);
+
+			ConstructorComplete();
+			SizeView(m_AnswerButton, (int)TellySizesAndPositions.RingingScreenAnswerButton);
+			SizeView(m_IgnoreButton, (int)TellySizesAndPositions.RingingScreenIgnoreButton);
+		}
 
 		#region Properties
 		public PotentialCall PotentialCall
@@ -64,7 +88,7 @@ namespace TellyPlugin
 					return true;
 
 				case GestureTypes.KEYDOWN:
-					if(Param1 == KeyCodes.VK_F3)
+					if(Param1 == (int)Win32.VK.F3)
 					{
 						this.FireRingActionEvent(RingingActions.Answer);
 					}

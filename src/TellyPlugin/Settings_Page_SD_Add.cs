@@ -31,6 +31,31 @@ namespace TellyPlugin
 
 		private	bool m_ignoreNextTapEvent;
 
+		public AddEntryToSpeedDialListScreen(ViewCreate vc, Contacts contacts) : base(vc)
+		{
+			m_contacts = contacts;
+			m_help = vc.PelrorenPagesManager.DefaultLangaugePostLoadedString((int)TellyStrings.Pick_a_number_to_add_to);
+
+			ViewCreate vc2 = vc.MakeCopy;
+			vc2.Visible = true;
+			vc2.RenderType = (int)RenderTypes.ScrollContactLarge;
+			m_listBrowse = new ListBrowse(contacts.Everything, vc2);
+			m_listBrowse.ItemTapEvent += new ItemTapDelegate(m_listBrowse_ItemTapEvent);
+			m_listBrowse.SelChangedEvent += new SelChangedDelegate(m_listBrowse_SelChangedEvent);
+			AddChildView(m_listBrowse);
+
+			ViewCreate vc3 = vc.MakeCopy;
+			vc3.Visible = true;
+			m_OKButton = new Button((int)TellyTapTypes.OKButton, (int)TellyRenderStyles.SpeedDialStandardOKButton, vc3);
+			m_OKButton.ButtonClickEvent += new ButtonClickDelegate(m_OKButton_ButtonClickEvent);
+			AddChildView(m_OKButton);
+			m_CancelButton = new Button((int)TellyTapTypes.CancelButton, (int)TellyRenderStyles.SpeedDialStandardCancelButton, vc3);
+			m_CancelButton.ButtonClickEvent += new ButtonClickDelegate(m_CancelButton_ButtonClickEvent);
+			AddChildView(m_CancelButton);
+
+			ConstructorComplete();
+		}
+
 		//-------------------------------------------------------------------------
         public	SpeedDialList CurrentSpeedDialList
 		{
@@ -105,13 +130,13 @@ namespace TellyPlugin
 		public override void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY) 
 		{
 			//draw basic background
-			Background bckgnd = Theme.ThemeElement(BckgrndNames.ElementSettings).Background;
+			Win32Bitmap bckgnd = Theme.ThemeElement((int)RenderTypes.Default).Background;
 			bckgnd.TileBlt(hdc, StartX, StartY, ClipRect.Width, ClipRect.Height);
 
 			using(Gdi gdi = Gdi.FromHdc(hdc))
 			{
-				gdi.Font =  CachedFonts.GetFont(FontNames.ContactBrowser_Alphabar);
-				gdi.TextColor = CachedColors.GetColor(ColorNames.ContactBrowser_Alphabar);
+				gdi.Font =  CachedFonts.GetFont((int)TellyFonts.SettingsInstructionsFont);
+				gdi.TextColor = CachedColors.GetColor((int)TellyFonts.SettingsInstructionsFont);
 				WinCE.Win32.RECT rt = new WinCE.Win32.RECT(StartX, StartY, ClipRect.Width, 50);
 				gdi.DrawText(m_help + " \"" + m_sdl.Name + "\"", rt, WinCE.Win32.DT.WORDBREAK | WinCE.Win32.DT.CENTER );					
 			}

@@ -93,13 +93,13 @@ namespace TellyPlugin
 		public override void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY) 
 		{
 			//draw basic background
-			Background bckgnd = Theme.ThemeElement(BckgrndNames.ElementSettings).Background;
+			Win32Bitmap bckgnd = Theme.ThemeElement((int)RenderTypes.Default).Background;
 			bckgnd.TileBlt(hdc, StartX, StartY, ClipRect.Width, ClipRect.Height);
 
 			using(Gdi gdi = Gdi.FromHdc(hdc))
 			{
-				gdi.Font =  CachedFonts.GetFont(FontNames.ContactBrowser_Alphabar);
-				gdi.TextColor = CachedColors.GetColor(ColorNames.ContactBrowser_Alphabar);
+				gdi.Font =  CachedFonts.GetFont((int)TellyFonts.SettingsInstructionsFont);
+				gdi.TextColor = CachedColors.GetColor((int)TellyFonts.SettingsInstructionsFont);
 				WinCE.Win32.RECT rt = new WinCE.Win32.RECT(StartX, StartY + 75, ClipRect.Width, 75);
 				gdi.DrawText(m_question, rt, WinCE.Win32.DT.WORDBREAK | WinCE.Win32.DT.CENTER );					
 			}

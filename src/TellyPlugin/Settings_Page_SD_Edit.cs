@@ -27,6 +27,32 @@ namespace TellyPlugin
 		//the list we are working on
 		private	SpeedDialList m_sdl;
 
+		public EditSpeedDialListScreen(ViewCreate vc) : base(vc)
+		{
+			m_help = vc.PelrorenPagesManager.DefaultLangaugePostLoadedString((int)TellyStrings.Please_choose_an_action_for);
+
+			ViewCreate vc2 = vc.MakeCopy;
+			vc2.Visible = true;
+			vc2.RenderType = (int)TellyRenderStyles.SpeedDialCategoryItem;
+			m_listBrowse = new ListBrowse(new ItemCollection((int)Types.RegularList, "Edit Speed Dial List", null), vc2);
+			m_listBrowse.ItemTapEvent += new ItemTapDelegate(m_listBrowse_ItemTapEvent);
+			AddChildView(m_listBrowse);
+
+			ViewCreate vc3 = vc.MakeCopy;
+			vc3.Visible = true;
+			m_AddButton = new Button((int)TellyTapTypes.AddButton, (int)TellyRenderStyles.SpeedDialStandardAddButton, vc3);
+			m_AddButton.ButtonClickEvent += new ButtonClickDelegate(m_AddButton_ButtonClickEvent);
+			AddChildView(m_AddButton);
+			m_DeleteButton = new Button((int)TellyTapTypes.DeleteButton, (int)TellyRenderStyles.SpeedDialStandardDeleteButton, vc3);
+			m_DeleteButton.ButtonClickEvent += new ButtonClickDelegate(m_DeleteButton_ButtonClickEvent);
+			AddChildView(m_DeleteButton);
+			m_DoneButton = new Button((int)TellyTapTypes.DoneButton, (int)TellyRenderStyles.SpeedDialStandardDoneButton, vc3);
+			m_DoneButton.ButtonClickEvent += new ButtonClickDelegate(m_DoneButton_ButtonClickEvent);
+			AddChildView(m_DoneButton);
+
+			ConstructorComplete();
+		}
+
 		//-------------------------------------------------------------------------
         public	SpeedDialList CurrentSpeedDialList
 		{
@@ -114,13 +140,13 @@ namespace TellyPlugin
 		public override void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY) 
 		{
 			//draw basic background
-			Background bckgnd = Theme.ThemeElement(BckgrndNames.ElementSettings).Background;
+			Win32Bitmap bckgnd = Theme.ThemeElement((int)RenderTypes.Default).Background;
 			bckgnd.TileBlt(hdc, StartX, StartY, ClipRect.Width, ClipRect.Height);
 
 			using(Gdi gdi = Gdi.FromHdc(hdc))
 			{
-				gdi.Font =  CachedFonts.GetFont(FontNames.ContactBrowser_Alphabar);
-				gdi.TextColor = CachedColors.GetColor(ColorNames.ContactBrowser_Alphabar);
+				gdi.Font =  CachedFonts.GetFont((int)TellyFonts.SettingsInstructionsFont);
+				gdi.TextColor = CachedColors.GetColor((int)TellyFonts.SettingsInstructionsFont);
 				WinCE.Win32.RECT rt = new WinCE.Win32.RECT(StartX, StartY, ClipRect.Width, 75);
 				string txt = m_help + " \"" + m_sdl.Name + "\"";
 				gdi.DrawText(txt, rt, WinCE.Win32.DT.WORDBREAK | WinCE.Win32.DT.CENTER );					
@@ -134,7 +160,7 @@ namespace TellyPlugin
 			
 			switch(ta.TapType)
 			{
-				case (int)TellyTapTypes.BelowButton:
+				case (int)TellyTapTypes.EditSpeedDialDownButton:
 					if(selectedIndex != m_sdl.Data.Count -1)
 					{
                         m_sdl.Data.Swap(selectedIndex, selectedIndex + 1);
@@ -143,7 +169,7 @@ namespace TellyPlugin
                     Refresh();
 					break;
 					
-				case (int)TellyTapTypes.AboveButton:
+				case (int)TellyTapTypes.EditSpeedDialUpButton:
 					if(selectedIndex != 0)
 					{
                         m_sdl.Data.Swap(selectedIndex, selectedIndex - 1);

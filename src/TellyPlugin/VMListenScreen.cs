@@ -38,6 +38,22 @@ namespace TellyPlugin
 		Button						m_pauseButton;
 		#endregion
 
+		public VMListenScreen(ViewCreate vc, VMDriver driver, PhoneCalls phoneCalls) : base(vc)
+		{
+			m_voiceMailDriver = driver;
+			m_phoneCalls = phoneCalls;
+
+			ViewCreate vc1 = vc.MakeCopy;
+			vc1.Visible = true;
+
+			m_exitButton = new Button((int)TellyRenderStyles.VMExitButton, vc1);
+			m_exitButton.ButtonClickEvent += new ButtonClickDelegate(m_exitButton_ButtonClickEvent);
+			AddChildView(m_exitButton);
+			BuildButtons(vc1);
+
+			ConstructorComplete();
+		}
+
 		#region Member Functions
 		#region Overrides of View
 		/// <summary>

@@ -26,6 +26,19 @@ namespace TellyPlugin
 		#region Child Controls
 		#endregion
 
+		public VMMainMenuScreen(ViewCreate vc, VMDriver driver, PhoneCalls phoneCalls) : base(vc)
+		{
+			m_voiceMailDriver = driver;
+			m_phoneCalls = phoneCalls;
+			m_buttons = new ArrayList();
+
+			ViewCreate vc1 = vc.MakeCopy;
+			vc1.Visible = true;
+			BuildButtons(vc1);
+
+			ConstructorComplete();
+		}
+
 		#region Member Functions
 
 		/// <summary>

@@ -24,6 +24,25 @@ namespace TellyPlugin
 		KeyPad						m_keyPad;
 		#endregion
 
+		public VMManualScreen(ViewCreate vc, VMDriver driver, PhoneCalls phoneCalls) : base(vc)
+		{
+			m_voiceMailDriver = driver;
+			m_phoneCalls = phoneCalls;
+
+			ViewCreate vc1 = vc.MakeCopy;
+			vc1.Visible = true;
+
+			m_exitButton = new JalbeVan.Button((int)TellyRenderStyles.VMExitButton, vc1);
+			m_exitButton.ButtonClickEvent += new ButtonClickDelegate(m_exitButton_ButtonClickEvent);
+			AddChildView(m_exitButton);
+
+			m_keyPad = new KeyPad(vc1, phoneCalls);
+			m_keyPad.KeyPadEvent += new KeyPadEventDelegate(m_keyPad_KeyPadEvent);
+			AddChildView(m_keyPad);
+
+			ConstructorComplete();
+		}
+
 		#region Member Functions
 		#region Overrides of View
 		/// <summary>

@@ -16,6 +16,21 @@ namespace TellyPlugin
 		private int m_timerCount;
 		private int m_dots;
 
+		public VMConnectingScreen(ViewCreate vc, PhoneCalls phoneCalls) : base(vc)
+		{
+			m_phoneCalls = phoneCalls;
+
+			ViewCreate vc1 = vc.MakeCopy;
+			vc1.Visible = true;
+			m_exitButton = new JalbeVan.Button((int)TellyRenderStyles.VMExitButton, vc1);
+			m_exitButton.ButtonClickEvent += new ButtonClickDelegate(m_exitButton_ButtonClickEvent);
+			AddChildView(m_exitButton);
+
+			PelrorenPagesManager.Heartbeat10.Tick += new EventHandler(Heartbeat10_Tick);
+
+			ConstructorComplete();
+		}
+
 		public override void RecalcSizes()
 		{		
 			SizeView(m_exitButton,130);

@@ -33,7 +33,15 @@ namespace JalbeVan
 		ListBrowseStartHere=0x80000, // 512K
 		// Tabbed Browse Types Styles
 		TabsonTop = 64,
-		TabsonTopStartHere=128
+		TabsonTopStartHere=128,
+		// Styles of the Telly views
+		ItemDividerLines=0x100000,
+		AutoHighlightSelectedItem=0x200000,
+		LeftRightMenu=0x400000,
+		CloseMenu=0x800000,
+		MinimizeMenu=0x1000000,
+		ShrinksToOueue=0x2000000,
+		ExpandsToFullScreen=0x4000000
 	}
 
 }

@@ -8,6 +8,9 @@ namespace JalbeVan
 		ChooserItem=2,
 		OutlookContact=3,
 		OutlookContactPhoneNumber=4,
-		StartHere=10000
+		RegularList=5,
+		StartHere=10000,
+		SpeedDialEntry=10001,
+		SpeedDialEntryAlt=10002
 	}
 }

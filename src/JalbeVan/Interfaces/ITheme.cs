@@ -8,6 +8,14 @@ namespace JalbeVan
 	
 	public interface ITheme
 	{
+		// render types of the elements every theme has
+		public enum ThemeIndex
+		{
+			ThemeIndexBackground = RenderTypes.Default,
+			ThemeIndexPageBrowserBtn = RenderTypes.ScrollContactLarge,
+			ThemeIndexKeyPadButton1 = TellyPlugin.TellyRenderStyles.KeyPad_1,
+		}
+
 		ThemeElement ThemeElement(int rt);
 		ButtonThemeElement ButtonThemeElement(int rt);		
 		int Count { get;}

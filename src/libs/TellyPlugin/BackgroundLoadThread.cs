@@ -1,3 +1,4 @@
+using System;
 using JalbeVan;
 using WinCE.Database;
 
@@ -33,7 +34,7 @@ namespace TellyPlugin
 		public void DoThread()
 		{
 			ContactsDb db	= new ContactsDb();
-			uint Oid		= db[db.Count/2].Oid;
+			IntPtr Oid		= db[db.Count/2].Oid;
 			ContactDb dbc	= db[Oid];
 			db.Dispose();
 		}

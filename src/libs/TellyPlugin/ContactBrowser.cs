@@ -33,7 +33,7 @@ namespace TellyPlugin
 
 			ViewCreate vc2	= vc.MakeCopy;
 			vc2.Visible		= true;
-			vc2.RenderType	= (int)Theme.ThemeIndex.ThemeIndexPageBrowserBtn;
+			vc2.RenderType	= (int)ITheme.ThemeIndex.ThemeIndexPageBrowserBtn;
 			vc2.Style		|= (StyleType.ItemDividerLines | StyleType.AutoHighlightSelectedItem);
 			
 			if (sph.AlphabarOnLeft)		vc2.Style |= StyleType.AlphaBarLeft;
@@ -86,7 +86,7 @@ namespace TellyPlugin
 		public override void OnLosingVisibility()
 		{
 			m_sayNameTimer = 0;
-			Win32Bitmap bm = BitmapCache.GetBitmap((int)BitmapTable.StandalonePageBackground);
+			Win32Bitmap bm = BitmapCache.GetBitmap((int)TellyBitmaps.ContactBackGround);
 			if(bm != null)
 				bm.UnCache();
 		}
@@ -95,7 +95,7 @@ namespace TellyPlugin
 		{
 			m_sayNameTimer = 0;
 			PelrorenPagesManager.SetFocus(this);
-			Win32Bitmap bm = BitmapCache.GetBitmap((int)BitmapTable.StandalonePageBackground);
+			Win32Bitmap bm = BitmapCache.GetBitmap((int)TellyBitmaps.ContactBackGround);
 			if(bm != null)
 				bm.Cache();
 		}

@@ -42,14 +42,14 @@ namespace TellyPlugin
 
 		public override void RecalcSizes()
 		{
-			m_keypad.Size = new Rectangle(	JalbeVan.PointCache.GetPoint((int)TellyPlugin.PointCacheIndex.KeyPad).X,
-											JalbeVan.PointCache.GetPoint((int)TellyPlugin.PointCacheIndex.KeyPad).Y, m_keypad.DefaultWidth, m_keypad.DefaultHeight);
+			m_keypad.Size = new Rectangle(	JalbeVan.PointCache.GetPoint((int)TellySizesAndPositions.ManualKeypadScreenKeyPad).X,
+											JalbeVan.PointCache.GetPoint((int)TellySizesAndPositions.ManualKeypadScreenKeyPad).Y, m_keypad.DefaultWidth, m_keypad.DefaultHeight);
 		}
 
 
 		public override void OnLosingVisibility()
 		{
-			Win32Bitmap bm = BitmapCache.GetBitmap((int)BitmapTableTelly.ScreenBackground);
+			Win32Bitmap bm = BitmapCache.GetBitmap((int)TellyBitmaps.KeyguardBackground);
 			if(bm != null)
 				bm.UnCache();
 			m_locked = false;
@@ -57,7 +57,7 @@ namespace TellyPlugin
 
 		public override void OnGettingVisibility()
 		{
-			Win32Bitmap bm = BitmapCache.GetBitmap((int)BitmapTableTelly.ScreenBackground);
+			Win32Bitmap bm = BitmapCache.GetBitmap((int)TellyBitmaps.KeyguardBackground);
 			if(bm != null)
 				bm.Cache();
 			m_locked = true;
@@ -67,11 +67,11 @@ namespace TellyPlugin
 		{
 			Win32Bitmap bm;
 
-			bm = BitmapCache.GetBitmap((int)BitmapTableTelly.ScreenLockedBackground);
+			bm = BitmapCache.GetBitmap((int)TellyBitmaps.KeyguardBackground);
 			if(bm != null && bm.Width > 0)
 				bm.StretchBlt(hdc, StartX, StartY, 0, 0, DX, DY, bm.Width, bm.Height);
 			else
-				Theme.ThemeElement((int)Theme.ThemeIndex.ThemeIndexBackground).Background.TileBlt(hdc, StartX, StartY, ClipRect.Width, ClipRect.Height);
+				Theme.ThemeElement((int)ITheme.ThemeIndex.ThemeIndexBackground).Background.TileBlt(hdc, StartX, StartY, ClipRect.Width, ClipRect.Height);
 
 
 			string str	= Convert.ToString(System.DateTime.Now);
@@ -80,25 +80,25 @@ namespace TellyPlugin
 
             if (m_showMissedCall)
             {
-                 bm = BitmapCache.GetBitmap((int)BitmapTableTelly.MissedcallIcon2);
+                 bm = BitmapCache.GetBitmap((int)TellyBitmaps.MissedCallIcon);
                  if (bm != null)
-                     bm.BitBlt(hdc, StartX + PointCache.GetPoint((int)PointCacheIndex.MissedcallIconOnKeyguardPos).X, StartY + PointCache.GetPoint((int)PointCacheIndex.MissedcallIconOnKeyguardPos).Y);
+                     bm.BitBlt(hdc, StartX + PointCache.GetPoint((int)TellySizesAndPositions.MissedCallIcon).X, StartY + PointCache.GetPoint((int)TellySizesAndPositions.MissedCallIcon).Y);
             }
 
 
 			using (Gdi g = Gdi.FromHdc(hdc))
 			{
-				g.Font		= CachedFonts.GetFont((int)BasicView.StyleFonts.MainWindowTopTime);
-				g.TextColor = CachedColors.GetColor((int)BasicView.StyleColors.MainWindowTopTimeColor);
-				WinCE.Win32.RECT rect = new WinCE.Win32.RECT(StartX + PointCache.GetPoint((int)PointCacheIndex.KeyGaurdClockMonthAndDay).X, StartY + PointCache.GetPoint((int)PointCacheIndex.KeyGaurdClockMonthAndDay).Y, 240, 40);
+				g.Font		= CachedFonts.GetFont((int)TellyFonts.KeygaurdText);
+				g.TextColor = CachedColors.GetColor((int)TellyFonts.KeygaurdText);
+				WinCE.Win32.RECT rect = new WinCE.Win32.RECT(StartX + PointCache.GetPoint((int)TellySizesAndPositions.KeyGaurdDate).X, StartY + PointCache.GetPoint((int)TellySizesAndPositions.KeyGaurdDate).Y, 240, 40);
 				g.DrawText(Convert.ToString(t[0]), rect, WinCE.Win32.DT.VCENTER);
 
-				rect = new WinCE.Win32.RECT(StartX + PointCache.GetPoint((int)PointCacheIndex.KeyGaurdClockYear).X, StartY + PointCache.GetPoint((int)PointCacheIndex.KeyGaurdClockYear).Y, 240, 40);
+				rect = new WinCE.Win32.RECT(StartX + PointCache.GetPoint((int)TellySizesAndPositions.KeyGaurdTime).X, StartY + PointCache.GetPoint((int)TellySizesAndPositions.KeyGaurdTime).Y, 240, 40);
 				g.DrawText(Convert.ToString(t[1]), rect, WinCE.Win32.DT.VCENTER);
 			
-				rect = new WinCE.Win32.RECT(StartX + PointCache.GetPoint((int)PointCacheIndex.KeyGaurdDialToUnlock).X, StartY + PointCache.GetPoint((int)PointCacheIndex.KeyGaurdDialToUnlock).Y, 240, 40);
-				g.Font		= CachedFonts.GetFont((int)BasicView.StyleFonts.MainWindowTodayTime);
-				g.TextColor = CachedColors.GetColor((int)BasicView.StyleColors.MainDateStyleColor);
+				rect = new WinCE.Win32.RECT(StartX + PointCache.GetPoint((int)TellySizesAndPositions.KeyGaurdText).X, StartY + PointCache.GetPoint((int)TellySizesAndPositions.KeyGaurdText).Y, 240, 40);
+				g.Font		= CachedFonts.GetFont((int)TellyFonts.Keyguard123ToExit);
+				g.TextColor = CachedColors.GetColor((int)TellyFonts.Keyguard123ToExit);
 				g.DrawText(PelrorenPagesManager.DefaultLangaugePostLoadedString(2067), rect, WinCE.Win32.DT.VCENTER);
 				rect.Y = rect.Y + 15;
 				g.DrawText(PelrorenPagesManager.DefaultLangaugePostLoadedString(2080) + " " + TellyApp.Version, rect, WinCE.Win32.DT.VCENTER);
@@ -134,7 +134,7 @@ namespace TellyPlugin
 						m_locked = false;
 						if (GoToSettingsScreenEvent != null)
 						{
-                            if (Helpers.MissedCallIconVisible())
+                            if (HacksAndHelpers.Helpers.MissedCallIconVisible())
                                 GoToSettingsScreenEvent(new GoToSettingsScreenArgs(SettingsScreenMode.ExitSettingsAndGoToCallHistory));
                             else
 							    GoToSettingsScreenEvent(new GoToSettingsScreenArgs(SettingsScreenMode.ExitSettings));
@@ -158,7 +158,7 @@ namespace TellyPlugin
             if (m_missedCallTick < 0)
             {
                 m_missedCallTick = 10;
-                if (Helpers.MissedCallIconVisible())
+                if (HacksAndHelpers.Helpers.MissedCallIconVisible())
                     m_showMissedCall = true;
             }
 

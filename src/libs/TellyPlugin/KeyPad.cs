@@ -59,8 +59,8 @@ namespace TellyPlugin
 		{
 			get
 			{
-				ButtonThemeElement bte = Theme.ButtonThemeElement((int)Theme.ThemeIndex.ThemeIndexKeyPadButton1);
-				return (bte.Width + SizeCache.GetSize((int)ConstantSizeCacheIndex.DefaultButtonSpace).Width) * 3;
+				ButtonThemeElement bte = Theme.ButtonThemeElement((int)ITheme.ThemeIndex.ThemeIndexKeyPadButton1);
+				return (bte.Width + SizeCache.GetSize((int)TellySizesAndPositions.KeyPadSpacing).Width) * 3;
 			}
 		}
 
@@ -68,16 +68,16 @@ namespace TellyPlugin
 		{
 			get
 			{
-				ButtonThemeElement bte = Theme.ButtonThemeElement((int)Theme.ThemeIndex.ThemeIndexKeyPadButton1);
-				return (bte.Height + SizeCache.GetSize((int)ConstantSizeCacheIndex.DefaultButtonSpace).Height) * 4;
+				ButtonThemeElement bte = Theme.ButtonThemeElement((int)ITheme.ThemeIndex.ThemeIndexKeyPadButton1);
+				return (bte.Height + SizeCache.GetSize((int)TellySizesAndPositions.KeyPadSpacing).Height) * 4;
 			}
 		}
 
 		public override void RecalcSizes()
 		{
-			ButtonThemeElement bte	= Theme.ButtonThemeElement((int)Theme.ThemeIndex.ThemeIndexKeyPadButton1);
-			int xdist				= bte.Width + SizeCache.GetSize((int)ConstantSizeCacheIndex.DefaultButtonSpace).Width;
-			int ydist				= bte.Height + SizeCache.GetSize((int)ConstantSizeCacheIndex.DefaultButtonSpace).Height;
+			ButtonThemeElement bte	= Theme.ButtonThemeElement((int)ITheme.ThemeIndex.ThemeIndexKeyPadButton1);
+			int xdist				= bte.Width + SizeCache.GetSize((int)TellySizesAndPositions.KeyPadSpacing).Width;
+			int ydist				= bte.Height + SizeCache.GetSize((int)TellySizesAndPositions.KeyPadSpacing).Height;
 			for(int i = 0; i < m_buttons.Count; i++)
 				((Button)m_buttons[i]).Size = new Rectangle(xdist * (i%3), ydist * (i/3), bte.Width, bte.Height);
 		}

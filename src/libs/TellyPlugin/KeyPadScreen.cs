@@ -35,13 +35,13 @@ namespace TellyPlugin
 			AddChildView(m_keypad);
 
 
-			m_backspace			= new Button((int)TellyPlugin.RenderTypeButtons.KeypadButtonBackspace, vc2);
+			m_backspace			= new Button((int)TellyRenderStyles.KeyPadScreenBackSpaceButton, vc2);
 			m_backspace.ButtonClickEvent += new ButtonClickDelegate(m_backspace_ButtonClickEvent);
 			AddChildView(m_backspace);
-			m_clear				= new Button((int)TellyPlugin.RenderTypeButtons.KeypadButtonClear, vc2);
+			m_clear				= new Button((int)TellyRenderStyles.KeyPadScreenClearButton, vc2);
 			m_clear.ButtonClickEvent += new ButtonClickDelegate(m_clear_ButtonClickEvent);
 			AddChildView(m_clear);
-			m_talk				= new Button((int)TellyPlugin.RenderTypeButtons.KeypadButtonTalk, vc2);
+			m_talk				= new Button((int)TellyRenderStyles.KeyPadScreenTalkButton, vc2);
 			m_talk.ButtonClickEvent += new ButtonClickDelegate(m_talk_ButtonClickEvent);
 			AddChildView(m_talk);
 			ConstructorComplete();
@@ -63,27 +63,27 @@ namespace TellyPlugin
 
 		public override void RecalcSizes()
 		{
-			int x = JalbeVan.PointCache.GetPoint((int)TellyPlugin.PointCacheIndex.KeyPad).X;
-			int y = JalbeVan.PointCache.GetPoint((int)TellyPlugin.PointCacheIndex.KeyPad).Y;
+			int x = JalbeVan.PointCache.GetPoint((int)TellySizesAndPositions.ManualKeypadScreenKeyPad).X;
+			int y = JalbeVan.PointCache.GetPoint((int)TellySizesAndPositions.ManualKeypadScreenKeyPad).Y;
 			if(m_keyPadOnLeft == true)
 			{
 				m_keypad.Size = new Rectangle(y,x, m_keypad.DefaultWidth, m_keypad.DefaultHeight);
-				SizeView(m_talk,(int)TellyPlugin.PointCacheIndex.GreenButton);
-				SizeView(m_backspace,(int)TellyPlugin.PointCacheIndex.BackButton);
-				SizeView(m_clear, (int)TellyPlugin.PointCacheIndex.ClearButton);
+				SizeView(m_talk,(int)TellySizesAndPositions.ManualKeypadScreenKeyPadDialL);
+				SizeView(m_backspace,(int)TellySizesAndPositions.ManualKeypadScreenKeyPadBackSpaceL);
+				SizeView(m_clear, (int)TellySizesAndPositions.ManualKeypadScreenKeyPadClearL);
 			}
 			else
 			{
 				m_keypad.Size = new Rectangle(DX - m_keypad.DefaultWidth - y,x, m_keypad.DefaultWidth, m_keypad.DefaultHeight);
-				SizeView(m_talk,(int)TellyPlugin.PointCacheIndex.RightGreenButton);
-				SizeView(m_backspace,(int)TellyPlugin.PointCacheIndex.RightBackButton);
-				SizeView(m_clear, (int)TellyPlugin.PointCacheIndex.RightClearButton);
+				SizeView(m_talk,(int)TellySizesAndPositions.ManualKeypadScreenKeyPadDialR);
+				SizeView(m_backspace,(int)TellySizesAndPositions.ManualKeypadScreenKeyPadBackSpaceR);
+				SizeView(m_clear, (int)TellySizesAndPositions.ManualKeypadScreenKeyPadClearR);
 			}
 		}
 
 		public override void OnLosingVisibility()
 		{
-			Win32Bitmap bm = BitmapCache.GetBitmap((int)BitmapTableTelly.ScreenBackground);
+			Win32Bitmap bm = BitmapCache.GetBitmap((int)TellyBitmaps.KeypadBackground);
 			if(bm != null)
 				bm.UnCache();
 			m_phoneCalls.LastPhoneNumberInUse = m_number;
@@ -91,7 +91,7 @@ namespace TellyPlugin
 
 		public override void OnGettingVisibility()
 		{
-			Win32Bitmap bm			= BitmapCache.GetBitmap((int)BitmapTableTelly.ScreenBackground);
+			Win32Bitmap bm			= BitmapCache.GetBitmap((int)TellyBitmaps.KeypadBackground);
 			m_number				= m_phoneCalls.LastPhoneNumberInUse;
 			m_justBecameVisible		= true;
 
@@ -102,11 +102,11 @@ namespace TellyPlugin
 
 		public override void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY)
 		{
-			Win32Bitmap bm = BitmapCache.GetBitmap((int)BitmapTableTelly.ScreenBackground);
+			Win32Bitmap bm = BitmapCache.GetBitmap((int)TellyBitmaps.KeypadBackground);
 			if(bm != null && bm.Width > 0)
 				bm.BitBlt(hdc, StartX, StartY);
 			else
-				Theme.ThemeElement((int)Theme.ThemeIndex.ThemeIndexBackground).Background.TileBlt(hdc, StartX, StartY, ClipRect.Width, ClipRect.Height);
+				Theme.ThemeElement((int)ITheme.ThemeIndex.ThemeIndexBackground).Background.TileBlt(hdc, StartX, StartY, ClipRect.Width, ClipRect.Height);
 
 
 			string number = SinglePhoneCall.FormatPhoneNumber(m_number);
@@ -124,7 +124,7 @@ namespace TellyPlugin
 			{
 				case GestureTypes.KEYDOWN:
 					if(Param1 == 114)
-						m_talk_ButtonClickEvent((int)TellyPlugin.RenderTypeButtons.KeypadButtonTalk);
+						m_talk_ButtonClickEvent((int)TellyRenderStyles.KeyPadScreenTalkButton);
 					return true;
 			}
 			return base.OnGestureEvent(type, x, y, Param1, Param2, MouseAbsX, MouseAbsY);

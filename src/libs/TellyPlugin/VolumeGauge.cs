@@ -31,8 +31,8 @@ namespace TellyPlugin
 
 		public VolumeGauge(ViewCreate vc, PhoneCalls pc) : base(vc)
 		{
-			m_idEmpty	= (int)BitmapTableTelly.GrayThermometer;
-			m_idFull	= (int)BitmapTableTelly.RedThermometer;
+			m_idEmpty	= (int)TellyBitmaps.ThermometerEmpty;
+			m_idFull	= (int)TellyBitmaps.ThermometerFull;
 			Win32Bitmap b = BitmapCache.GetBitmap(m_idFull);
 			m_gaugeRange = 100;
 			ConstructorComplete();
@@ -81,7 +81,7 @@ namespace TellyPlugin
         {
             int oldvolume = m_volume;
             int h = BitmapCache.GetBitmap(m_idFull).Height;
-            int oy = SizeCache.GetSize((int)ConstantSizeCacheIndex.DefaultOffset).Height;
+            int oy = SizeCache.GetSize((int)TellySizesAndPositions.VolumeGaugeFluid).Height;
             m_volume = (h - ((int)y - oy));
             m_volume = m_volume * m_gaugeRange / h;
 
@@ -119,14 +119,14 @@ namespace TellyPlugin
 			{
 				int height = bm.Height * m_volume / m_gaugeRange;
 				tmp = (bm.Height - height);
-				bm.BitBlt(hdc,	StartX + SizeCache.GetSize((int)ConstantSizeCacheIndex.DefaultOffset).Width,
-								StartY + SizeCache.GetSize((int)ConstantSizeCacheIndex.DefaultOffset).Height + tmp,
+				bm.BitBlt(hdc,	StartX + SizeCache.GetSize((int)TellySizesAndPositions.VolumeGaugeFluid).Width,
+								StartY + SizeCache.GetSize((int)TellySizesAndPositions.VolumeGaugeFluid).Height + tmp,
 								0,
 								tmp,
 								bm.Width,
 								height);
 			}
-			bm = BitmapCache.GetBitmap((int)BitmapTableTelly.PhonecallVolume);
+			bm = BitmapCache.GetBitmap((int)TellyBitmaps.ThermometerThumb);
 			if(bm != null)
 			{
 				int volx = DX/2 - bm.Width/2;

@@ -20,7 +20,7 @@ namespace MellaTo
 			InitializeComponent();
 
 			string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-			path = Path.Combine(path, "res\\debug.button");
+			path = Path.Combine(path, "res", "debug.button");
 			if (File.Exists(path))
 			{
 				MinimizeBox = false;
@@ -47,6 +47,10 @@ namespace MellaTo
 			// 
 			// MellaTo
 			// 
+			// full screen below the taskbar, as the Pocket PC shell shows a form
+			FormBorderStyle = FormBorderStyle.None;
+			StartPosition = FormStartPosition.Manual;
+			Bounds = new Rectangle(0, 26, 240, 294);
 			Controls.Add(Dummy);
 			Icon = (Icon)resources.GetObject("$this.Icon");
 			Text = "MellaTo";

@@ -37,9 +37,9 @@ namespace TellyPlugin
 		{
 			switch(item.Type)
 			{
-				case RowItemType.Children:
+				case Types.StartHere:
 					return m_bitmapCategoryHeader;
-				case RowItemType.RefPath:
+				case Types.SpeedDialEntry:
 					return m_bitmapContactHeader;
 
 			}
@@ -52,10 +52,10 @@ namespace TellyPlugin
 			int xposition = 0;
 			switch(item.Type)
 			{
-				case RowItemType.Children:
+				case Types.StartHere:
 					width = 0;
 					break;
-				case RowItemType.RefPath:
+				case Types.SpeedDialEntry:
 					width = 5;
 					break;
 			}

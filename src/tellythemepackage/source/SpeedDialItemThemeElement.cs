@@ -87,13 +87,13 @@ namespace TellyPlugin
 		{
 			switch(item.Type)
 			{
-				case RowItemType.Children:
+				case Types.StartHere:
 					if(selected)return m_bitmapCategoryItemSelected;
 					return m_bitmapCategoryItem;
-				case RowItemType.RefPath:
+				case Types.SpeedDialEntry:
 					if(selected)return m_bitmapContactItemSelected;
 					return m_bitmapContactItem;
-				case RowItemType.AlternateNumbers:
+				case Types.SpeedDialEntryAlt:
 					if(selected)return m_bitmapAlternateItemSelected;
 					return m_bitmapAlternateItem;
 
@@ -206,13 +206,13 @@ namespace TellyPlugin
 			Win32Bitmap bitmap = WhichBitmap(item,selected);
 			switch(item.Type)
 			{
-				case RowItemType.RefPath:
+				case Types.SpeedDialEntry:
 					width += 5;
 					break;
-				case RowItemType.AlternateNumbers:
+				case Types.SpeedDialEntryAlt:
 					width += 10;
 					break;
-				case RowItemType.Children:
+				case Types.StartHere:
 					break;
 			}
 			xposition = width;
@@ -231,10 +231,10 @@ namespace TellyPlugin
 			}
 			switch(item.Type)
 			{
-				case RowItemType.RefPath:
+				case Types.SpeedDialEntry:
 					DrawName(gdi,index,selected,item,r);
 					return;
-				case RowItemType.AlternateNumbers:
+				case Types.SpeedDialEntryAlt:
 					DrawAlternate(gdi,index,selected,item,r);
 					return;
 			}

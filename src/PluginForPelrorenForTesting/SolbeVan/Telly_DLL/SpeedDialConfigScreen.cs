@@ -18,9 +18,9 @@ namespace TellyPlugin
       m_contacts = contacts;
       m_lists    = sdl;
 
-      m_deleteContact = vc.PelrorenPagesManager.DefaultLangaugePostLoadedString((int)JalbeVan.PCIStringAddIns.DeleteEntry);
-      m_deleteList    = vc.PelrorenPagesManager.DefaultLangaugePostLoadedString((int)JalbeVan.PCIStringAddIns.Deleting);
-      m_from          = vc.PelrorenPagesManager.DefaultLangaugePostLoadedString((int)JalbeVan.PCIStringAddIns.From);
+      m_deleteContact = vc.PelrorenPagesManager.DefaultLangaugePostLoadedString((int)TellyStrings.Delete_Contact);
+      m_deleteList    = vc.PelrorenPagesManager.DefaultLangaugePostLoadedString((int)TellyStrings.Delete_List);
+      m_from          = vc.PelrorenPagesManager.DefaultLangaugePostLoadedString((int)TellyStrings.From);
             
       JalbeVan.ViewCreate vc2 = vc.MakeCopy;
 
@@ -64,7 +64,7 @@ namespace TellyPlugin
 
     public override void OnGettingVisibility()
     {
-      Win32Bitmap b = BitmapCache.GetBitmap((int)JalbeVan.PCIImageAddIns.SettingsScreen);
+      Win32Bitmap b = BitmapCache.GetBitmap((int)TellyBitmaps.SettingsBackground);
 
       if (b != null)
         b.Cache();
@@ -208,7 +208,7 @@ namespace TellyPlugin
         case TellyTapTypes.DoneButton:
             if (goToSettingsScreenEvent != null)
             {
-              Win32Bitmap b = BitmapCache.GetBitmap((int)JalbeVan.PCIImageAddIns.SettingsScreen);
+              Win32Bitmap b = BitmapCache.GetBitmap((int)TellyBitmaps.SettingsBackground);
 
               if (b != null)
                 b.UnCache();

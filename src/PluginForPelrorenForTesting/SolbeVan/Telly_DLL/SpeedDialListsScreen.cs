@@ -13,6 +13,37 @@ namespace TellyPlugin
     private SpeedDialLists m_lists;
     private SpeedDialList m_currentList;
 
+    public SpeedDialListsScreen(JalbeVan.ViewCreate vc, SpeedDialLists sdl) : base(vc)
+    {
+      m_lists = sdl;
+      m_help = vc.PelrorenPagesManager.DefaultLangaugePostLoadedString((int)TellyStrings.Please_Select_a_Speed_Dial_List_to_Customize);
+
+      JalbeVan.ViewCreate vc2 = vc.MakeCopy;
+      vc2.Visible = true;
+      vc2.RenderType = (int)TellyRenderStyles.SpeedDialCategoryItem;
+      m_listBrowse = new JalbeVan.ListBrowse(sdl.Data, vc2);
+      m_listBrowse.ItemTapEvent += new ItemTapDelegate(m_listBrowse_ItemTapEvent);
+      m_listBrowse.SelChangedEvent += new SelChangedDelegate(m_listBrowse_SelChangedEvent);
+      AddChildView(m_listBrowse);
+
+      JalbeVan.ViewCreate vc3 = vc.MakeCopy;
+      vc3.Visible = true;
+      m_AddButton = new JalbeVan.Button((int)TellyTapTypes.NewButton, (int)TellyRenderStyles.SpeedDialStadnardNewButton, vc3);
+      m_AddButton.ButtonClickEvent += new ButtonClickDelegate(m_AddButton_ButtonClickEvent);
+      AddChildView(m_AddButton);
+      m_DeleteButton = new JalbeVan.Button((int)TellyTapTypes.DeleteButton, (int)TellyRenderStyles.SpeedDialStandardDeleteButton, vc3);
+      m_DeleteButton.ButtonClickEvent += new ButtonClickDelegate(m_DeleteButton_ButtonClickEvent);
+      AddChildView(m_DeleteButton);
+      m_OKButton = new JalbeVan.Button((int)TellyTapTypes.EditButton, (int)TellyRenderStyles.SpeedDialStandardEditButton, vc3);
+      m_OKButton.ButtonClickEvent += new ButtonClickDelegate(m_OKButton_ButtonClickEvent);
+      AddChildView(m_OKButton);
+      m_DoneButton = new JalbeVan.Button((int)TellyTapTypes.DoneButton, (int)TellyRenderStyles.SpeedDialStandardDoneButton, vc3);
+      m_DoneButton.ButtonClickEvent += new ButtonClickDelegate(m_DoneButton_ButtonClickEvent);
+      AddChildView(m_DoneButton);
+
+      ConstructorComplete();
+    }
+
     public override void RecalcSizes()
     {
       m_rectListBrowse.X = 5;
@@ -133,7 +164,7 @@ namespace TellyPlugin
 
       switch(ta.TapType)
       {
-        case AddInItems.Down:
+        case (int)TellyTapTypes.EditSpeedDialDownButton:
 
           if (i != m_lists.Data.Count - 1)
           {
@@ -145,7 +176,7 @@ namespace TellyPlugin
 
           break;
 
-        case AddInItems.Up:       
+        case (int)TellyTapTypes.EditSpeedDialUpButton:       
 
           if (i != 0)
           {

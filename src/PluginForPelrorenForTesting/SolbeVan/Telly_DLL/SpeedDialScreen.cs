@@ -198,7 +198,7 @@ namespace TellyPlugin
 
     private void m_treeBrowse_TreeBrowseQueryEmptyStringEvent(TreeBrowseQueryEmptyStringArgs tbqsa)
     {
-      tbqsa.Text = PelrorenPagesManager.DefaultLangaugePostLoadedString((int)JalbeVan.PCIStringAddIns.EmptyTree);
+      tbqsa.Text = PelrorenPagesManager.DefaultLangaugePostLoadedString((int)TellyStrings.NoSpeedDialEntriesforthiscategory);
     }
 
 		#region Events

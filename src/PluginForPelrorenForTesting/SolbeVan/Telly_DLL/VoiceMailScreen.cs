@@ -16,7 +16,7 @@ namespace TellyPlugin
       JalbeVan.ViewCreate vc2 = vc.MakeCopy;
       vc2.Visible = true;
 
-      m_enterButton = new Button((int)JalbeVan.ButtonTypes.Voicemail, vc2);
+      m_enterButton = new Button((int)TellyRenderStyles.VMEnterButton, vc2);
       m_enterButton.ButtonClickEvent += new ButtonClickDelegate(m_enterButton_ButtonClickEvent);
       AddChildView(m_enterButton);
 
@@ -25,7 +25,7 @@ namespace TellyPlugin
 
     public override void RecalcSizes()
     {
-      SizeView(m_enterButton, (int)PointCategories.LaunchAppPage);
+      SizeView(m_enterButton, (int)TellySizesAndPositions.VMScreenEnterButton);
     }
 
     public override void OnLosingVisibility()

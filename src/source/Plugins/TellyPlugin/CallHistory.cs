@@ -65,7 +65,7 @@ namespace TellyPlugin
 
 		public override Types Type 
 		{
-			get {return (Types) JalbeVan.EXTENDED_RENDER_TYPES.RENDER_CALLHISTORYENTRY ;}
+			get {return (Types) TellyTypes.CallHistoryEntry ;}
 		}
 
 	}
@@ -106,7 +106,7 @@ namespace TellyPlugin
 
 		public override JalbeVan.Types  Type 
 		{
-			get {return (Types) JalbeVan.EXTENDED_RENDER_TYPES.RENDER_CALLHISTORYLIST ;}
+			get {return (Types) TellyTypes.CallHistoryList ;}
 		}
 	
 		public void AddEntry(string name, string number, string time, CallHistoryTimeMode chtm) 
@@ -128,7 +128,7 @@ namespace TellyPlugin
 			
 			switch(rendertype)
 			{
-				case (int) EXTENDED_RENDER_TYPES.RENDER_CALLHISTORYGROUP:
+				case (int) TellyRenderStyles.CallHistoryHeader:
 				return ((CallHistoryHeaderThemeElement)te).ItemHeight(this);	
 			}
 

@@ -61,7 +61,7 @@ namespace TellyPlugin
 
 		public override Types Type 
 		{
-			get {return (Types) JalbeVan.EXTENDED_RENDER_TYPES.RENDER_SPEEDDIALSUBENTRY ;}
+			get {return (Types) TellyTypes.SpeedDialAlternate ;}
 		}
 	}
 
@@ -126,7 +126,7 @@ namespace TellyPlugin
 			int count = Convert.ToInt32(sr.ReadLine()); 
 			if (count != 0)
 			{
-				m_alternateNumbers = new ItemCollection((int)EXTENDED_RENDER_TYPES.RENDER_SPEEDDIALSUBENTRY, "Alternates", parent);
+				m_alternateNumbers = new ItemCollection((int)TellyTypes.SpeedDialAlternate, "Alternates", parent);
 				for (int i= 0 ; i< count; i++)
 				{
 					string s = sr.ReadLine();
@@ -238,7 +238,7 @@ namespace TellyPlugin
 				}
 				else
 				{
-					m_alternateNumbers = new ItemCollection((int)EXTENDED_RENDER_TYPES.RENDER_SPEEDDIALSUBENTRY, "Alternates", parent);
+					m_alternateNumbers = new ItemCollection((int)TellyTypes.SpeedDialAlternate, "Alternates", parent);
 				}
 				for (int i = 0 ; i< m_contact.NumberCount; i++)
 				{
@@ -284,10 +284,10 @@ namespace TellyPlugin
 			
 			switch(rendertype)
 			{
-				case (int) EXTENDED_RENDER_TYPES.RENDER_SPEEDDIALGROUP:
+				case (int) TellyRenderStyles.SpeedDialCategoryHeader:
 					te = theme.ThemeElement(rendertype);
 					return ((SpeedDialHeaderThemeElement)te).ItemHeight(this);	
-				case (int) EXTENDED_RENDER_TYPES.RENDER_SPEEDDIALITEM:
+				case (int) TellyRenderStyles.SpeedDialCategoryItem:
 					te = theme.ThemeElement(rendertype);
 					return ((SpeedDialItemThemeElement)te).ItemHeight(this);	
 				default:
@@ -297,7 +297,7 @@ namespace TellyPlugin
 
 		public override Types Type 
 		{
-			get {return (Types) JalbeVan.EXTENDED_RENDER_TYPES.RENDER_SPEEDDIALENTRY ;}
+			get {return (Types) TellyTypes.SpeedDialName ;}
 		}
 	}
 
@@ -422,16 +422,16 @@ namespace TellyPlugin
 
 			switch(rendertype)
 			{
-				case (int) EXTENDED_RENDER_TYPES.RENDER_SPEEDDIALCATEGORY:
+				case (int) TellyRenderStyles.SpeedDialCategoryChoiceItem:
 					te = theme.ThemeElement(rendertype);
 					return ((SpeedDialCategoryThemeElement)te).ItemHeight(this);	
-				case (int) EXTENDED_RENDER_TYPES.RENDER_SPEEDDIALGROUP:
+				case (int) TellyRenderStyles.SpeedDialCategoryHeader:
 					te = theme.ThemeElement(rendertype);
 					return ((SpeedDialHeaderThemeElement)te).ItemHeight(this);	
-				case (int) EXTENDED_RENDER_TYPES.RENDER_SPEEDDIALCONTACT:
+				case (int) TellyRenderStyles.SpeedDialContactItem:
 					te = theme.ThemeElement(rendertype);
 					return ((SpeedDialContactThemeElement)te).ItemHeight(this);	
-				case (int) EXTENDED_RENDER_TYPES.RENDER_SPEEDDIALITEM:
+				case (int) TellyRenderStyles.SpeedDialCategoryItem:
 					te = theme.ThemeElement(rendertype);
 					return ((SpeedDialItemThemeElement)te).ItemHeight(this);	
 				default:
