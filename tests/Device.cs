@@ -1,7 +1,11 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using JalbeVan;
+using View = JalbeVan.View;
 
 namespace Tests
 {
@@ -45,6 +49,62 @@ namespace Tests
 				Application.DoEvents();
 				System.Threading.Thread.Sleep(10);
 			}
+		}
+
+		// Starts the program as MellaTo.Main does and waits for the plug-in to load.
+		public static MellaTo.MellaTo Start()
+		{
+			MellaTo.MellaTo app = new MellaTo.MellaTo();
+			app.Show();
+			Run(3000);
+			return app;
+		}
+
+		static object Field(object o, string name)
+		{
+			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(o);
+		}
+
+		public static T Field<T>(object o, string name)
+		{
+			return (T)Field(o, name);
+		}
+
+		// The program's view of a type, found among all the views the engine knows.
+		public static T Find<T>(MellaTo.MellaTo app) where T : View
+		{
+			PelrorenPagesManager ppm = Field<PelrorenPagesEngine>(app, "m_core").PelrorenPagesManager;
+			foreach (object v in Field<ArrayList>(ppm, "m_allExistingViews"))
+				if (v is T)
+					return (T)v;
+			return null;
+		}
+
+		static void Mouse(Control c, string what, int x, int y)
+		{
+			typeof(Control).GetMethod(what, BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(c, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+		}
+
+		// A finger on the screen: down, held for a moment, up.
+		public static void Tap(Control c, int x, int y)
+		{
+			Mouse(c, "OnMouseDown", x, y);
+			Thread.Sleep(60);
+			Mouse(c, "OnMouseUp", x, y);
+			Run(300);
+		}
+
+		public static void Drag(Control c, int x1, int y1, int x2, int y2)
+		{
+			Mouse(c, "OnMouseDown", x1, y1);
+			for (int i = 1; i <= 4; i++)
+			{
+				Thread.Sleep(20);
+				Mouse(c, "OnMouseMove", x1 + (x2 - x1) * i / 4, y1 + (y2 - y1) * i / 4);
+			}
+			Mouse(c, "OnMouseUp", x2, y2);
+			Run(300);
 		}
 
 		public static PelrorenPagesEngine Engine(DeviceForm form, bool singleApp)
