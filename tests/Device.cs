@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using JalbeVan;
@@ -13,12 +14,24 @@ namespace Tests
 	public static class Device
 	{
 		public static string Folder;
+		static MellaTo.MellaTo s_app;
 		public static string Log;
 		public static string Phone = Path.Combine(Path.GetTempPath(), "mellato-phone-" + System.Diagnostics.Process.GetCurrentProcess().Id);
 		static string Bin = Path.GetDirectoryName(typeof(Device).Assembly.Location);
 
+		[DllImport("libwince.so")]
+		static extern void wince_reset();
+
 		public static void Fresh()
 		{
+			if (s_app != null)		// the last test's program stops: its timers too, as its process would
+			{
+				PelrorenPagesManager ppm = Field<PelrorenPagesEngine>(s_app, "m_core").PelrorenPagesManager;
+				ppm.Heartbeat1.Enabled = ppm.Heartbeat10.Enabled = ppm.Heartbeat25.Enabled = false;
+				s_app.Close();
+				s_app = null;
+			}
+			wince_reset();
 			Folder = Path.Combine(Path.GetTempPath(), "mellato-device-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Folder);
 			foreach (string f in Directory.GetFiles(Path.Combine(Bin, "device-seed")))
@@ -54,7 +67,7 @@ namespace Tests
 		// Starts the program as MellaTo.Main does and waits for the plug-in to load.
 		public static MellaTo.MellaTo Start()
 		{
-			MellaTo.MellaTo app = new MellaTo.MellaTo();
+			MellaTo.MellaTo app = s_app = new MellaTo.MellaTo();
 			app.Show();
 			Run(3000);
 			return app;

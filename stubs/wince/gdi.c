@@ -111,6 +111,9 @@ static Display *dpy;
 typedef struct { unsigned long xwin; HANDLE bitmap; } WinSurface;
 static WinSurface wins[64];
 
+/* a window of a form that is gone: nothing to draw on, and not an error of the program's */
+static int ignore_error(Display *d, XErrorEvent *e) { return 0; }
+
 static Display *display(void)
 {
 	if (!dpy) {
@@ -127,10 +130,13 @@ static HANDLE window_bitmap(unsigned long xwin)
 		Window root;
 		int x, y;
 		unsigned int ww, hh, bw, depth;
+		XErrorHandler old = XSetErrorHandler(ignore_error);
 		if (XGetGeometry(dpy, xwin, &root, &x, &y, &ww, &hh, &bw, &depth)) {
 			w = ww;
 			h = hh;
 		}
+		XSync(dpy, False);
+		XSetErrorHandler(old);
 	}
 	int free_slot = -1;
 	for (int i = 0; i < 64; i++) {
@@ -174,12 +180,14 @@ static void flush_window(DC *dc)
 		(char *)cairo_image_surface_get_data(b->s), b->w, b->h, 32, cairo_image_surface_get_stride(b->s));
 	if (!img)
 		return;
+	XErrorHandler old = XSetErrorHandler(ignore_error);
 	GC gc = XCreateGC(dpy, dc->xwin, 0, NULL);
 	XPutImage(dpy, dc->xwin, gc, img, 0, 0, 0, 0, b->w, b->h);
 	XFreeGC(dpy, gc);
 	img->data = NULL;
 	XDestroyImage(img);
 	XSync(dpy, False);
+	XSetErrorHandler(old);
 }
 
 /* GetCapture: this process's form window, the largest top-level X window it owns, and its first child */

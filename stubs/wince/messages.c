@@ -67,3 +67,15 @@ BOOL PostMessage(HANDLE hwnd, uint32_t msg, int32_t wparam, int32_t lparam)
 	post_message((uint32_t)(uintptr_t)hwnd, msg, wparam, lparam, 0);
 	return 1;
 }
+
+void clear_messages(void)
+{
+	pthread_mutex_lock(&lock);
+	while (head) {
+		Msg *m = head;
+		head = m->next;
+		free(m);
+	}
+	tail = NULL;
+	pthread_mutex_unlock(&lock);
+}

@@ -420,3 +420,15 @@ int PhoneGetCallLogEntry(HANDLE h, uint8_t *entry)
 	*(void **)(entry + 56) = NULL;
 	return 0;
 }
+
+/* a fresh phone, as after the device restarts: no calls, no missed-call icon (the tests start each from here) */
+void wince_reset(void)
+{
+	pthread_mutex_lock(&lock);
+	memset(calls, 0, sizeof calls);
+	missed_icon = 0;
+	volume = 3;
+	line_hwnd = phone_hwnd = 0;
+	pthread_mutex_unlock(&lock);
+	clear_messages();
+}

@@ -90,11 +90,13 @@ namespace WinCE
 
 		public int DrawText(string text, Win32.RECT rect, Win32.DT format)
 		{
+			text = text ?? "";
 			return DrawText(m_hdc, text, text.Length, ref rect, format);
 		}
 
 		public void ExtTextOut(int x, int y, string text)
 		{
+			text = text ?? "";
 			ExtTextOut(m_hdc, x, y, 0, IntPtr.Zero, text, (uint)text.Length, IntPtr.Zero);
 		}
 
@@ -102,6 +104,7 @@ namespace WinCE
 		{
 			int fit;
 			Size size;
+			text = text ?? "";
 			GetTextExtentExPoint(m_hdc, text, text.Length, 0, out fit, null, out size);
 			return size;
 		}
@@ -109,6 +112,7 @@ namespace WinCE
 		public Size GetTextExtent(string text, int maxWidth, out int[] partial, out int fit)
 		{
 			Size size;
+			text = text ?? "";
 			partial = new int[text.Length];
 			GetTextExtentExPoint(m_hdc, text, text.Length, maxWidth, out fit, partial, out size);
 			return size;
