@@ -1,6 +1,7 @@
 using System.Collections;
 using JalbeVan;
 using NUnit.Framework;
+using View = JalbeVan.View;
 
 namespace Tests
 {
@@ -68,6 +69,23 @@ namespace Tests
 				Contacts again = new Contacts(ref percent, engine.PelrorenPagesManager);
 				Assert.AreEqual("Ring-Jazz.wav", ((Contact)again.Everything[2]).RingTone);
 				engine.Dispose();
+			}
+		}
+
+		[Test]
+		public void ContactsTab_StepsToAContactsSecondNumberAndCallsIt()
+		{
+			Device.Fresh();
+			using (MellaTo.MellaTo app = Device.Start())
+			{
+				Device.Tap(app, 60, 40);
+				Device.Tap(app, 125, 32);		// the Contacts tab
+				Device.Tap(app, 60, 154);		// Bob Baker
+				Device.Tap(app, 60, 154);		// his second number
+				Device.Hold(app, 60, 154);
+				Assert.AreEqual("Baker, Bob", ((TellyPlugin.ConfirmingScreen)Device.Field<View>(Device.Find<TellyPlugin.CallStatusScreen>(app), "m_currentView")).PotentialCall.Name);
+				Device.Tap(app, 120, 209);
+				StringAssert.Contains("dial 206-555-0111", Device.LogText);
 			}
 		}
 

@@ -32,6 +32,8 @@ namespace Tests
 				s_app = null;
 			}
 			wince_reset();
+			foreach (string name in new string[] { "m_Capture", "m_Focus" })		// a new process starts with no view holding the pen
+				typeof(View).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Folder = Path.Combine(Path.GetTempPath(), "mellato-device-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Folder);
 			foreach (string f in Directory.GetFiles(Path.Combine(Bin, "device-seed")))
@@ -69,7 +71,14 @@ namespace Tests
 		{
 			MellaTo.MellaTo app = s_app = new MellaTo.MellaTo();
 			app.Show();
-			Run(3000);
+			for (int i = 0; i < 100; i++)		// until the plug-in is done loading: its gears button is up
+			{
+				Run(100);
+				TellyPlugin.TellyApp telly = Find<TellyPlugin.TellyApp>(app);
+				if (telly != null && Field<object>(telly, "m_gearsButton") != null)
+					break;
+			}
+			Run(1000);
 			return app;
 		}
 
@@ -104,6 +113,15 @@ namespace Tests
 		{
 			Mouse(c, "OnMouseDown", x, y);
 			Thread.Sleep(60);
+			Mouse(c, "OnMouseUp", x, y);
+			Run(300);
+		}
+
+		// Held long enough for the gesture timer to call it a press-and-hold.
+		public static void Hold(Control c, int x, int y)
+		{
+			Mouse(c, "OnMouseDown", x, y);
+			Run(1300);
 			Mouse(c, "OnMouseUp", x, y);
 			Run(300);
 		}

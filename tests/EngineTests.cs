@@ -34,6 +34,7 @@ namespace Tests
 		[Test]
 		public void Engine_TappingAChooserItem_ShowsItsView()
 		{
+			Device.Fresh();
 			using (DeviceForm form = new DeviceForm())
 			{
 				form.Show();

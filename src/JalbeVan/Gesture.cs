@@ -330,6 +330,8 @@ namespace JalbeVan
 
 		private void m_host_MouseMove(object sender, MouseEventArgs e)
 		{
+			if (e.Button == MouseButtons.None)	// a pointer hovering: a stylus only moves on the screen
+				return;
 			FigureDebugThreshholds(e.X, e.Y);
 			GestureEvent(GestureTypes.DEBUGINFOCHANGED,0,0,0,0);
 			GestureEvent(GestureTypes.MOUSEMOVE,e.X,e.Y,0,0);

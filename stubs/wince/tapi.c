@@ -86,14 +86,54 @@ static Call *new_call(const char *number, int outbound)
 	return NULL;
 }
 
+/* the name the phone shows for a number: the contact that has it, from the contacts database */
+static void contact_name(const char *number, char *name, size_t size)
+{
+	char digits[64], *d = digits, line[2048];
+	for (const char *p = number; *p && d < digits + 63; p++)
+		if (*p >= '0' && *p <= '9')
+			*d++ = *p;
+	*d = 0;
+	name[0] = 0;
+	FILE *f = fopen(device_file("Contacts Database.txt"), "r");
+	if (!f || !digits[0]) {
+		if (f)
+			fclose(f);
+		return;
+	}
+	int first = 1;
+	while (!name[0] && fgets(line, sizeof line, f)) {
+		if (first || line[0] == '#') {
+			first = 0;
+			continue;
+		}
+		line[strcspn(line, "\r\n")] = 0;
+		char *save = line, *cell, *fileas = NULL;
+		for (int c = 0; (cell = strsep(&save, "\t")); c++) {
+			if (c == 1)
+				fileas = cell;
+			char only[64], *o = only;
+			for (const char *p = cell; *p && o < only + 63; p++)
+				if (*p >= '0' && *p <= '9')
+					*o++ = *p;
+			*o = 0;
+			if (c > 1 && fileas && !strcmp(only, digits))
+				snprintf(name, size, "%s", fileas);
+		}
+	}
+	fclose(f);
+}
+
 /* ends a call: disconnected, idle, and a line in the call log */
 static void end_call(Call *c)
 {
 	int type = c->outbound ? 2 : c->answered ? 1 : 0;	/* outgoing, incoming, missed */
+	char name[128];
+	contact_name(c->number, name, sizeof name);
 	FILE *f = fopen(device_file("calllog.txt"), "a");
 	if (f) {
-		fprintf(f, "%s\t%lld\t%lld\t%s\n", type == 2 ? "outgoing" : type == 1 ? "incoming" : "missed",
-			c->start, filetime_now(), c->number);
+		fprintf(f, "%s\t%lld\t%lld\t%s\t%s\n", type == 2 ? "outgoing" : type == 1 ? "incoming" : "missed",
+			c->start, filetime_now(), c->number, name);
 		fclose(f);
 	}
 	if (type == 0)
@@ -360,7 +400,7 @@ int phoneSetHookSwitch(HANDLE phone, uint32_t dev, uint32_t mode) { return 0; }
 BOOL MissedCallIconVisible(void) { return missed_icon; }
 void RemoveMissedCallIcon(void) { if (missed_icon) wlog("missed-call icon removed"); missed_icon = 0; }
 
-/* phone.dll call log: device/calllog.txt, a line a call: type, start, end (FILETIME), number, name */
+/* phone.dll call log: device/calllog.txt, a line a call: type, start, end (FILETIME), number, name of the contact */
 typedef struct { FILE *f; } Log;
 
 int PhoneOpenCallLog(HANDLE *h)
