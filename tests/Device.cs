@@ -50,6 +50,12 @@ namespace Tests
 
 		public static string LogText { get { return File.ReadAllText(Log); } }
 
+		// What the handset did, without the sounds played
+		public static string Handset
+		{
+			get { return string.Join("\n", Array.FindAll(File.ReadAllLines(Log), l => !l.StartsWith("PlaySound"))) + "\n"; }
+		}
+
 		public static void Network(string command)
 		{
 			File.AppendAllText(Phone, command + "\n");
