@@ -116,7 +116,7 @@ namespace TellyPlugin
 			AddChildView(m_ringTonesButton);
 			AddChildView(m_exitButton);
 			AddChildView(m_keyGuardButton);
-		    if (m_registration.IsFullyRegistered)
+		    if (!m_registration.IsFullyRegistered)
 				AddChildView(m_registerButton);
 			AddChildView(m_tellAFriendButton);
 

@@ -113,7 +113,7 @@ namespace TellyPlugin
 		{
 			m_registration.TryKey( m_textBox.Text );
 
-			if( !m_registration.IsFullyRegistered )
+			if( m_registration.IsFullyRegistered )
 			{
 				m_prompt = PelrorenPagesManager.DefaultLangaugePostLoadedString( 2061 );
 				RemoveChildView( m_OKButton );

@@ -76,7 +76,7 @@ namespace TellyPlugin
 			m_nagScreen = new NagScreen( m_cachedViewCreate, m_registration );
 			m_nagScreen.NagScreenClosedEvent += new NagScreenClosedDelegate( m_nagScreen_NagScreenClosedEvent );
 
-			if( !m_registration.IsFullyRegistered || m_registration.FirstDay )
+			if( m_registration.IsFullyRegistered || m_registration.FirstDay )
 			{
 				StartApp();
 			}
