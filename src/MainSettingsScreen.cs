@@ -128,6 +128,17 @@ namespace TellyPlugin
 					((Button)m_pagesButtons[i]).ButtonClickEvent+=new ButtonClickDelegate(this.OnButtonClickEvent);
 				}
 			}
+
+			// the list of tabs to show
+			m_pagesCheckBoxes.Add(m_showContactsCheckBox=new Button((int)TellyTapTypes.Settings_ShowContactBrowser,false,(int)TellyRenderStyles.Settings_ShowContactBrowser,vc));
+			m_pagesCheckBoxes.Add(m_showCallHistoryCheckBox=new Button((int)TellyTapTypes.Settings_ShowCallHistory,false,(int)TellyRenderStyles.Settings_ShowCallHistory,vc));
+			m_pagesCheckBoxes.Add(m_showVoicemailCheckBox=new Button((int)TellyTapTypes.Settings_ShowVoiceMail,false,(int)TellyRenderStyles.Settings_ShowVoiceMail,vc));
+			m_pagesCheckBoxes.Add(m_showManualDialCheckBox=new Button((int)TellyTapTypes.Settings_ShowKeypad,false,(int)TellyRenderStyles.Settings_ShowKeypad,vc));
+			for (int i=0;i<m_pagesCheckBoxes.Count;i++)
+			{
+				AddChildView((View)m_pagesCheckBoxes[i]);
+				((Button)m_pagesCheckBoxes[i]).ButtonClickEvent+=new ButtonClickDelegate(this.OnButtonClickEvent);
+			}
 			MakeNoises=m_makeSoundsBool;
 			ConfirmOutgoing=m_confirmOutgoingBool;			
 			ShowSpeedDial=m_showSpeedDialBool;
@@ -174,6 +185,15 @@ namespace TellyPlugin
 			SizeView(m_ringTonesButton,267);
 			SizeView(m_tellAFriendButton,268);
 			SizeView(m_registerButton,269);
+			if (m_pagesCheckBoxes!=null)
+			{
+				Rectangle rect=new Rectangle(PointCache.GetPoint(254),SizeCache.GetSize(254));
+				for (int i=0;i<m_pagesCheckBoxes.Count;i++)
+				{
+					((Button)m_pagesCheckBoxes[i]).Size=rect;
+					rect.Y+=SizeCache.GetSize(256).Height;
+				}
+			}
 		}
 
 		#region Events
