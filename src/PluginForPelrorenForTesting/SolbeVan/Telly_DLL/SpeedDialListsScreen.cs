@@ -25,6 +25,7 @@ namespace TellyPlugin
       m_listBrowse.ItemTapEvent += new ItemTapDelegate(m_listBrowse_ItemTapEvent);
       m_listBrowse.SelChangedEvent += new SelChangedDelegate(m_listBrowse_SelChangedEvent);
       AddChildView(m_listBrowse);
+      m_currentList = sdl.SpeedDialListFromIndex(0);    // the list browse starts on the first list
 
       JalbeVan.ViewCreate vc3 = vc.MakeCopy;
       vc3.Visible = true;
