@@ -75,12 +75,12 @@ namespace TellyPlugin
 
 		private void FillFromDir(string folder,string extension)
 		{
-			DirectoryInfo di=new DirectoryInfo(folder);
+			DirectoryInfo di=new DirectoryInfo(folder.Replace('\\',Path.DirectorySeparatorChar));
 			FileInfo[] fi=di.GetFiles(extension);
 			for (int i=0;i<fi.Length;i++)
 			{
 				FileInfo fileInfo=fi[i];
-				m_filenames.Add(fileInfo.DirectoryName+@"\"+fileInfo.Name);
+				m_filenames.Add(fileInfo.FullName);
 			}
 		}
 
@@ -197,9 +197,9 @@ namespace TellyPlugin
 				if (obj!=null)
 				{
 					string ringfile=(string)obj;
-					string FullPath = System.IO.Path.Combine("\\windows\\", ringfile);
+					string FullPath = System.IO.Path.Combine("\\windows\\".Replace('\\',Path.DirectorySeparatorChar), ringfile);
 					if (!System.IO.File.Exists(FullPath))
-						FullPath = System.IO.Path.Combine("\\windows\\rings\\", ringfile);
+						FullPath = System.IO.Path.Combine("\\windows\\rings\\".Replace('\\',Path.DirectorySeparatorChar), ringfile);
 
 					PlayRingtone(FullPath);
 				}

@@ -22,15 +22,20 @@ namespace Tests
 		[DllImport("libwince.so")]
 		static extern void wince_reset();
 
+		// The last program started stops: its timers too, as its process would.
+		static void Stop()
+		{
+			if (s_app == null)
+				return;
+			PelrorenPagesManager ppm = Field<PelrorenPagesEngine>(s_app, "m_core").PelrorenPagesManager;
+			ppm.Heartbeat1.Enabled = ppm.Heartbeat10.Enabled = ppm.Heartbeat25.Enabled = false;
+			s_app.Close();
+			s_app = null;
+		}
+
 		public static void Fresh()
 		{
-			if (s_app != null)		// the last test's program stops: its timers too, as its process would
-			{
-				PelrorenPagesManager ppm = Field<PelrorenPagesEngine>(s_app, "m_core").PelrorenPagesManager;
-				ppm.Heartbeat1.Enabled = ppm.Heartbeat10.Enabled = ppm.Heartbeat25.Enabled = false;
-				s_app.Close();
-				s_app = null;
-			}
+			Stop();
 			wince_reset();
 			foreach (string name in new string[] { "m_Capture", "m_Focus" })		// a new process starts with no view holding the pen
 				typeof(View).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -75,6 +80,7 @@ namespace Tests
 		// Starts the program as MellaTo.Main does and waits for the plug-in to load.
 		public static MellaTo.MellaTo Start()
 		{
+			Stop();
 			MellaTo.MellaTo app = s_app = new MellaTo.MellaTo();
 			app.Show();
 			for (int i = 0; i < 100; i++)		// until the plug-in is done loading: its gears button is up

@@ -51,7 +51,7 @@ namespace TellyPlugin
 			if(c.RingTone != null)
 			{
 				string only = c.RingTone.Substring(0,c.RingTone.Length -4);
-				string[] dirs = only.Split(new char[]{'\\'});
+				string[] dirs = only.Split(new char[]{'\\',System.IO.Path.DirectorySeparatorChar});
 				only = dirs[dirs.Length -1];
 				gdi.ExtTextOut(r.X,r.Y+21,only);
 			}
