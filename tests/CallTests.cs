@@ -82,5 +82,26 @@ namespace Tests
 				Assert.IsInstanceOf<TalkingScreen>(CallScreen(app));
 			}
 		}
+	
+		[Test]
+		public void CallToTheVoicemailNumber_IsKnownAsVoicemail()
+		{
+			Device.Fresh();
+			using (MellaTo.MellaTo app = Telly())
+			{
+				Device.Tap(app, 18, 32);
+				foreach (char digit in "2065550100")
+				{
+					int k = "123456789*0#".IndexOf(digit);
+					Device.Tap(app, 85 + 54 * (k % 3), new int[] { 110, 165, 220, 270 }[k / 3]);
+				}
+				Assert.AreEqual("2065550100", Device.Field<string>(Device.Find<KeyPadScreen>(app), "m_number"));
+				Device.Tap(app, 25, 227);
+				Device.Tap(app, 120, 209);
+				Device.Network("answer");
+				Device.Run(500);
+				Assert.IsInstanceOf<VMMainMenuScreen>(CallScreen(app));
+			}
+		}
 	}
 }
