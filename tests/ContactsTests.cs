@@ -90,6 +90,26 @@ namespace Tests
 		}
 
 		[Test]
+		public void Alphabar_JumpsToALetterAndSaysItOnlyWithReadHintsOn()
+		{
+			Device.Fresh();
+			using (MellaTo.MellaTo app = Device.Start())
+			{
+				Device.Tap(app, 60, 40);
+				Device.Tap(app, 125, 32);		// Contacts
+				Device.Tap(app, 234, 159);		// F
+				Device.Run(1500);
+				StringAssert.Contains("English/F.wav", Device.LogText);
+				ListBrowse list = Device.Field<ListBrowse>(Device.Find<TellyPlugin.ContactBrowser>(app), "m_browser");
+				Assert.AreEqual("Garcia, Gil", ((Item)list.Items[list.SelectedIndex]).Name);
+
+				Device.Field<TellyPlugin.SettingsPageHandler>(Device.Find<TellyPlugin.TellyApp>(app), "m_settingsPageHandler").ReadHints = false;
+				Device.Tap(app, 234, 240);		// K
+				StringAssert.DoesNotContain("English/K.wav", Device.LogText);
+			}
+		}
+
+		[Test]
 		public void CallLog_ReadsTheDeviceCallLog()
 		{
 			Device.Fresh();

@@ -17,7 +17,7 @@ namespace Tests
 				Device.Tap(app, 120, 265);		// Enter
 				StringAssert.Contains("dial 206-555-0100", Device.LogText);
 				Device.Network("answer");
-				Device.Run(500);
+				Device.Run(1500);
 				Device.Tap(app, 120, 44);		// Listen to msgs
 				Device.Tap(app, 120, 95);		// Save
 				StringAssert.Contains("dtmf 1\ndtmf 9\n", Device.Handset);

@@ -539,3 +539,17 @@ BOOL CeFreeNotification(void *request, void *notification)
 	arena_free(notification);
 	return 1;
 }
+
+/* no database open, as in a process that has just started (the device's reset) */
+void cedb_reset(void)
+{
+	pthread_mutex_lock(&lock);
+	for (int i = 0; i < 256; i++) {
+		if (opens[i]) {
+			free(opens[i]->order);
+			free(opens[i]);
+			opens[i] = NULL;
+		}
+	}
+	pthread_mutex_unlock(&lock);
+}

@@ -470,5 +470,6 @@ void wince_reset(void)
 	volume = 3;
 	line_hwnd = phone_hwnd = 0;
 	pthread_mutex_unlock(&lock);
+	cedb_reset();
 	clear_messages();
 }

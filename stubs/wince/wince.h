@@ -42,4 +42,5 @@ const char *device_file(const char *name);
 /* window messages: posted by the device, fetched by Microsoft.WindowsCE.Forms' MessageWindow */
 void post_message(uint32_t hwnd, int msg, intptr_t wparam, intptr_t lparam, int free_lparam);
 void clear_messages(void);
+void cedb_reset(void);
 #endif
