@@ -191,13 +191,14 @@ namespace WinCE.Database
 
 		static ContactsDb()
 		{
-			m_fileAs	= new CePropId(EPropType.LPWSTR, 0x4013);
-			m_workPhone	= new CePropId(EPropType.LPWSTR, 0x3A08);
-			m_cellPhone	= new CePropId(EPropType.LPWSTR, 0x3A1C);
-			m_homePhone	= new CePropId(EPropType.LPWSTR, 0x3A09);
-			m_email1	= new CePropId(EPropType.LPWSTR, 0x4083);
-			m_email2	= new CePropId(EPropType.LPWSTR, 0x4093);
-			m_email3	= new CePropId(EPropType.LPWSTR, 0x40A3);
+			CePropId[] ids = ContactDb.PropIds;	// in the order of ContactDb.EProp
+			m_fileAs	= ids[0];
+			m_workPhone	= ids[1];
+			m_cellPhone	= ids[3];
+			m_homePhone	= ids[6];
+			m_email1	= ids[8];
+			m_email2	= ids[9];
+			m_email3	= ids[10];
 		}
 		
 		public ContactsDb()
