@@ -30,8 +30,9 @@ namespace Tests
 			for (int i = 0; i + from.Length <= dll.Length; i++)
 				if (dll[i] == from[0] && Encoding.Unicode.GetString(dll, i, from.Length) == "standard")
 					Array.Copy(to, 0, dll, i, to.Length);
-			string second = Path.Combine(Bin, "themes", "midnight.dll");
+			string second = Path.Combine(Bin, "themes", "midnight.dll"), notATheme = Path.Combine(Bin, "themes", "engine.dll");
 			File.WriteAllBytes(second, dll);
+			File.Copy(Path.Combine(Bin, "jalbevantheme.dll"), notATheme, true);		// a DLL without the theme type
 			try
 			{
 				using (MellaTo.MellaTo app = Settings())
@@ -51,6 +52,7 @@ namespace Tests
 			finally
 			{
 				File.Delete(second);
+				File.Delete(notATheme);
 				File.Delete(Path.Combine(Bin, "theme.txt"));
 			}
 		}
@@ -72,12 +74,16 @@ namespace Tests
 		}
 
 		[Test]
-		public void Keyguard_LocksWhenIdleAndOnlyOneTwoThreeUnlocks()
+		public void Keyguard_LocksWhenIdleAndOnlyOneTwoThreeUnlocksToTheMissedCalls()
 		{
 			Device.Fresh();
 			using (MellaTo.MellaTo app = Device.Start())
 			{
 				Device.Tap(app, 60, 40);
+				Device.Network("ring 425-555-0199");		// rings out unanswered
+				Device.Run(1000);
+				Device.Network("hangup");
+				Device.Run(1000);
 				PelrorenPagesManager ppm = Device.Field<PelrorenPagesEngine>(app, "m_core").PelrorenPagesManager;
 				typeof(PelrorenPagesManager).GetField("m_ticksUntilIdle", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(ppm, 1);
 				Device.Run(1500);		// a second without a gesture: that was the last of the 45
@@ -95,6 +101,7 @@ namespace Tests
 				Device.Tap(app, 172, 100);
 				Assert.IsFalse(keyguard.Locked);
 				Assert.IsNull(Device.Field<JalbeVan.View>(Device.Find<TellyApp>(app), "m_dialogView"));
+				Assert.IsInstanceOf<CallHistoryScreen>(Device.Field<TabbedViewCollection>(Device.Find<TellyApp>(app), "m_tabbedViewCollection").CurrentView);
 			}
 		}
 
