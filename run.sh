@@ -19,10 +19,13 @@ case "$1" in
 test)
 	cd bin
 	nunit=~/.nuget/packages/nunit.consolerunner/3.16.3/tools/nunit3-console.exe
-	status=0
-	xvfb-run -a -s "-screen 0 480x640x24" mono "$nunit" Tests.dll --noresult | tee nunit.log || status=$?
-	sed -n 's/^ *Test Count: [0-9]*, Passed: \([0-9]*\), Failed: \([0-9]*\),.*/\1 passed, \2 failed/p' nunit.log
-	exit $status
+	xvfb-run -a -s "-screen 0 480x640x24" mono "$nunit" Tests.dll --noresult | tee nunit.log || true
+	counts=$(sed -n 's/^ *Test Count: [0-9]*, Passed: \([0-9]*\), Failed: \([0-9]*\),.*/\1 passed, \2 failed/p' nunit.log)
+	echo "$counts"
+	case "$counts" in
+	*" 0 failed") exit 0 ;;
+	*) exit 1 ;;
+	esac
 	;;
 start)
 	cd bin
