@@ -66,7 +66,7 @@ namespace WinCE
 
 		public Color TextColor
 		{
-			set { SetTextColor(m_hdc, value.R | (value.G << 8) | (value.B << 16)); }
+			set { SetTextColor(m_hdc, ColorTranslator.ToWin32(value)); }
 		}
 
 		public PenGdi Pen
@@ -80,7 +80,7 @@ namespace WinCE
 
 		public PenGdi CreatePen(Color color, PenMode mode)
 		{
-			return new PenGdi(CreatePen(mode, 1, color.R | (color.G << 8) | (color.B << 16)));
+			return new PenGdi(CreatePen(mode, 1, ColorTranslator.ToWin32(color)));
 		}
 
 		public void DrawRectangle(Rectangle r)
