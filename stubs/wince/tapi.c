@@ -86,14 +86,21 @@ static Call *new_call(const char *number, int outbound)
 	return NULL;
 }
 
+/* the digits of a phone number, at most 63 */
+static void digits_of(const char *number, char *out)
+{
+	char *o = out;
+	for (const char *p = number; *p && o < out + 63; p++)
+		if (*p >= '0' && *p <= '9')
+			*o++ = *p;
+	*o = 0;
+}
+
 /* the name the phone shows for a number: the contact that has it, from the contacts database */
 static void contact_name(const char *number, char *name, size_t size)
 {
-	char digits[64], *d = digits, line[2048];
-	for (const char *p = number; *p && d < digits + 63; p++)
-		if (*p >= '0' && *p <= '9')
-			*d++ = *p;
-	*d = 0;
+	char digits[64], line[2048];
+	digits_of(number, digits);
 	name[0] = 0;
 	FILE *f = fopen(device_file("Contacts Database.txt"), "r");
 	if (!f || !digits[0]) {
@@ -112,11 +119,8 @@ static void contact_name(const char *number, char *name, size_t size)
 		for (int c = 0; (cell = strsep(&save, "\t")); c++) {
 			if (c == 1)
 				fileas = cell;
-			char only[64], *o = only;
-			for (const char *p = cell; *p && o < only + 63; p++)
-				if (*p >= '0' && *p <= '9')
-					*o++ = *p;
-			*o = 0;
+			char only[64];
+			digits_of(cell, only);
 			if (c > 1 && fileas && !strcmp(only, digits))
 				snprintf(name, size, "%s", fileas);
 		}
