@@ -100,6 +100,7 @@ namespace TellyPlugin
 		private void LoseTheMenus()
 		{
 			PelrorenPagesManager.MainForm.Controls.Remove( m_textBox );
+			PelrorenPagesManager.MainForm.Focus();
 			try
 			{
 				HacksAndHelpers.BubbleKiller.PostMessage( PelrorenPagesManager.hWnd, 0x8002u, 0, 0 );

@@ -43,6 +43,45 @@ namespace Tests
 		}
 
 		[Test]
+		public void Keypad_TalkBeforeAnyDigitGoesToTheConfirmScreenAndTheProgramRunsOn()
+		{
+			Device.Fresh();
+			System.Exception died = null;
+			System.UnhandledExceptionEventHandler dies = (s, e) => died = (System.Exception)e.ExceptionObject;	// it would end the program
+			System.AppDomain.CurrentDomain.UnhandledException += dies;
+			using (MellaTo.MellaTo app = Telly())
+			{
+				Device.Tap(app, 18, 32);
+				Device.Tap(app, 25, 227);		// talk: the caller's name is looked up beside the confirm screen
+				Device.Run(500);
+				Assert.IsInstanceOf<ConfirmingScreen>(CallScreen(app));
+			}
+			System.AppDomain.CurrentDomain.UnhandledException -= dies;
+			Assert.IsNull(died);
+		}
+
+		[Test]
+		public void Calls_LeaveTheHandsetVolumeAsSet()
+		{
+			Device.Fresh();
+			using (MellaTo.MellaTo app = Telly())
+			{
+				for (int call = 0; call < 2; call++)
+				{
+					Device.Tap(app, 18, 32);
+					Device.Tap(app, 139, 165);
+					Device.Tap(app, 25, 227);
+					Device.Tap(app, 120, 209);
+					Device.Network("answer");
+					Device.Run(500);
+					Device.Network("hangup");
+					Device.Run(500);
+				}
+				CollectionAssert.AreEqual(new string[] { "volume 65000" }, System.Array.FindAll(Device.Handset.Split('\n'), l => l.StartsWith("volume")));
+			}
+		}
+
+		[Test]
 		public void OutgoingCall_ConnectsTalksAndEndsInTheCallLog()
 		{
 			Device.Fresh();

@@ -150,6 +150,34 @@ namespace Tests
 			Run(300);
 		}
 
+		[DllImport("libX11.so.6")]
+		static extern IntPtr XOpenDisplay(IntPtr name);
+		[DllImport("libX11.so.6")]
+		static extern int XKeysymToKeycode(IntPtr display, IntPtr keysym);
+		[DllImport("libX11.so.6")]
+		static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, IntPtr mask, long[] xevent);
+		[DllImport("libX11.so.6")]
+		static extern int XCloseDisplay(IntPtr display);
+
+		// A hardware key pressed and let go: X key events sent to the form's window, which the window system
+		// hands to whichever control holds the keyboard focus.
+		public static void Key(Control form, int keysym)
+		{
+			IntPtr display = XOpenDisplay(IntPtr.Zero);
+			foreach (int type in new int[] { 2, 3 })		// KeyPress, KeyRelease
+			{
+				long[] e = new long[24];		// XKeyEvent: type, serial, send_event, display, window, root, subwindow,
+				e[0] = type;					// time, x and y, x_root and y_root, state and keycode, same_screen
+				e[3] = (long)display;
+				e[4] = (long)form.Handle;
+				e[10] = (long)XKeysymToKeycode(display, (IntPtr)keysym) << 32;
+				e[11] = 1;
+				XSendEvent(display, form.Handle, false, (IntPtr)3, e);		// KeyPressMask | KeyReleaseMask
+			}
+			XCloseDisplay(display);
+			Run(500);
+		}
+
 		public static PelrorenPagesEngine Engine(DeviceForm form, bool singleApp)
 		{
 			form.Show();

@@ -80,5 +80,22 @@ namespace Tests
 			Assert.IsFalse(File.Exists(KeyFile));
 			Assert.IsFalse(registration.IsFullyRegistered);
 		}
+
+		[Test]
+		public void NagScreen_RegisterLaterGivesTheKeysBackToTheForm()
+		{
+			Device.Fresh();
+			FirstRunWas(DateTime.Now.AddDays(-10));
+			using (MellaTo.MellaTo app = Device.Start())
+			{
+				Device.Tap(app, 60, 40);
+				Device.Run(4000);		// the nag screen's buttons come up
+				Device.Tap(app, 172, 153);		// Register Later
+				Device.Tap(app, 18, 32);		// the Keypad tab
+				Device.Tap(app, 139, 165);		// 5
+				Device.Key(app, 0xFFC0);		// F3: Talk
+				Assert.IsInstanceOf<ConfirmingScreen>(Device.Field<JalbeVan.View>(Device.Find<CallStatusScreen>(app), "m_currentView"));
+			}
+		}
 	}
 }

@@ -186,7 +186,7 @@ namespace TellyPlugin
 		private bool m_missedCallIconVisible;
 
 		private JalbeVan.PelrorenPagesManager m_pelrorenPagesManager;
-		private string m_lastNumberUsed;
+		private string m_lastNumberUsed = "";
 
 
 		public event PhoneCallsEventDelegate PhoneCallsEvent;

@@ -49,7 +49,7 @@ namespace TellyPlugin
 				int oldvol = m_volume;
 				m_volume = value;
 				Refresh();
-				FireVolChangedEvent(oldvol, m_volume, true);
+				FireVolChangedEvent(oldvol, m_volume, false);
 			}
 		}
 

@@ -580,16 +580,19 @@ public void BltWithVertSliceRemoved(IntPtr dstDC, int x, int y, int slicewidth)
 
 public void BitBlt(IntPtr dstDC, int x, int y)
 {
+	LoadOnTheFly();
 	this.BitBlt(dstDC, x, y, m_hMemDC, 0,0, m_dx, m_dy);
 }
 
 public void BitBlt(IntPtr dstDC)
 {
+	LoadOnTheFly();
 	this.BitBlt(dstDC, m_x, m_y, m_hMemDC, 0,0, m_dx, m_dy);
 }
 
 	public void BitBlt(IntPtr dstDC, int destx, int desty, int srcx, int srcy, int dx, int dy)
 	{
+		LoadOnTheFly();
 		this.BitBlt(dstDC, destx, desty, m_hMemDC, srcx, srcy, dx, dy);
 	}
 

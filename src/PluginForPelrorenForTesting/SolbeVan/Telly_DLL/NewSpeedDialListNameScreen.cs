@@ -53,6 +53,7 @@ namespace TellyPlugin
       try
       {
         ((Control)m_textBox).Visible = false;
+        ((Control)PelrorenPagesManager.MainForm).Focus();
         HacksAndHelpers.BubbleKiller.PostMessage(PelrorenPagesManager.hWnd, 0x8002, 0, 0);
       }
       catch
