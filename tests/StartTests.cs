@@ -22,7 +22,7 @@ namespace Tests
 				TabbedViewCollection tabs = Device.Field<TabbedViewCollection>(telly, "m_tabbedViewCollection");
 				Assert.AreEqual(5, Device.Field<ArrayList>(tabs, "m_tabs").Count);
 				Assert.IsInstanceOf<SpeedDialScreen>(tabs.CurrentView);
-				StringAssert.Contains("ShellExecuteEx", Device.LogText);	// the helper that keeps the phone's bubbles away
+				StringAssert.Contains("TellyHelperApp.exe", Device.LogText);	// the helper that keeps the phone's bubbles away
 			}
 		}
 

@@ -1,8 +1,10 @@
 /* Stand-in for the shell and sound: PlaySound, ShellExecuteEx, ImageLoader's SendFile, Greenbuttonsdll and
-   MusicDll. Each call records what it was asked in the device log. */
+   MusicDll. Each call records what it was asked in the device log; a file that is not there, "missing <path>". */
 #include "wince.h"
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <unistd.h>
 
 /* a string argument: UTF-16 or UTF-8, as the caller's charset gave it */
 static char *text(const void *s)
@@ -15,12 +17,29 @@ static char *text(const void *s)
 	return strdup(s);
 }
 
+/* whether the device has the file; if not, the log says so */
+static int there(const char *path)
+{
+	if (access(path, F_OK) == 0)
+		return 1;
+	wlog("missing %s", path);
+	return 0;
+}
+
 BOOL PlaySound(const char *sound, HANDLE module, uint32_t flags)
 {
 	char *path = device_path(sound);
-	wlog("PlaySound %s", sound ? path : "(stop)");
+	if (sound && !strchr(path, '/')) {	/* a bare name is one of the device's sounds, in \windows */
+		char *name = path;
+		path = malloc(strlen(name) + 10);
+		sprintf(path, "/windows/%s", name);
+		free(name);
+	}
+	BOOL ok = !sound || there(path);
+	if (ok)
+		wlog("PlaySound %s", sound ? path : "(stop)");
 	free(path);
-	return 1;
+	return ok;
 }
 
 /* SHELLEXECUTEEX as the program lays it out: lpFile at 24, lpParameters at 32 */
@@ -28,17 +47,20 @@ BOOL ShellExecuteEx(uint8_t *info)
 {
 	char *file = text(*(void **)(info + 24)), *params = text(*(void **)(info + 32));
 	char *path = device_path(file);
-	wlog("ShellExecuteEx %s %s", path, params);
+	BOOL ok = there(path);
+	if (ok)
+		wlog("ShellExecuteEx %s %s", path, params);
 	free(path);
 	free(file);
 	free(params);
-	return 1;
+	return ok;
 }
 
 void SendFile(const void *name, const void *path)
 {
 	char *n = text(name), *p = text(path), *dp = device_path(p);
-	wlog("SendFile %s %s", n, dp);
+	if (there(dp))
+		wlog("SendFile %s %s", n, dp);
 	free(n);
 	free(p);
 	free(dp);
