@@ -244,6 +244,7 @@ namespace TellyPlugin
 			}
 
 			m_tabbedViewCollection.RecalcSizes();
+			m_tabbedViewCollection.ForceButtonClick( 0 );
 		}
 
 		private void AddorDeleteTallyTabPage( bool add, TellyTabPages type )
@@ -272,7 +273,7 @@ namespace TellyPlugin
 					break;
 
 				case TellyTabPages.ContactList:
-					if( add )
+					if( add || m_contactBrowserScreen != null )
 					{
 						if( m_contactBrowserScreen != null )
 						{
@@ -286,7 +287,7 @@ namespace TellyPlugin
 					break;
 
 				case TellyTabPages.CallLog:
-					if( add )
+					if( add || m_callHistoryScreen != null )
 					{
 						if( m_callHistoryScreen != null )
 						{
@@ -300,7 +301,7 @@ namespace TellyPlugin
 					break;
 
 				case TellyTabPages.VoiceMail:
-					if( add )
+					if( add || m_voiceMailScreen != null )
 					{
 						if( m_voiceMailScreen != null )
 						{
@@ -314,7 +315,7 @@ namespace TellyPlugin
 					break;
 
 				case TellyTabPages.Keypad:
-					if( add )
+					if( add || m_keyPadScreen != null )
 					{
 						if( m_keyPadScreen != null )
 						{

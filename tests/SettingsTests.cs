@@ -48,6 +48,37 @@ namespace Tests
 			}
 		}
 
+		static JalbeVan.View PageOfTab(MellaTo.MellaTo app, int x)
+		{
+			Device.Tap(app, x, 32);
+			return Device.Field<TabbedViewCollection>(Device.Find<TellyApp>(app), "m_tabbedViewCollection").CurrentView;
+		}
+
+		[Test]
+		public void MainSettings_UntickingATabBesideOpenedPagesLeavesEachTabOnItsOwnPage()
+		{
+			Device.Fresh();
+			using (MellaTo.MellaTo app = Device.Start())
+			{
+				Device.Tap(app, 60, 40);
+				Device.Tap(app, 126, 32);		// Contacts and Keypad, so that they are built
+				Device.Tap(app, 18, 32);
+				Device.Tap(app, 225, 32);		// gears
+				Device.Tap(app, 20, 93);		// Call History: off
+				Device.Tap(app, 178, 278);		// Exit
+				Assert.AreEqual(4, Tabs(app));
+				Assert.IsInstanceOf<KeyPadScreen>(PageOfTab(app, 18));
+				Assert.IsInstanceOf<VoiceMailScreen>(PageOfTab(app, 54));
+				Assert.IsInstanceOf<ContactBrowser>(PageOfTab(app, 90));
+				Assert.IsInstanceOf<SpeedDialScreen>(PageOfTab(app, 126));
+				Device.Tap(app, 225, 32);		// gears
+				Device.Tap(app, 20, 93);		// Call History: on
+				Device.Tap(app, 178, 278);		// Exit
+				Assert.AreEqual(5, Tabs(app));
+				Assert.IsInstanceOf<CallHistoryScreen>(PageOfTab(app, 90));
+			}
+		}
+
 		[Test]
 		public void ContactSettings_AlphabarMovesToTheLeftOfTheOpenContactsTab()
 		{

@@ -61,6 +61,34 @@ namespace Tests
 		}
 
 		[Test]
+		public void SpeedDialEditor_LeavesTheKeysToTheKeypadWhenItIsDone()
+		{
+			Device.Fresh();
+			using (MellaTo.MellaTo app = Device.Start())
+			{
+				Device.Tap(app, 60, 40);
+				Device.Tap(app, 225, 32);		// gears
+				Device.Tap(app, 65, 165);		// Speed Dial
+				Device.Tap(app, 176, 272);		// Done
+				Device.Tap(app, 178, 272);		// Exit
+				Device.Tap(app, 18, 32);		// the Keypad tab
+				Device.Tap(app, 225, 32);		// gears
+				Device.Tap(app, 65, 165);		// Speed Dial
+				Device.Tap(app, 40, 75);		// Friends
+				Device.Tap(app, 64, 272);		// Edit...
+				Device.Tap(app, 64, 232);		// Add...
+				Device.Tap(app, 176, 274);		// Cancel
+				Device.Tap(app, 120, 274);		// Done
+				Device.Tap(app, 176, 272);		// Done
+				Device.Tap(app, 178, 272);		// Exit
+				Device.Tap(app, 18, 32);		// the Keypad tab
+				Device.Tap(app, 64, 102);		// 1
+				Device.Key(app, 0xFFC0);		// F3: Talk
+				Assert.IsInstanceOf<ConfirmingScreen>(Device.Field<JalbeVan.View>(Device.Find<CallStatusScreen>(app), "m_currentView"));
+			}
+		}
+
+		[Test]
 		public void SpeedDialFile_RoundTripsAlternatesAndMarksEntriesWhoseContactIsGone()
 		{
 			Device.Fresh();

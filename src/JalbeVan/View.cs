@@ -441,6 +441,8 @@ namespace JalbeVan
 									m_Focus = this;
 								}
 							}
+							else
+								m_Focus = this;
 							OnGetFocus(this);
 						}
 					}

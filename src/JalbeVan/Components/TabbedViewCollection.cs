@@ -349,7 +349,7 @@ namespace JalbeVan
             page.Visible = false;
             for (int count = 0; count < m_pages.Count; count++)
             {
-                if ((View)m_pages[count] == page)
+                if (m_pages[count] == (object)page)
                 {
                     m_viewCollection.RemovePage(page, 0);
                     RemoveChildView((Button)m_tabs[count]);
