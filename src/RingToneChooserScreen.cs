@@ -87,14 +87,14 @@ namespace TellyPlugin
 		private int FindString(string key)
 		{
 			if (key==null)
-				return 0;
+				return -1;
 			
 			for (int i=0;i<m_filenames.Count;i++)
 			{
 				if ((string)m_filenames[i]==key)
 					return i;
 			}
-			return 0;
+			return -1;		// none yet: the next one is the first
 		}
 
 		private string NextString(string current)

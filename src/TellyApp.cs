@@ -129,9 +129,8 @@ namespace TellyPlugin
 			string speedDialFile = PelrorenPagesManager.FullDir( "speeddial.txt" );
 			if( File.Exists( speedDialFile ) )
 			{
-				StreamReader streamReader = new StreamReader( speedDialFile );
-				m_speedDialLists = new SpeedDialLists( streamReader );
-				streamReader.Close();
+				using( StreamReader streamReader = new StreamReader( speedDialFile ) )
+					m_speedDialLists = new SpeedDialLists( streamReader );
 			}
 			else
 			{
@@ -562,9 +561,10 @@ namespace TellyPlugin
 
 		private void m_settingsPageHandler_ExitSettingsEvent( bool ForceCallLog )
 		{
-			if( ForceCallLog )
+			if( ForceCallLog && m_settingsPageHandler.ShowCallHistory )
 			{
-				m_tabbedViewCollection.ForceButtonClick( 2 );
+				// the call history's tab follows the speed dial's and, when shown, the contacts'
+				m_tabbedViewCollection.ForceButtonClick( m_settingsPageHandler.ShowContacts ? 2 : 1 );
 				m_callHistoryScreen.ForceToMissedCalls();
 			}
 			DialogEnd( true );

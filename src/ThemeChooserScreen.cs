@@ -58,22 +58,28 @@ namespace TellyPlugin
 			for (int i=0;i<fi.Length;i++)
 			{
 				FileInfo fileInfo=fi[i];
-				rl=new ResLoader(fileInfo.DirectoryName+@"\"+fileInfo.Name);
-				if (rl.GetInteger((int)ThemeIDInts.TYPE)==100)
+				rl=new ResLoader(fileInfo.FullName);
+				try
 				{
-					m_items.Add(new Item(rl.GetString((int)ThemeIDInts.NAME,32)));
-					m_filenames.Add(fileInfo.DirectoryName+@"\"+fileInfo.Name);
-					
-					if (m_browser!=null)
+					if (rl.GetInteger((int)ThemeIDInts.TYPE)==100)
 					{
-						string currentTheme=PelrorenPagesManager.DllThemeFileName;
-						if (currentTheme==fileInfo.DirectoryName+@"\"+fileInfo.Name)
+						m_items.Add(new Item(rl.GetString((int)ThemeIDInts.NAME,32)));
+						m_filenames.Add(fileInfo.FullName);
+					
+						if (m_browser!=null)
 						{
-							m_browser.SelectedIndex=m_items.Count-1;
+							string currentTheme=PelrorenPagesManager.DllThemeFileName;
+							if (currentTheme==fileInfo.FullName)
+							{
+								m_browser.SelectedIndex=m_items.Count-1;
+							}
 						}
 					}
 				}
-				rl.Dispose();
+				finally
+				{
+					rl.Dispose();
+				}
 			}
 		}
 
@@ -120,15 +126,15 @@ namespace TellyPlugin
 
 		private void m_browser_ItemTapEvent(TapArgs ta)
 		{
-			string filename=ta.Item.Name;
+			string filename=(string)m_filenames[m_items.IndexOf(ta.Item)];		// the theme's file, whatever its name
 			if (filename!=PelrorenPagesManager.DllThemeFileName)
 			{
 				string toWrite=PelrorenPagesManager.FullDir(@"theme.txt");
 				StreamWriter	sw=new StreamWriter(toWrite);
-				sw.WriteLine(PelrorenPagesManager.FullDir(@"themes\"+filename+".dll"));
+				sw.WriteLine(filename);
 				sw.Close();
 				
-				string strFullDllName=PelrorenPagesManager.FullDir(@"themes\"+filename+".dll");
+				string strFullDllName=filename;
 				PelrorenPagesManager.NewTheme(strFullDllName);
 			}
 		}

@@ -218,7 +218,7 @@ namespace TellyPlugin
 				gdi.TextColor=
 					CachedColors.GetColor(28);
 				gdi.ExtTextOut(
-					StartX+PointCache.GetPoint(119).X,
+					StartX+PointCache.GetPoint(116).X,
 					StartY+PointCache.GetPoint(116).Y,
 					m_timeText);
 

@@ -124,8 +124,8 @@ namespace JalbeVan
 			BitmapNormal  = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.ButtonUp) ;
 			BitmapPressed = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.ButtonDown) ;
 			BitmapImage   = BitmapCache.GetBitmap (buttonimage) ;
-			iBitmapNormal  = -1 ;
-			iBitmapPressed = -1 ;
+			iBitmapNormal  = (int) PelrorenSubBitmaps.ButtonUp ;
+			iBitmapPressed = (int) PelrorenSubBitmaps.ButtonDown ;
 			iBitmapImage   = buttonimage ;
 
 			m_RenderX		= x ;
@@ -147,8 +147,8 @@ namespace JalbeVan
 			BitmapNormal  = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.ButtonUp) ;
 			BitmapPressed = BitmapCache.GetBitmap ((int) PelrorenSubBitmaps.ButtonDown) ;
 			BitmapImage   = null ;
-			iBitmapNormal  = -1 ;
-			iBitmapPressed = -1 ;
+			iBitmapNormal  = (int) PelrorenSubBitmaps.ButtonUp ;
+			iBitmapPressed = (int) PelrorenSubBitmaps.ButtonDown ;
 			iBitmapImage   = -1 ;
 
 			m_RenderX		= x ;
@@ -406,7 +406,7 @@ namespace JalbeVan
 
 				case -2:
 					DrawButtonBitmap (hDC, bm, renderxright + x - dx, this.m_RenderY + y, dx, dy) ;
-					DrawLabel (hDC, renderx + x, this.m_RenderY + y, dx, dy, true, pressed) ;					
+					DrawLabel (hDC, renderxright + x - dx, this.m_RenderY + y, dx, dy, true, pressed) ;					
 					
 					renderxright = renderxright - dx ;
 					break ;

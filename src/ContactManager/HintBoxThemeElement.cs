@@ -18,6 +18,9 @@ namespace JalbeVan
 				Win32Bitmap.Fill (hDC, this.BackNormal, r) ;
 			else
 				Background.BitBlt (hDC, r.X, r.Y) ;
+
+			if (text == null || text.Length == 0)
+				return ;		// a nameless item has no letter to show
 				
 			using (Gdi g = Gdi.FromHdc(hDC))
 			{

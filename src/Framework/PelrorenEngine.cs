@@ -140,10 +140,13 @@ namespace JalbeVan
 
         private void plugin_PlugInDoneLoadingEvent()
         {
+            if (m_splashScreen == null)     // another plugin was done first
+                return;
             m_ToplevelChooser.Visible = true;
             m_srm.Add(m_ToplevelChooser);
             m_srm.Remove(m_splashScreen);
             m_splashScreen.Dispose();
+            m_splashScreen = null;
         }
     };
 }

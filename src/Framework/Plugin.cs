@@ -121,16 +121,16 @@ namespace JalbeVan
 
             PreThreadLoad(vc, dummycontrol);
 
-            //Start the Thread
-            LoadThread ld = new LoadThread(this, vc, dummycontrol);
-            System.Threading.Thread t = new System.Threading.Thread(new System.Threading.ThreadStart(ld.DoThread));
-            t.Start();
-
             //Start the Timer
             m_timer = new System.Windows.Forms.Timer();
             m_timer.Interval = 333;
             m_timer.Tick += new EventHandler(m_timer_Tick);
             m_timer.Enabled = true;
+
+            //Start the Thread
+            LoadThread ld = new LoadThread(this, vc, dummycontrol);
+            System.Threading.Thread t = new System.Threading.Thread(new System.Threading.ThreadStart(ld.DoThread));
+            t.Start();
         }
 
         private void m_timer_Tick(object sender, EventArgs e)

@@ -261,7 +261,7 @@ namespace JalbeVan
 				m_holdTickCount--;
 				if (m_holdTickCount <= 0)
 				{
-					GestureEvent(GestureTypes.PUSHANDHOLD, m_mouseDownX, m_mouseDownY,0, 0);
+					Gesture(GestureTypes.PUSHANDHOLD, m_mouseDownX, m_mouseDownY,0, 0);
 				}
 			}
 		}
@@ -281,9 +281,9 @@ namespace JalbeVan
 			m_gestureDebugInfo.MaxDeltaX = 1;
 			m_gestureDebugInfo.MaxDeltaY = 1;
 			m_gestureDebugInfo.UserMovedTooMuch = false;
-			GestureEvent(GestureTypes.DEBUGINFOCHANGED,0,0,0,0);
+			Gesture(GestureTypes.DEBUGINFOCHANGED,0,0,0,0);
 			//debuginfo
-			GestureEvent(GestureTypes.MOUSEDOWN,e.X,e.Y,0,0);
+			Gesture(GestureTypes.MOUSEDOWN,e.X,e.Y,0,0);
 			GestureMouseDown(e.X, e.Y);
 		}
 
@@ -294,15 +294,16 @@ namespace JalbeVan
 			m_gestureDebugInfo.MouseUp.Y = e.Y;
 			FigureDebugThreshholds(e.X, e.Y);
 
-			GestureEvent(GestureTypes.DEBUGINFOCHANGED,0,0,0,0);
+			Gesture(GestureTypes.DEBUGINFOCHANGED,0,0,0,0);
 			//debuginfo
-			GestureEvent(GestureTypes.MOUSEUP,e.X,e.Y,0,0);
+			Gesture(GestureTypes.MOUSEUP,e.X,e.Y,0,0);
 
+			m_holdTickCount = 0;		// the stylus is up: no press-and-hold, even for a bounce
 			int tickCount = Environment.TickCount;
 			if (FigureTimeInterval(tickCount, m_debounceCount) > 30)
 			{
 				GestureMouseUp(e.X, e.Y);
-				GestureEvent(GestureTypes.SECONDMOUSEUP,e.X,e.Y,0,0);
+				Gesture(GestureTypes.SECONDMOUSEUP,e.X,e.Y,0,0);
 			}
 		}
 
@@ -333,14 +334,14 @@ namespace JalbeVan
 			if (e.Button == MouseButtons.None)	// a pointer hovering: a stylus only moves on the screen
 				return;
 			FigureDebugThreshholds(e.X, e.Y);
-			GestureEvent(GestureTypes.DEBUGINFOCHANGED,0,0,0,0);
-			GestureEvent(GestureTypes.MOUSEMOVE,e.X,e.Y,0,0);
+			Gesture(GestureTypes.DEBUGINFOCHANGED,0,0,0,0);
+			Gesture(GestureTypes.MOUSEMOVE,e.X,e.Y,0,0);
 			GestureMouseMove(e.X, e.Y);
 		}
 
 		private void m_host_KeyDown(object sender, KeyEventArgs e)
 		{
-			GestureEvent(GestureTypes.KEYDOWN,0,0,(int)e.KeyCode,0);
+			Gesture(GestureTypes.KEYDOWN,0,0,(int)e.KeyCode,0);
 		}
 	}
 	#endregion //GestureCore

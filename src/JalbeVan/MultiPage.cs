@@ -335,7 +335,12 @@ namespace JalbeVan
 					m_actualHeights[i] = m_calcHeights[i];
 			}
 			while(HeightSum()>100)
+			{
+				int sum = HeightSum();
 				ShrinkHeights(m_zoomedLevel);
+				if(HeightSum() == sum)
+					break;		// no pane left to shrink
+			}
 			MakeLastPaneFit();
 		}
 		/// <summary>
@@ -400,7 +405,7 @@ namespace JalbeVan
 			if(a1.Count != a2.Count)
 				return false;
 			for(int i = 0; i < a1.Count; i++)
-				if (a1[i] != a2[i])
+				if (!a1[i].Equals(a2[i]))
 					return false;
 			return true;
 		}

@@ -158,7 +158,7 @@ namespace JalbeVan
             {
                 byte[] buffer = new byte[2 + maxlen * 2];
 
-                LoadString(m_hInstance, (uint)id, buffer, buffer.Length - 1);
+                LoadString(m_hInstance, (uint)id, buffer, buffer.Length / 2);		// its size in characters
 
                 string result = m_encoding.GetString(buffer, 0, buffer.Length - 1);
 

@@ -268,6 +268,11 @@ namespace JalbeVan
 				((View)m_childControls[i]).Dispose();
 				m_childControls.RemoveAt(i);
 			}
+			if(m_screenRenderManager != null)
+			{
+				m_screenRenderManager.Heartbeat25.Tick -= new EventHandler(Heartbeat25_Tick);
+				m_screenRenderManager.RemoveViewFromAllViews(this);
+			}
 		}
 
 		//Returns the CONTROL type for this control
@@ -366,11 +371,11 @@ namespace JalbeVan
 				//do the caption first
 				if ((m_Capture.Style & StyleType.Caption)!= 0)
 				{
-					rv |= m_Capture.HandleCaptionGesture(type, ox-ClientOrgX, 
-                        oy-ClientOrgY, Param1, Param2, MouseAbsX, MouseAbsY);
+					rv |= m_Capture.HandleCaptionGesture(type, ox, 
+                        oy, Param1, Param2, MouseAbsX, MouseAbsY);
 				}
 				if (!rv)
-					rv = m_Capture.OnGestureEvent(type,ox,oy, Param1, Param2, MouseAbsX, MouseAbsY);
+					rv = m_Capture.OnGestureEvent(type,ox-m_Capture.ClientOrgX,oy-m_Capture.ClientOrgY, Param1, Param2, MouseAbsX, MouseAbsY);
 
 				if (type == GestureTypes.SECONDMOUSEUP )
 					m_Capture = null;
@@ -437,7 +442,7 @@ namespace JalbeVan
 								if(m_Focus != this)
 								{
 									m_Focus.HasFocus = false;
-									OnLoseFocus(m_Focus);
+									m_Focus.OnLoseFocus(m_Focus);
 									m_Focus = this;
 								}
 							}
@@ -486,10 +491,13 @@ namespace JalbeVan
 			if(howManyVisible > 0)
 			{
 				int divheight = ClientDY/howManyVisible;	//find out how big we should make them			
+				int row = 0;
 				for(int i = 0; i < m_childControls.Count; i++)
 				{
-					Rectangle size = new Rectangle(0, i*divheight, DX, divheight);
+					Rectangle size = new Rectangle(0, row*divheight, DX, divheight);
 					View v = (View) m_childControls[i];
+					if(v.Visible)
+						row++;		// a hidden child takes no room
 					v.Size = size;
 				}
 			}

@@ -332,7 +332,7 @@ namespace TellyPlugin
 			m_talkingCall = m_phoneCalls.CurrentPotentialCall;
 			SetMode(CallStatusMode.Talking, m_talkingCall);
 			m_phoneCalls.CheckForAllCallsOnHold();
-			FireScreenOpenEvent();
+			CheckForDialogActive();		// SetMode has told them already
 		}
 
 		private void m_confirmingScreen_ConfirmWindowCloseEvent(bool OK)

@@ -284,6 +284,7 @@ namespace TellyPlugin
 		public void MakeCall(string number)
 		{
 			FirePhoneCallsEvent(new PotentialCall("todomakeacall",number), PhoneCallEventType.OutgoingCallConnecting);
+			m_connectingCall = null;		// this number is not the last potential call's
 			m_lastNumberUsed = number;
 			m_Tapi.Call(number);
 		}
@@ -430,7 +431,7 @@ namespace TellyPlugin
 						{
 							//spin
 						}
-						end = now = 100;
+						end = now + 100;
 					}
 					while (Environment.TickCount < end)
 					{
@@ -634,6 +635,7 @@ namespace TellyPlugin
 				case ECallState.Idle:
 				{
 					m_placingVoiceMailCall = false;
+					m_connectingCall = null;		// the call is over: the next one is dialed anew
 					FirePhoneCallsEvent(null, PhoneCallEventType.Idle);
 					break;
 				}

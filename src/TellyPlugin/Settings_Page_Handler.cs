@@ -220,8 +220,14 @@ namespace TellyPlugin
 			string filename = PelrorenPagesManager.FullDir("speeddial.txt");
 			sw = new StreamWriter(filename);
 			
-			m_lists.Write(sw);
-			sw.Close();
+			try
+			{
+				m_lists.Write(sw);
+			}
+			finally
+			{
+				sw.Close();
+			}
 
 			
 		}
@@ -230,11 +236,16 @@ namespace TellyPlugin
 		{			
 			StreamWriter sw = new StreamWriter(filename);
 					
-			Save(sw);
+			try
+			{
+				Save(sw);
 
-            sw.Flush();
-
-			sw.Close();
+				sw.Flush();
+			}
+			finally
+			{
+				sw.Close();
+			}
 		}
 		//-------------------------------------------------------------------------
         public	void Save(StreamWriter sw)

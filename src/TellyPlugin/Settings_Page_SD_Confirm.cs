@@ -86,8 +86,8 @@ namespace TellyPlugin
 		//-------------------------------------------------------------------------
 		void m_OKButton_ButtonClickEvent(int ID)
 		{			
-			FireButtonCloseEvent(TellyTapTypes.OKButton);
 			m_answer = true;
+			FireButtonCloseEvent(TellyTapTypes.OKButton);
 		}
 		//=============================================================================
 		public override void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY) 

@@ -41,9 +41,10 @@ namespace TellyPlugin
 				path,
 				"voicemail.txt");
 	
+			StreamReader sr=null;
 			try
 			{
-				StreamReader sr=new StreamReader(s);
+				sr=new StreamReader(s);
 
 				SkipLines(sr,8);
 				sr.ReadLine();
@@ -71,6 +72,8 @@ namespace TellyPlugin
 			}
 			catch
 			{
+				if (sr!=null)
+					sr.Close();
 				m_listen="1";
 				m_record="2";
 				m_greetings="3";

@@ -130,12 +130,12 @@ static const uint8_t *find_resource(HANDLE h, uint32_t type, const char *typenam
 	return m->data + off;
 }
 
-/* The callers give the buffer's length in bytes less one: the string and its terminator fill it. */
+/* size is the buffer's length in characters: the string, cut to fit, and its terminator fill it. */
 int LoadString(HANDLE h, uint32_t id, WCHAR *buffer, int size)
 {
 	uint32_t len;
 	const uint8_t *block = find_resource(h, 6, NULL, id / 16 + 1, &len);
-	int max = (size + 1) / 2 - 1;
+	int max = size - 1;		/* size counts characters, the terminator among them */
 	if (buffer && max >= 0)
 		buffer[0] = 0;
 	if (!block || !buffer || max < 0)

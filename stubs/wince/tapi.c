@@ -238,7 +238,7 @@ void UnmonitorTapiPhone(HANDLE p) { if (p == (HANDLE)0x5101) phone_hwnd = 0; }
 /* line */
 int lineSetStatusMessages(HANDLE line, uint32_t states, uint32_t addr) { return 0; }
 int lineGetStatusMessages(HANDLE line, uint32_t *states, uint32_t *addr) { *states = 0; *addr = 0; return 0; }
-int lineGetRegisterStatus(HANDLE line, uint32_t *reg) { *reg = 5; return 1; }	/* home; a request id, as cellcore answers */
+int lineGetRegisterStatus(HANDLE line, uint32_t *reg) { *reg = 5; return 0; }	/* home; it is synchronous: zero is success */
 int lineGetEquipmentState(HANDLE line, uint32_t *equip, uint32_t *radio) { *equip = 5; *radio = 2; return 0; }
 int lineSetEquipmentState(HANDLE line, uint32_t state) { return 0; }
 int lineGetRadioPresence(HANDLE line, uint32_t *presence) { *presence = 1; return 0; }

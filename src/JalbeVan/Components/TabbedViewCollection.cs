@@ -356,6 +356,8 @@ namespace JalbeVan
                     m_tabs.RemoveAt(count);
                 }
             }
+            for (int count = 0; count < m_tabs.Count; count++)
+                ((Button)m_tabs[count]).ID = count;     // a tab's ID is its page's index
             RecalcSizes();
         }
 
@@ -380,6 +382,8 @@ namespace JalbeVan
                 {
                 }
             }
+            for (int count = 0; count < m_tabs.Count; count++)
+                ((Button)m_tabs[count]).ID = count;     // a tab's ID is its page's index
         }
 
         /// <summary>

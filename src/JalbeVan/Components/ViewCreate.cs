@@ -118,7 +118,7 @@ namespace JalbeVan
 	    {
 	        get
 	        {
-	            ViewCreate vc = new ViewCreate(m_RenderType, m_StyleType, m_PelrorenPagesManager, m_Coordinates, m_Visible, m_Theme);
+	            ViewCreate vc = new ViewCreate(m_RenderType, m_StyleType, m_PelrorenPagesManager, m_Coordinates, m_Visible, m_Theme, m_name);
 	            return vc;
 	        }
 	    }

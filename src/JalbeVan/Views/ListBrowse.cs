@@ -401,7 +401,7 @@ namespace JalbeVan
 
         public void SetAlphaBarIndexer(Item item)
         {            
-            if (m_navBar != null)
+            if (m_navBar != null && !string.IsNullOrEmpty(item.Name))
             {
                 m_navBar.HostIndexChanged(item.Name.Substring(0,1));
             }

@@ -163,7 +163,7 @@ namespace JalbeVan
 				else if (iDigits <= 10)//1 123 1234567
 					return sStarCode + "(" + number.Substring(0, 3) + ") " + number.Substring(3, 3) + "-" + number.Substring(6, iDigits - 6);
 				else //long number
-					return number;
+					return sStarCode + number;
 			}
 			#endregion fix up each type depending on length
 		}
@@ -265,9 +265,10 @@ namespace JalbeVan
 
 		public override void DecodeItem()
 		{
+			ContactsDb cdb = null;
 			try
 			{
-				ContactsDb cdb = new ContactsDb();
+				cdb = new ContactsDb();
 				ContactDb c = null;
 				if (RecordNumber > cdb.Count)
 				{
@@ -308,6 +309,8 @@ namespace JalbeVan
 			}
 			catch
 			{
+				if (cdb != null)
+					cdb.Dispose();
 				Name = "ERROR";
 			}
 		}

@@ -156,6 +156,7 @@ namespace JalbeVan
 			m_timer = new Timer();
 			m_timer.Interval = 500;
 			m_timer.Tick += new EventHandler(m_timer_Tick);
+			m_timer.Enabled = true;		// the position is checked while media plays
 		}
 
 		public double Duration

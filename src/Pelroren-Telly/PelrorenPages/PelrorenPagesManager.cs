@@ -269,6 +269,11 @@ namespace JalbeVan
             if (DisposingEvent != null)
                 DisposingEvent();
             m_soundThread.DieDieDie();
+            m_heartbeat1.Dispose();
+            m_heartbeat10.Dispose();
+            m_heartbeat25.Dispose();
+            for (int i = 0; i < m_OffscreenBitmaps.Count; i++)
+                ((Win32Bitmap)m_OffscreenBitmaps[i]).Dispose();
         }
 
         public bool Silent
@@ -591,13 +596,12 @@ namespace JalbeVan
             {
                 View vwf = WhichViewHasFocus();
                 View v = vwf;
-                do
+                while (v != null)
                 {
                     if (v.HandleGesture(type, (int)-1, (int)-1, Param1, Param2, (int)-1, (int)-1))
                         return true;
                     v = (View)v.Parent;
                 }
-                while (v != null);
                 return true;
             }
 
@@ -762,6 +766,11 @@ namespace JalbeVan
 
                 BltToDevice(newView, hdcnew, x, y, destWidth, destHeight, x, y);
             }
+            // what the blocks leave at the right and the bottom
+            x = numblocksWide * destWidth;
+            y = numblocksHigh * destHeight;
+            BltToDevice(newView, hdcnew, x, 0, newView.DX - x, newView.DY, x, 0);
+            BltToDevice(newView, hdcnew, 0, y, x, newView.DY - y, 0, y);
             ReleaseOffScreenDC(hdcnew);
         }
 

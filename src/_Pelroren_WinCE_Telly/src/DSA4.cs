@@ -66,9 +66,12 @@ namespace JalbeVan
 			if(m_ThreadState == ThreadStates.Death || m_ThreadState == ThreadStates.Dead)
 				return;
 
-			m_wavesToPlay.Enqueue(wavefn);
-			m_ThreadState = ThreadStates.PlayingQueue;
-			Pause = false;
+			lock(m_wavesToPlay)		// the loop takes them off on its own thread
+			{
+				m_wavesToPlay.Enqueue(wavefn);
+				m_ThreadState = ThreadStates.PlayingQueue;
+				Pause = false;
+			}
 		}
 
 		public void AddWave(bool silent, string wavefn)
@@ -98,9 +101,12 @@ namespace JalbeVan
 			if(m_ThreadState == ThreadStates.Death || m_ThreadState == ThreadStates.Dead)
 				return;
 
-			m_wavesToPlay.Enqueue(wavefn);
-			m_ThreadState = ThreadStates.PlayingQueue;
-			Pause = false;
+			lock(m_wavesToPlay)		// the loop takes them off on its own thread
+			{
+				m_wavesToPlay.Enqueue(wavefn);
+				m_ThreadState = ThreadStates.PlayingQueue;
+				Pause = false;
+			}
 		}
 
 		public void ClearWaves()
@@ -109,9 +115,12 @@ namespace JalbeVan
 			if(m_ThreadState == ThreadStates.Death || m_ThreadState == ThreadStates.Dead)
 				return;
 
-			m_wavesToPlay.Clear();
-			m_ThreadState = ThreadStates.DoNothing;
-			Pause = true;
+			lock(m_wavesToPlay)
+			{
+				m_wavesToPlay.Clear();
+				m_ThreadState = ThreadStates.DoNothing;
+				Pause = true;
+			}
 		}
 
 		public void DieDieDie()
@@ -143,11 +152,21 @@ namespace JalbeVan
 						Pause = true;
 						break;
 					case ThreadStates.PlayingQueue:
-						PlayWave((string)m_wavesToPlay.Dequeue());
-						if(m_wavesToPlay.Count == 0)
+						string wave = null;
+						lock(m_wavesToPlay)		// cleared meanwhile: nothing to play
 						{
-							m_ThreadState = ThreadStates.DoNothing;
-							Pause = true;
+							if(m_wavesToPlay.Count > 0)
+								wave = (string)m_wavesToPlay.Dequeue();
+						}
+						if(wave != null)
+							PlayWave(wave);
+						lock(m_wavesToPlay)		// a wave queued while this one played is played next
+						{
+							if(m_wavesToPlay.Count == 0)
+							{
+								m_ThreadState = ThreadStates.DoNothing;
+								Pause = true;
+							}
 						}
 						break;
 					default:
@@ -192,16 +211,19 @@ namespace JalbeVan
 				return;
 			}
 			MaxLen = -MaxLen;
-			int len = m_wavesToPlay.Count;
-			if(len > 3)
+			lock(m_wavesToPlay)
 			{
-				len = len % 3;
-				Queue tq = new Queue();
-				for(int i =0; i < len; i++)
-					tq.Enqueue(m_wavesToPlay.Dequeue());
-				m_wavesToPlay.Clear();
-				while(tq.Count > 0)
-					m_wavesToPlay.Enqueue(tq.Dequeue());
+				int len = m_wavesToPlay.Count;
+				if(len > MaxLen)
+				{
+					len = MaxLen;
+					Queue tq = new Queue();
+					for(int i =0; i < len; i++)
+						tq.Enqueue(m_wavesToPlay.Dequeue());
+					m_wavesToPlay.Clear();
+					while(tq.Count > 0)
+						m_wavesToPlay.Enqueue(tq.Dequeue());
+				}
 			}
 			
 		}
@@ -248,8 +270,8 @@ namespace JalbeVan
 
 			// Never walk off the write end of the queue.
 			MassageQueue(MaxLen);
-			if(MaxLen != 0 && len > MaxLen)
-				len = MaxLen;
+			if(MaxLen != 0 && len > Math.Abs(MaxLen))		// negative: the queue is trimmed, the name is cut all the same
+				len = Math.Abs(MaxLen);
 
 			for(i = 0; i < len; i++)
 			{

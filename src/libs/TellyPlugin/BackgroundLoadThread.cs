@@ -34,9 +34,18 @@ namespace TellyPlugin
 		public void DoThread()
 		{
 			ContactsDb db	= new ContactsDb();
-			IntPtr Oid		= db[db.Count/2].Oid;
-			ContactDb dbc	= db[Oid];
-			db.Dispose();
+			try
+			{
+				if (db.Count > 0)		// an empty store has nothing to warm up
+				{
+					IntPtr Oid		= db[db.Count/2].Oid;
+					ContactDb dbc	= db[Oid];
+				}
+			}
+			finally
+			{
+				db.Dispose();
+			}
 		}
 		
 	}

@@ -231,9 +231,10 @@ namespace TellyPlugin
 
 		private void m_browser_SelChangedViaScrollEvent(Item item)
 		{
-			if(m_currentContact != null)
+			if(m_currentContact != null && !String.IsNullOrEmpty(item.Name))		// a contact may have no name
 			{
-				if(m_currentContact.Name.Substring(0,1).ToUpper() != item.Name.Substring(0,1).ToUpper())
+				string current = String.IsNullOrEmpty(m_currentContact.Name) ? "" : m_currentContact.Name.Substring(0,1);
+				if(current.ToUpper() != item.Name.Substring(0,1).ToUpper())
 					SayName(item.Name.Substring(0,1));
 			}
 		}
@@ -250,7 +251,7 @@ namespace TellyPlugin
 
 		private void SayName(string name)
 		{
-			if(SayHintEvent != null)
+			if(SayHintEvent != null && name != null)
 			{
 				m_hintString.Clear();
 				for(int i = 0; i < name.Length; i++)

@@ -42,8 +42,9 @@ namespace JalbeVan
 				ArrayList pages = (ArrayList)ViewArray[pane];
 				for (int i = 0; i < pages.Count; i++)
 				{
-					View page = (View)pages[i];
-					page.Visible = false;
+					View page = pages[i] as View;		// a page held as an ID is built when it is shown
+					if (page != null)
+						page.Visible = false;
 				}
 				m_currentViews.Add(0);
 				m_rectArray.Add(new Rectangle(0, 0, 0, 0));
@@ -141,15 +142,17 @@ namespace JalbeVan
 						if (i == (int)m_currentViews[whichPane])
 						{
 							if (i != 0)
-								SetCurrentView(0);
+								SetCurrentView(whichPane, 0);
 							else
-								SetCurrentView(1);
+								SetCurrentView(whichPane, 1);
 						}
 						pages.RemoveAt(i);
+						if (i < (int)m_currentViews[whichPane])
+							m_currentViews[whichPane] = (int)m_currentViews[whichPane] - 1;
 						break;
 					}
 				}
-				catch
+				catch (InvalidCastException)		// a page held as a view
 				{
 				}
 			}
@@ -168,11 +171,13 @@ namespace JalbeVan
 					if (i == (int)m_currentViews[whichPane])
 					{
 						if (i != 0)
-							SetCurrentView(0);
+							SetCurrentView(whichPane, 0);
 						else
-							SetCurrentView(1);
+							SetCurrentView(whichPane, 1);
 					}
 					pages.RemoveAt(i);
+					if (i < (int)m_currentViews[whichPane])
+						m_currentViews[whichPane] = (int)m_currentViews[whichPane] - 1;
 					return;
 				}
 			}
@@ -253,8 +258,8 @@ namespace JalbeVan
 		public void SetCurrentViewWithMosaicTransition(int viewnumber)
 		{
 			ArrayList pages = (ArrayList)m_viewArray[0];
-			View oldView = (View)pages[(int)m_currentViews[0]];
-			View newView = (View)pages[viewnumber];
+			View oldView = PageAt(pages, (int)m_currentViews[0]);
+			View newView = PageAt(pages, viewnumber);
 			if (oldView == newView)
 				return;
 

@@ -187,12 +187,12 @@ namespace TellyPlugin
 			if(selected)
 			{
 				gdi.Font = m_phonenumberTypeFontSelected;
-				gdi.TextColor = m_phonenumberColorSelected;
+				gdi.TextColor = m_phonenumberTypeColorSelected;
 			}
 			else
 			{
 				gdi.Font = m_phonenumberTypeFont;
-				gdi.TextColor = m_phonenumberColor;
+				gdi.TextColor = m_phonenumberTypeColor;
 			}
 			gdi.DrawText(((SpeedDialAlternateNumbers)item).NumberType,rname,WinCE.Win32.DT.VCENTER);
 

@@ -139,7 +139,7 @@ namespace JalbeVan
 
 		private char LowerChar(char c)
 		{
-			if (c <= 'Z')
+			if (c >= 'A' && c <= 'Z')
 			{
 				c+=(char)32;
 			}
@@ -246,7 +246,9 @@ namespace JalbeVan
 			    found = true;
 				for (Int32 i=0; i < tempColl.Count && found!=false; i++)
 				{
-				    if (((Item)tempColl[i]).Name.Substring(0,nameLength) == searchName.Substring(0,nameLength) )
+				    string label = ((Item)tempColl[i]).Name;		// as the indexers spell it: upper, then lower case
+				    if (label.Length >= nameLength && searchName.Length >= nameLength
+						&& String.Compare(label.Substring(0,nameLength), searchName.Substring(0,nameLength), true) == 0)
 					{
 					    found = false;
 						selLocation.Add(i);

@@ -136,6 +136,7 @@ namespace JalbeVan
 	    Win32.DeleteDC(memDcM);
 	    Win32.DeleteObject(mask);
 	    Win32.DeleteObject(mask2);
+	    Win32.DeleteObject(tmpbrush);
 	    Win32.ReleaseDC(hwnd,screen);
 
 	    return saveImage;
@@ -270,6 +271,7 @@ namespace JalbeVan
 				m_hBmp = IntPtr.Zero;
 				m_dx = -1;
 				m_dy = -1;
+				FreeLibrary(hLib);
 			}
 
 	    }
@@ -715,7 +717,7 @@ public void StretchBlt(IntPtr dstDC, int destx, int desty, int srcx, int srcy, i
     }
     else
     {
-	this.Fill(m_usecolorinstead,srcx,srcy,dxdest,dydest);
+	Fill(dstDC,m_usecolorinstead,destx,desty,dxdest,dydest);		// the placeholder goes where the bitmap would
     }
 }
 
@@ -743,7 +745,7 @@ public void StretchBlt(IntPtr dstDC, int destx, int desty, int srcx, int srcy, i
 	    }
 	    else
 	    {
-		this.Fill(m_usecolorinstead,srcx,srcy,dx,dy);
+		Fill(hDCDest,m_usecolorinstead,destx,desty,dx,dy);		// the placeholder goes where the bitmap would
 	    }
 	}
     }

@@ -26,7 +26,8 @@ namespace WinCE.Database
 		}
 		public void UpdateIncoming()
 		{
-			m_db.MoveFirst();
+			if (!m_db.MoveFirst())
+				return;		// no call to update
 			IntPtr oid = m_db.RecordId;
 			m_db.WriteProperty(oid, m_typeId, (int)ECallType.Incoming);
 		}

@@ -271,7 +271,8 @@ namespace WinCE.Database
 		{
 			get
 			{
-				m_db.FindRecord(oid);
+				if (!m_db.FindRecord(oid))
+					return null;		// no such contact: not the one the cursor was on
 				return new ContactDb(m_db, m_db.RecordId);
 			}
 		}

@@ -284,10 +284,11 @@ namespace WinCE.Database
 			
 			CePropVal pval = new CePropVal(propId, (int)ptr);
 			IntPtr ret = CeWriteRecordProps(m_db, oid, 1, pval);
+			int error = Marshal.GetLastWin32Error();
+			Win32.LocalFree(ptr);
 
 			if (ret == IntPtr.Zero)
-				throw new Win32Exception(Marshal.GetLastWin32Error());
-			Win32.LocalFree(ptr);
+				throw new Win32Exception(error);
 		}
 		bool Read()
 		{
@@ -314,7 +315,7 @@ namespace WinCE.Database
 				Marshal.PtrToStructure(ptr, val);
 				CeDbProperty prop = new CeDbProperty();
 				prop.id = val.propid;
-				prop.val = val.Value;
+				prop.val = (val.wFlags & EPropFlag.NotFound) != 0 ? null : val.Value;		// the record lacks it
 				m_props[i] = prop;
 			}
 			return true;

@@ -264,6 +264,7 @@ namespace TapiLib
 		[DllImport("coredll")]
 		private static extern int lineGetStatusMessages(IntPtr hLine, out ELineDevState lineState, out int addressState);
 
+		[StructLayout(LayoutKind.Sequential)]
 		private class LineDevStatus
 		{
 			public uint dwTotalSize;
@@ -401,7 +402,7 @@ namespace TapiLib
 			{
 				ECellRegistration registration;
 				int ret = lineGetRegisterStatus(m_hline, out registration);
-				if (ret <= 0)
+				if (ret < 0)		// zero is success, an error is negative
 					return false;
 				return registration >= ECellRegistration.RoamHome;
 			}
@@ -426,6 +427,8 @@ namespace TapiLib
 		{
 			UnmonitorTapi(m_tapi);
 			m_tapi = IntPtr.Zero;
+			m_phone.VolumeChanged -= new EventHandler(m_phone_VolumeChanged);
+			m_phone.Close();		// the phone device the constructor opened
 		}
 
 		public PhoneCall Conference

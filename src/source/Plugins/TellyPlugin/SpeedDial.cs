@@ -84,6 +84,7 @@ namespace TellyPlugin
 		public SpeedDialEntry(string name, Contact c, ItemCollection parent):base(name)
 		{
 			m_contact = c;
+			m_parent = parent;
 			m_numberType =  (int)c.CurrentNumberType;
 			m_valid = true;
 
@@ -216,6 +217,7 @@ namespace TellyPlugin
 					return true;
 				}
 			}
+			m_valid = true;		// a contact was found: the entry is valid again
 			
 			Name = HumanizedName(m_contact);
 			m_fileAs = m_contact.Name;

@@ -223,7 +223,7 @@ namespace JalbeVan
 
         private int CorrectIndex(int index)
         {
-            if (m_items==null){
+            if (m_items==null || m_items.Count==0){     // no item for any index
                 return -1;
             }
             while(index<0){
@@ -855,7 +855,7 @@ namespace JalbeVan
                 if (pos > DY){
                     showing=false;
                 }
-                if (pos==m_topIndex)
+                if (index==m_topIndex)      // wrapped round to the top: the selection is not showing
                     showing=false;
 
             }while(showing);
@@ -1257,16 +1257,29 @@ namespace JalbeVan
                 m_lbi.StopThread=false;
                 m_remainder=remainder;
             }
+            delegate void ScrollDelegate(int delta,bool showHint);
+
+            // the list is the UI thread's: each step of the spin is taken there, between its own gestures
+            void Scroll(int delta,bool showHint)
+            {
+                m_lbi.PelrorenPagesManager.MainForm.Invoke(new ScrollDelegate(m_lbi.Scroll),new object[]{delta,showHint});
+            }
+
+            void Stop()
+            {
+                m_lbi.StopThread=true;
+            }
+
             public void DoThread()
             {
                 int sofar=1;
                 if (m_startSlow== false){
                     sofar=m_FirstScrollPixels;
                 }
-                m_lbi.Scroll(m_remainder * m_multiplier,m_remainder!=1);
+                Scroll(m_remainder * m_multiplier,m_remainder!=1);
                 while(sofar>0 && m_lbi.StopThread == false)
                 {
-                    m_lbi.Scroll(sofar*m_multiplier,sofar!=1);
+                    Scroll(sofar*m_multiplier,sofar!=1);
 
                     if (m_startSlow){
                         sofar++;
@@ -1278,7 +1291,7 @@ namespace JalbeVan
                         sofar--;
                     }
                 }
-                m_lbi.StopThread=true;
+                m_lbi.PelrorenPagesManager.MainForm.Invoke(new System.Windows.Forms.MethodInvoker(Stop));
                 m_lbi.ThreadDone();
 
             }
