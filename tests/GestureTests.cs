@@ -13,6 +13,7 @@ namespace Tests
 			public void Down(int x, int y) { OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
 			public void Move(int x, int y) { OnMouseMove(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
 			public void Up(int x, int y) { Thread.Sleep(40); OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }
+			public void Bounce(int x, int y) { OnMouseUp(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0)); }		// within the debounce
 		}
 
 		[Test]
@@ -33,6 +34,13 @@ namespace Tests
 				for (int i = 0; i < 10; i++)
 					core.GestureTimerTick(null, null);
 				Assert.Contains(GestureTypes.PUSHANDHOLD, seen);
+
+				seen.Clear();
+				pad.Down(100, 100);
+				pad.Bounce(100, 100);		// the stylus is lifted at once: nothing is held
+				for (int i = 0; i < 10; i++)
+					core.GestureTimerTick(null, null);
+				Assert.IsFalse(seen.Contains(GestureTypes.PUSHANDHOLD));
 
 				seen.Clear();
 				pad.Down(200, 100);

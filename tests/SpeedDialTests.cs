@@ -94,8 +94,8 @@ namespace Tests
 			Device.Fresh();
 			using (MellaTo.MellaTo app = Device.Start())
 			{
-				File.WriteAllText(SpeedDialFile, "1\n1\nFriends\n2\n65538\nBob Baker\n206-555-0112\n0\n2\n206-555-0112\u00000\n206-555-0111\u00001\n"
-					+ "99999\nGone Person\n555-0000\n1\n0\n");
+				File.WriteAllText(SpeedDialFile, "1\n1\nFriends\n3\n65538\nBob Baker\n206-555-0112\n0\n2\n206-555-0112\u00000\n206-555-0111\u00001\n"
+					+ "99999\nGone Person\n555-0000\n1\n0\n" + "?\nAnn Adams\n206-555-0102\n2\n0\n");
 				SpeedDialLists lists;
 				using (StreamReader sr = new StreamReader(SpeedDialFile))
 					lists = new SpeedDialLists(sr);
@@ -117,6 +117,7 @@ namespace Tests
 				Assert.AreEqual("65538", lines[4].Trim());
 				Assert.AreEqual("206-555-0112\u00000", lines[9].Trim());
 				Assert.AreEqual("?", lines[11].Trim());		// Gone Person: no such contact
+				Assert.AreEqual("65537", lines[16].Trim());		// Ann Adams, marked before, is found again
 			}
 		}
 	}

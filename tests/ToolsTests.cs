@@ -24,13 +24,13 @@ namespace Tests
 		public void ThemeChooser_ListsTheThemesAndSwitchesToThePickedOne()
 		{
 			Device.Fresh();
-			// a second theme: the standard one under another name
+			// a second theme: the standard one under another name, in a file named otherwise
 			byte[] dll = File.ReadAllBytes(Path.Combine(Bin, "themes", "standard.dll"));
 			byte[] from = Encoding.Unicode.GetBytes("standard"), to = Encoding.Unicode.GetBytes("midnight");
 			for (int i = 0; i + from.Length <= dll.Length; i++)
 				if (dll[i] == from[0] && Encoding.Unicode.GetString(dll, i, from.Length) == "standard")
 					Array.Copy(to, 0, dll, i, to.Length);
-			string second = Path.Combine(Bin, "themes", "midnight.dll"), notATheme = Path.Combine(Bin, "themes", "engine.dll");
+			string second = Path.Combine(Bin, "themes", "night.dll"), notATheme = Path.Combine(Bin, "themes", "engine.dll");
 			File.WriteAllBytes(second, dll);
 			File.Copy(Path.Combine(Bin, "jalbevantheme.dll"), notATheme, true);		// a DLL without the theme type
 			try
@@ -45,7 +45,7 @@ namespace Tests
 					int height = ((Item)themes[0]).ItemHeight(2, chooser.Theme);
 					Device.Tap(app, 60, 47 + index * height + height / 2);
 					Device.Tap(app, 60, 47 + index * height + height / 2);
-					StringAssert.EndsWith("midnight.dll", File.ReadAllText(Path.Combine(Bin, "theme.txt")).Trim());
+					Assert.AreEqual(second, File.ReadAllText(Path.Combine(Bin, "theme.txt")).Trim());
 					Assert.AreEqual(second, Device.Find<TellyApp>(app).TellyTheme.ThemeDLL);
 				}
 			}
@@ -101,6 +101,21 @@ namespace Tests
 				Device.Tap(app, 172, 100);
 				Assert.IsFalse(keyguard.Locked);
 				Assert.IsNull(Device.Field<JalbeVan.View>(Device.Find<TellyApp>(app), "m_dialogView"));
+				Assert.IsInstanceOf<CallHistoryScreen>(Device.Field<TabbedViewCollection>(Device.Find<TellyApp>(app), "m_tabbedViewCollection").CurrentView);
+
+				// with the contacts tab hidden, the call history's tab is the second
+				Device.Tap(app, 225, 32);		// gears
+				Device.Tap(app, 20, 71);		// Contact Browser: off
+				Device.Tap(app, 178, 278);		// Exit
+				Device.Network("ring 425-555-0198");
+				Device.Run(1000);
+				Device.Network("hangup");
+				Device.Run(1000);
+				Device.Tap(app, 225, 32);
+				Device.Tap(app, 62, 273);		// KeyGuard
+				Device.Tap(app, 64, 100);
+				Device.Tap(app, 118, 100);
+				Device.Tap(app, 172, 100);
 				Assert.IsInstanceOf<CallHistoryScreen>(Device.Field<TabbedViewCollection>(Device.Find<TellyApp>(app), "m_tabbedViewCollection").CurrentView);
 			}
 		}
