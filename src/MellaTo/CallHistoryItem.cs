@@ -158,7 +158,7 @@ namespace TellyPlugin
             gdi.DrawText(((CallHistoryEntry)item).Number, rd, DT.TOP);
 
             // Draw the call time
-            rd.Width = r.X + r.Width - 15;
+            rd.Width = r.Width - 15;
             rd.X = r.X + 10;
             gdi.Font = m_phonenumberTypeFont;
             if (selected)
