@@ -36,6 +36,11 @@ namespace Tests
 		public static void Fresh()
 		{
 			Stop();
+			// what the last program held is let go and finalized now, before the device's reset frees its database
+			// handles, so that no late finalizer closes a handle of the next program's under the same number
+			typeof(TellyPlugin.TellyApp).GetField("m_contacts", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
 			wince_reset();
 			foreach (string name in new string[] { "m_Capture", "m_Focus" })		// a new process starts with no view holding the pen
 				typeof(View).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
