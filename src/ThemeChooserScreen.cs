@@ -134,8 +134,7 @@ namespace TellyPlugin
 				sw.WriteLine(filename);
 				sw.Close();
 				
-				string strFullDllName=filename;
-				PelrorenPagesManager.NewTheme(strFullDllName);
+				PelrorenPagesManager.NewTheme(filename);
 			}
 		}
 	}

@@ -356,8 +356,7 @@ namespace JalbeVan
                     m_tabs.RemoveAt(count);
                 }
             }
-            for (int count = 0; count < m_tabs.Count; count++)
-                ((Button)m_tabs[count]).ID = count;     // a tab's ID is its page's index
+            RenumberTabs();
             RecalcSizes();
         }
 
@@ -382,8 +381,14 @@ namespace JalbeVan
                 {
                 }
             }
+            RenumberTabs();
+        }
+
+        // a tab's ID is its page's index, which a removed page changes for the pages after it
+        private void RenumberTabs()
+        {
             for (int count = 0; count < m_tabs.Count; count++)
-                ((Button)m_tabs[count]).ID = count;     // a tab's ID is its page's index
+                ((Button)m_tabs[count]).ID = count;
         }
 
         /// <summary>
