@@ -33,73 +33,73 @@ namespace JalbeVan
 			// Init Resources
 			m_themeElements = new ArrayList();
 			ResLoader rl = new ResLoader(srm.FullDir("jalbevantheme.dll"));
-			Size s = rl.GetSize(0);
-			m_masterBitmap = rl.GetBitmap(1, srm.hWnd, 0, 0, s.Width, s.Height, 255, 0, 255);
-			AddBitmapToCache(rl, m_masterBitmap, 2);
-			AddBitmapToCache(rl, m_masterBitmap, 3);
-			AddBitmapToCache(rl, m_masterBitmap, 4);
-			AddBitmapToCache(rl, m_masterBitmap, 5);
-			AddBitmapToCache(rl, m_masterBitmap, 8);
-			AddBitmapToCache(rl, m_masterBitmap, 7);
-			AddBitmapToCache(rl, m_masterBitmap, 6);
-			AddBitmapToCache(rl, m_masterBitmap, 11);
-			AddBitmapToCache(rl, m_masterBitmap, 10);
-			AddBitmapToCache(rl, m_masterBitmap, 9);
-			AddBitmapToCache(rl, m_masterBitmap, 12);
-			AddBitmapToCache(rl, m_masterBitmap, 13);
-			AddBitmapToCache(rl, m_masterBitmap, 14);
-			AddBitmapToCache(rl, m_masterBitmap, 15);
-			AddBitmapToCache(rl, m_masterBitmap, 16);
-			AddBitmapToCache(rl, m_masterBitmap, 17);
-			AddBitmapToCache(rl, m_masterBitmap, 18);
-			AddBitmapToCache(rl, m_masterBitmap, 19);
-			AddBitmapToCache(rl, m_masterBitmap, 20);
-			AddBitmapToCache(rl, m_masterBitmap, 21);
-			AddBitmapToCache(rl, m_masterBitmap, 26);
-			AddBitmapToCache(rl, m_masterBitmap, 22);
-			AddBitmapToCache(rl, m_masterBitmap, 23);
-			AddBitmapToCache(rl, m_masterBitmap, 24);
-			AddBitmapToCache(rl, m_masterBitmap, 25);
-			AddBitmapToCache(rl, m_masterBitmap, 27);
-			AddBitmapToCache(rl, m_masterBitmap, 28);
+			Size s = rl.GetSize((int)PelrorenSizes.MasterBitmapSize);
+			m_masterBitmap = rl.GetBitmap((int)PelrorenBitmaps.JalbeVanBitmap, srm.hWnd, 0, 0, s.Width, s.Height, 255, 0, 255);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.Background);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.VertScrollBar);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.AlphabarTabRight);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.AlphabarTabLeft);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.PageUpButtonHot);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.PageUpButtonGrey);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.PageUpButton);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.PageDownButtonHot);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.PageDownButtonGrey);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.PageDownButton);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.ChooserExpandButton);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.ChooserCollapseButton);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.RightCaret);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.LeftCaret);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.MultiPageBar);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.MultiPageBarSel);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.ButtonUp);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.ButtonDown);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.CheckboxClear);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.CheckboxChecked);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.CheckboxGrayed);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.BackButton);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.ExpandButton);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.FolderClosed);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.FolderOpen);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.HelpButton);
+			AddBitmapToCache(rl, m_masterBitmap, (int)PelrorenSubBitmaps.HelpButtonPressed);
 
 			ThemeElementCreate tec = new ThemeElementCreate(this, hwnd);
 
 			// menu_icon
-			tec.RenderType = 1;
+			tec.RenderType = (int)RenderTypes.Default;
 			tec.DrawBackgroundBitmap = true;
 			tec.DrawBackground = false;
-			tec.idBackground = 2;
-			tec.idBackgroundSelected = 2;
+			tec.idBackground = (int)PelrorenSubBitmaps.Background;
+			tec.idBackgroundSelected = (int)PelrorenSubBitmaps.Background;
 			tec.BackgroundFileName = null;
 			this.AddElement(new ThemeElement(tec));
 			tec.FontSelectedStyle = FontStyle.Bold;			
 
 			// menu_text
-			tec.RenderType = 2;
+			tec.RenderType = (int)RenderTypes.ListBrowse;
 			tec.BackgroundFileName = null;
 			tec.idBackground = -1;
 			this.AddElement(new ThemeElement(tec));
 
 			// off_state
-			tec.RenderType = 6;
+			tec.RenderType = (int)RenderTypes.ChooserCaption;
 			tec.DrawBackground = false;
-			tec.idBackground = 2;
+			tec.idBackground = (int)PelrorenSubBitmaps.Background;
 			this.AddElement(new ThemeElement(tec));
 
 			// noicon_state
-			tec.RenderType = 7;
+			tec.RenderType = (int)RenderTypes.ChooserItem;
 			tec.DrawBackground = true;
 			tec.BackgroundFileName = null;
 			tec.idBackground = -1;
 			this.AddElement(new ThemeElement(tec));
 		
 			// icon_state
-			tec.RenderType = 8;
+			tec.RenderType = (int)RenderTypes.MultiPage;
 			this.AddElement(new ThemeElement(tec));
 
 			// cal_page
-			tec.RenderType = 9;
+			tec.RenderType = (int)RenderTypes.VertScrollListBrowse;
 			tec.ForeNormal = Color.Yellow;
 			tec.BackNormal = Color.Black;
 			tec.ForeSelected = Color.White;
@@ -107,7 +107,7 @@ namespace JalbeVan
 			this.AddElement(new ThemeElement(tec));
 
 			// clock_text
-			tec.RenderType = 5;
+			tec.RenderType = (int)RenderTypes.TreeBrowse;
 			tec.ForeNormal = Color.Black;
 			tec.BackNormal = Color.White;
 			tec.ForeSelected = Color.White;
@@ -117,7 +117,7 @@ namespace JalbeVan
 			this.AddElement(new ThemeElement(tec));
 
 			// cal_button
-			tec.RenderType = 10;
+			tec.RenderType = (int)RenderTypes.VertScrollTreeView;
 			tec.ForeNormal = Color.Yellow;
 			tec.BackNormal = Color.Blue;
 			tec.ForeSelected = Color.Yellow;
@@ -127,7 +127,7 @@ namespace JalbeVan
 			this.AddElement(new ThemeElement(tec));
 
 			// hint_box
-			tec.RenderType = 11;
+			tec.RenderType = (int)RenderTypes.HintBox;
 			tec.BackNormal = Color.White;
 			tec.FontNormalFamily = "Frutgier Lino";
 			tec.FontNormalSize = 72;
@@ -141,61 +141,61 @@ namespace JalbeVan
 			tec.FontNormalFamily = "Tahoma";
 			
 			// header_text
-			tec.RenderType = 3;
+			tec.RenderType = (int)RenderTypes.ListBrowseCaretL;
 			tec.BackNormal = Color.Black;
 			tec.Width = -1; // -1 Means use width of the bitmap as the width of the element
 			tec.Height = -1; // -1 Means use height of the bitmap as the height of the element
-			tec.idBackground = 15;
+			tec.idBackground = (int)PelrorenSubBitmaps.LeftCaret;
 			this.AddElement(new ThemeElement(tec));
 
 			// footer_text
-			tec.RenderType = 4;
-			tec.idBackground = 14;
+			tec.RenderType = (int)RenderTypes.ListBrowseCaretR;
+			tec.idBackground = (int)PelrorenSubBitmaps.RightCaret;
 			this.AddElement(new ThemeElement(tec));
 
 			// header
-			tec.RenderType = 12;
-			tec.idBackground = 16;
+			tec.RenderType = (int)RenderTypes.MultiPageBar;
+			tec.idBackground = (int)PelrorenSubBitmaps.MultiPageBar;
 			this.AddElement(new ThemeElement(tec));
 		
 			// footer
-			tec.RenderType = 13;
-			tec.idBackground = 17;
+			tec.RenderType = (int)RenderTypes.MultiPageBarSel;
+			tec.idBackground = (int)PelrorenSubBitmaps.MultiPageBarSel;
 			this.AddElement(new ThemeElement(tec));
 
 			// names_page
-			tec.RenderType = 14;
-			tec.idBackground = 3;
+			tec.RenderType = (int)RenderTypes.VertScrollBar;
+			tec.idBackground = (int)PelrorenSubBitmaps.VertScrollBar;
 			this.AddElement(new ThemeElement(tec));
 																	
 			// names_button
 			// up/down-arrow scrollable specific.
-			tec.RenderType = 16;
-			tec.idBackground = 9;
-			tec.idBackgroundSelected = 10;
+			tec.RenderType = (int)RenderTypes.VertScrollPageDown;
+			tec.idBackground = (int)PelrorenSubBitmaps.PageDownButton;
+			tec.idBackgroundSelected = (int)PelrorenSubBitmaps.PageDownButtonGrey;
 			this.AddElement(new ThemeElement(tec));
 
 			// names_name
-			tec.RenderType = 18;
-			tec.idBackground = 11;
+			tec.RenderType = (int)RenderTypes.VertScrollPageDownPressed;
+			tec.idBackground = (int)PelrorenSubBitmaps.PageDownButtonHot;
 			tec.idBackgroundSelected = -1;
 			this.AddElement(new ThemeElement(tec));
 
 			// hints_button
 			// left/right-arrow specific.
-			tec.RenderType = 15;
-			tec.idBackground = 6;
-			tec.idBackgroundSelected = 7;
+			tec.RenderType = (int)RenderTypes.VertScrollPageUp;
+			tec.idBackground = (int)PelrorenSubBitmaps.PageUpButton;
+			tec.idBackgroundSelected = (int)PelrorenSubBitmaps.PageUpButtonGrey;
 			this.AddElement(new ThemeElement(tec));
 
 			// hints_name
-			tec.RenderType = 17;
-			tec.idBackground = 8;
+			tec.RenderType = (int)RenderTypes.VertScrollPageUpPressed;
+			tec.idBackground = (int)PelrorenSubBitmaps.PageUpButtonHot;
 			tec.idBackgroundSelected = -1;
 			this.AddElement(new ThemeElement(tec));
 
 			// help_text
-			tec.RenderType = 19;
+			tec.RenderType = (int)RenderTypes.AlphaBar;
 			tec.ForeNormal = Color.White;
 			tec.BackNormal = Color.Black;
 			tec.ForeSelected = Color.White;
@@ -205,7 +205,7 @@ namespace JalbeVan
 			// Close_button
 			WinCE.FontGdi fg = (WinCE.FontGdi)FontCache.CreateFont("Tahoma",8,FontStyle.Regular);
 
-			this.AddElement(new ButtonThemeElement(27,28,-1,fg,Color.White, "", 22,-1,0,0,-1,-1));
+			this.AddElement(new ButtonThemeElement((int)PelrorenSubBitmaps.HelpButton,(int)PelrorenSubBitmaps.HelpButtonPressed,-1,fg,Color.White, "", (int)RenderTypes.HelpButton,(int)PelrorenTapTypes.HelpButton,0,0,-1,-1));
 
 			rl.Dispose();
 
