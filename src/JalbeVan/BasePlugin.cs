@@ -152,7 +152,7 @@ namespace JalbeVan
             FireRefreshChooserListEvent();
         }
 
-        public virtual void Unload(ChooserItem m_chooseritem)
+        public virtual void Unload(ChooserItem chooserItem)
         {
         }
 

@@ -16,7 +16,7 @@ namespace JalbeVan
 		private int m_tickCount;
 		private int m_lastSpeed;
 		private int m_mouseSensitivity;
-		private int m_timeSensitivty;
+		private int m_timeSensitivity;
 		private bool m_enabled;
 		private Control m_host;
 		private Timer m_timer;
@@ -45,8 +45,8 @@ namespace JalbeVan
 		
 		public int TimeSensitivity
 		{
-			get{return m_timeSensitivty;}
-			set{m_timeSensitivty = value;}
+			get{return m_timeSensitivity;}
+			set{m_timeSensitivity = value;}
 		}
 		
 		public bool Enabled

@@ -215,10 +215,10 @@ namespace JalbeVan
 
         public override void OnLosingVisibility()
         {
-            if (m_dave != (IntPtr)0){
-                PelrorenPagesManager.ReleaseOffScreenDC(m_dave);
+            if (m_downDC != IntPtr.Zero){
+                PelrorenPagesManager.ReleaseOffScreenDC(m_downDC);
             }
-            m_dave=(IntPtr)0;
+            m_downDC=IntPtr.Zero;
         }
 
         private int CorrectIndex(int index)
@@ -257,7 +257,6 @@ namespace JalbeVan
                 m_showHint=false;
                 if (value){
                     m_snappingToCenter=false;
-                    ActionToTakeWhenThreadStops act=m_threadStopAction;
                     HighlightCenterSelection();
                 }
                 Refresh();
@@ -283,9 +282,9 @@ namespace JalbeVan
                 }
             }
             // its been resized so dump the down bitmap
-            if (m_dave != (IntPtr)0){
-                PelrorenPagesManager.ReleaseOffScreenDC(m_dave);
-                m_dave=(IntPtr)0;
+            if (m_downDC != IntPtr.Zero){
+                PelrorenPagesManager.ReleaseOffScreenDC(m_downDC);
+                m_downDC=IntPtr.Zero;
             }
         }
 
@@ -305,7 +304,7 @@ namespace JalbeVan
             m_backgroundPixeloffset=0;
             repaintcount=0;
             m_lastCalculatedTappedIndex=0;
-            m_dave=(IntPtr)0;
+            m_downDC=IntPtr.Zero;
             m_textWhenEmpty="";
             if (vc.RenderType==(int)RenderTypes.TreeBrowse){
                 m_renderType=(int)RenderTypes.ListBrowse;
@@ -318,7 +317,7 @@ namespace JalbeVan
             m_timer.Tick+= new EventHandler(m_timer_Tick);
             m_items=items;
             m_itemHeight=-1;
-            m_ria=new RenderItemArgs(null,(IntPtr)0,new Rectangle(0,0,0,0),false,null,CurrentTapType,false);
+            m_ria=new RenderItemArgs(null,IntPtr.Zero,new Rectangle(0,0,0,0),false,null,CurrentTapType,false);
 
             m_itemImages = new ItemImages();
 
@@ -883,7 +882,7 @@ namespace JalbeVan
 
         int m_lastCalculatedTappedIndex;
 
-        IntPtr m_dave;
+        IntPtr m_downDC;
 
         public int SelectedIndex
         {
@@ -902,7 +901,6 @@ namespace JalbeVan
                         value = m_items.Count-1;
                     }
                     value=MakeGoodIndex(value);
-                    string name=((Item)m_items[value]).Name;
                 }
                 m_selectedIndex=value;
                 m_displaySelectedIndex=m_selectedIndex;
@@ -1011,13 +1009,13 @@ namespace JalbeVan
             }
             m_itemImages.ClearDrawnFlags();
             if (m_items != null && m_items.Count != 0)            {
-                if (m_dave == (IntPtr)0){
-                    m_dave=PelrorenPagesManager.GetOffScreenDC(ClipRect.Width,ClipRect.Height+AboveTopItemHeight+BelowBottomItemHeight,"m_dave: "+m_items.Name);
+                if (m_downDC == IntPtr.Zero){
+                    m_downDC=PelrorenPagesManager.GetOffScreenDC(ClipRect.Width,ClipRect.Height+AboveTopItemHeight+BelowBottomItemHeight,"m_downDC: "+m_items.Name);
                 }
             }
             else{
-                if (m_dave == (IntPtr)0){
-                    m_dave=PelrorenPagesManager.GetOffScreenDC(ClipRect.Width,ClipRect.Height,"m_dave: empty");
+                if (m_downDC == IntPtr.Zero){
+                    m_downDC=PelrorenPagesManager.GetOffScreenDC(ClipRect.Width,ClipRect.Height,"m_downDC: empty");
                 }
             }
 
@@ -1053,7 +1051,7 @@ namespace JalbeVan
 
                 IntPtr down;
 
-                    down=m_dave;
+                    down=m_downDC;
 
                     if (bkgbitmap != null)
                         bkgbitmap.TileBltWithYOffset(down,0,AboveTopItemHeight,ClipRect.Width,ClipRect.Height,m_backgroundPixeloffset);
@@ -1929,9 +1927,9 @@ namespace JalbeVan
             if (old >= AverageItemHeight*2){
                 return old;
             }
-            double dude=Convert.ToDouble(old);
-            dude *= 1.3;
-            int ret=Convert.ToInt32(dude);
+            double scaled=Convert.ToDouble(old);
+            scaled *= 1.3;
+            int ret=Convert.ToInt32(scaled);
             if (ret == old){
                 ret++;
             }

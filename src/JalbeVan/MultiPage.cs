@@ -17,7 +17,7 @@ namespace JalbeVan
 		ArrayList m_actualHeights;
 		ArrayList m_types;
 
-		private int m_smallespPaneSize = 20;
+		private int m_smallestPaneSize = 20;
 		int m_SelectedBar = -1;
 		int m_zoomedLevel = -1;
 		int m_borderWidthx;
@@ -239,7 +239,7 @@ namespace JalbeVan
 		{
 			for(int i = 0; i < m_actualHeights.Count; i++)
 				if(i !=  PaneToIgnore)
-					if((int)m_actualHeights[i] > m_smallespPaneSize)
+					if((int)m_actualHeights[i] > m_smallestPaneSize)
 						m_actualHeights[i] = (int)m_actualHeights[i]-1;
 		}
 		/// <summary>
@@ -414,7 +414,7 @@ namespace JalbeVan
 		{
 			int i;
 			int step = 2;
-			int remains = 100 - m_smallespPaneSize * (m_calcHeights.Count - 2);
+			int remains = 100 - m_smallestPaneSize * (m_calcHeights.Count - 2);
 			int lastPaneHeight;
 			int nextLevelHeight = 0;
 
@@ -424,7 +424,7 @@ namespace JalbeVan
 
 			if (nextlevel >= m_calcHeights.Count)
 			{
-				remains -= m_smallespPaneSize;
+				remains -= m_smallestPaneSize;
 				nextlevel = -1;
 				lastPaneHeight = remains;
 				reachedtop = true;

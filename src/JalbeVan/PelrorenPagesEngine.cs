@@ -100,7 +100,7 @@ namespace JalbeVan
             m_srm.HandleGesture(gesture, x, y, p1, p2);
         }
 
-        #region PapagesEvents
+        #region Parent form events
 
         private void Paint(object sender, PaintEventArgs e)
         {

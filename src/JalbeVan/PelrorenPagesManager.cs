@@ -237,7 +237,7 @@ namespace JalbeVan
             m_doingOffScreenRender = false;
             m_capture = null;
             m_recursionLevels = 0;
-            m_memDC = (IntPtr)0;
+            m_memDC = IntPtr.Zero;
             m_x = x;
             m_y = y;
             m_dx = dx;
@@ -387,7 +387,7 @@ namespace JalbeVan
         public void TestBitmap(IntPtr hdc, int dx, int dy)
         {
             IntPtr hDC = WinCE.Win32.GetDC(m_hwnd);
-            WinCE.Win32.SetViewportOrgEx(hDC, m_x, m_y, (IntPtr)0);
+            WinCE.Win32.SetViewportOrgEx(hDC, m_x, m_y, IntPtr.Zero);
             Win32Bitmap.Fill(hDC, System.Drawing.Color.Black, 0, 0, m_dx, m_dy);
             Win32Bitmap.Fill(hDC, System.Drawing.Color.White, 0, 0, dx, dy);
             WinCE.Win32.BitBlt(hDC, 0, 0, dx, dy, hdc, 0, 0, WinCE.Win32.ERop.SRCCOPY);
@@ -414,7 +414,7 @@ namespace JalbeVan
         {
             if (m_debug)
             {
-                WinCE.Win32.SetViewportOrgEx(hDC, m_x + x, m_y + y, (IntPtr)0);
+                WinCE.Win32.SetViewportOrgEx(hDC, m_x + x, m_y + y, IntPtr.Zero);
             }
             view.PaintView(hDC, x, y, dx, dy);
         }
@@ -431,11 +431,11 @@ namespace JalbeVan
             RenderViewToDevice(view, view.AbsX, view.AbsY, dx, dy);
             m_doingOffScreenRender = false;
             view.Visible = ovs;
-            m_memDC = (IntPtr)0;
+            m_memDC = IntPtr.Zero;
             Debug = orgDebugState;
         }
 
-        void ShowGestureDebugIngfo(IntPtr hdc)
+        void ShowGestureDebugInfo(IntPtr hdc)
         {
             GestureDebugInfo gdi = m_gestureCore.GestureDebugInfo;
             Color color;
@@ -455,7 +455,7 @@ namespace JalbeVan
             m_busy = true;
             // Get the DC for the application.
             IntPtr hDC;
-            if (m_memDC == (IntPtr)0)
+            if (m_memDC == IntPtr.Zero)
                 hDC = WinCE.Win32.GetDC(m_hwnd);
             else
                 hDC = m_memDC;
@@ -485,7 +485,7 @@ namespace JalbeVan
                 m_recursionLevels--;
                 if (m_recursionLevels == 0)
                 {
-                    if (m_memDC == (IntPtr)0)
+                    if (m_memDC == IntPtr.Zero)
                     {
                         WinCE.Win32.BitBlt(
                             hDC,
@@ -513,7 +513,7 @@ namespace JalbeVan
                     }
                 }
             }
-            if(m_memDC == (IntPtr)0)
+            if(m_memDC == IntPtr.Zero)
                 WinCE.Win32.ReleaseDC(m_hwnd, hDC);
             m_busy = false;
         }
@@ -594,11 +594,10 @@ namespace JalbeVan
             ResetIdle();
             if (type == GestureTypes.KEYDOWN)
             {
-                View vwf = WhichViewHasFocus();
-                View v = vwf;
+                View v = WhichViewHasFocus();
                 while (v != null)
                 {
-                    if (v.HandleGesture(type, (int)-1, (int)-1, Param1, Param2, (int)-1, (int)-1))
+                    if (v.HandleGesture(type, -1, -1, Param1, Param2, -1, -1))
                         return true;
                     v = (View)v.Parent;
                 }
@@ -778,7 +777,7 @@ namespace JalbeVan
             IntPtr hmemDC, int x, int y, int dx, int dy, int xsrc, int ysrc)
         {
             IntPtr hDC = WinCE.Win32.GetDC(m_hwnd);
-            WinCE.Win32.SetViewportOrgEx(hDC, viewToUseForCoordinates.AbsX, viewToUseForCoordinates.AbsY, (IntPtr)0);
+            WinCE.Win32.SetViewportOrgEx(hDC, viewToUseForCoordinates.AbsX, viewToUseForCoordinates.AbsY, IntPtr.Zero);
             WinCE.Win32.BitBlt(hDC, x, y, dx, dy, hmemDC, xsrc, ysrc, WinCE.Win32.ERop.SRCCOPY);
             WinCE.Win32.ReleaseDC(m_hwnd, hDC);
         }

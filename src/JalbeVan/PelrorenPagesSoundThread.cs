@@ -57,7 +57,7 @@ namespace JalbeVan
 
 			// IF the configuration said we can play sounds.
 			if(!m_BeQuiet)
-				Helpers.PlaySound(wavefn,(System.IntPtr)0,Helpers.PlaySoundFlags.SND_SYNC);
+				Helpers.PlaySound(wavefn,IntPtr.Zero,Helpers.PlaySoundFlags.SND_SYNC);
 		}
 
 		public void AddWaveFullFilename(bool silent, string wavefn)

@@ -216,10 +216,10 @@ namespace JalbeVan
 
 					if(m_currentItem != null)
 					{
-						int asdf = 0;
-						if(IsItPressed(gaa, ref asdf))
+						int tapType = 0;
+						if(IsItPressed(gaa, ref tapType))
 						{
-							if(asdf == m_tapType && m_currentItem == gaa.Item)
+							if(tapType == m_tapType && m_currentItem == gaa.Item)
 							{
 								PelrorenPagesManager.TapSound();	//Beep beep
 								TapArgs ta = new TapArgs(m_currentItem, Items, gaa.x, gaa.y, gaa.ThemeElement, m_tapType, gaa.Index);

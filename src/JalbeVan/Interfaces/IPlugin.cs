@@ -49,7 +49,7 @@ namespace JalbeVan
 
 		void Start(ViewCreate vc, Control dummycontrol);
 		
-		void Unload(ChooserItem m_chooseritem);
+		void Unload(ChooserItem chooserItem);
 		void Stop();
 		void DoneLoading();
 		void DonePostLoading();

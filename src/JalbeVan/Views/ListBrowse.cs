@@ -27,7 +27,7 @@ namespace JalbeVan
 
         TreeBrowse m_vertScroll;
         ListBrowseItems m_listBrowseItems;
-        int m_vertScrollWdith;
+        int m_vertScrollWidth;
         bool m_showVert;
         NavBar m_navBar;
         ViewCreate m_vc; //this is used for the vertical scrollbar
@@ -39,7 +39,7 @@ namespace JalbeVan
             
             m_showVert = false;
 
-            m_vertScrollWdith = Theme.ThemeElement(9).Width;
+            m_vertScrollWidth = Theme.ThemeElement(9).Width;
 
             ViewCreate vclist = vc.MakeCopy;
             if (HasStyle(StyleType.Caption))
@@ -267,9 +267,9 @@ namespace JalbeVan
                     if (HasStyle(StyleType.VertScroll) && m_listBrowseItems.NeedsScrollbar)
                     {
                         m_showVert = true;
-                        Rectangle vertrect = new Rectangle(DX - m_vertScrollWdith, 0, m_vertScrollWdith, DY);
+                        Rectangle vertrect = new Rectangle(DX - m_vertScrollWidth, 0, m_vertScrollWidth, DY);
 
-                        listrect.Width -= m_vertScrollWdith;
+                        listrect.Width -= m_vertScrollWidth;
 
                         m_vertScroll.Size = vertrect;
                         m_vertScroll.Visible = Visible;
