@@ -71,7 +71,7 @@ namespace HacksAndHelpers
 				Marshal.Copy(Encoding.ASCII.GetBytes(cmdLine), 0, CmdLine, i - 1);
 			}
 			SHELLEXECUTEEX ex = new SHELLEXECUTEEX();
-			ex.cbSize = (uint)60;
+			ex.cbSize = 60;
 			ex.dwHotKey = 0;
 			ex.fMask = 0;
 			ex.hIcon = IntPtr.Zero;

@@ -91,9 +91,9 @@ namespace TellyPlugin
 		//-------------------------------------------------------------------------
 		void FireButtonCloseEvent(TellyTapTypes tt)
 		{
-			Win32Bitmap bitmap149 = BitmapCache.GetBitmap(149);
-			if(bitmap149 != null)
-				bitmap149.UnCache();
+			Win32Bitmap contactBackground = BitmapCache.GetBitmap((int)TellyBitmaps.ContactBackGround);
+			if(contactBackground != null)
+				contactBackground.UnCache();
 
             if (SpeedDialScreenCloseEvent != null)
             {
@@ -104,9 +104,9 @@ namespace TellyPlugin
 		//-------------------------------------------------------------------------
 		public override void OnGettingVisibility()
 		{
-			Win32Bitmap bitmap149 = BitmapCache.GetBitmap(149);
-			if(bitmap149 != null)
-				bitmap149.Cache();
+			Win32Bitmap contactBackground = BitmapCache.GetBitmap((int)TellyBitmaps.ContactBackGround);
+			if(contactBackground != null)
+				contactBackground.Cache();
 		}
 
 

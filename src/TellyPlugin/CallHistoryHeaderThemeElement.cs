@@ -17,8 +17,8 @@ namespace TellyPlugin
 
         public CallHistoryHeaderThemeElement(JalbeVan.ThemeElementCreate tec) : base(tec)
         {
-            m_bitmapCategoryHeader = JalbeVan.BitmapCache.GetBitmap(135);
-            m_backButton = JalbeVan.BitmapCache.GetBitmap(22);
+            m_bitmapCategoryHeader = JalbeVan.BitmapCache.GetBitmap((int)TellyBitmaps.HeaderFrame);
+            m_backButton = JalbeVan.BitmapCache.GetBitmap((int)PelrorenSubBitmaps.BackButton);
 
             m_height = JalbeVan.Win32Bitmap.FontHeight(this.FontNormal, tec.hWnd);
         }

@@ -35,26 +35,26 @@ namespace TellyPlugin
 
         public CallHistoryItemThemeElement(JalbeVan.ThemeElementCreate tec) : base(tec)
         {
-            m_bitmapListItem = JalbeVan.BitmapCache.GetBitmap(103);
-            m_bitmapContactItem = JalbeVan.BitmapCache.GetBitmap(103);
+            m_bitmapListItem = JalbeVan.BitmapCache.GetBitmap((int)TellyBitmaps.ItemFrame);
+            m_bitmapContactItem = JalbeVan.BitmapCache.GetBitmap((int)TellyBitmaps.ItemFrame);
 
-            m_bitmapListItemSelected = JalbeVan.BitmapCache.GetBitmap(147);
-            m_bitmapContactItemSelected = JalbeVan.BitmapCache.GetBitmap(147);
+            m_bitmapListItemSelected = JalbeVan.BitmapCache.GetBitmap((int)TellyBitmaps.ItemFrameSelected);
+            m_bitmapContactItemSelected = JalbeVan.BitmapCache.GetBitmap((int)TellyBitmaps.ItemFrameSelected);
 
-            m_nameFont = JalbeVan.CachedFonts.GetFont(22);
-            m_phonenumberFont = JalbeVan.CachedFonts.GetFont(23);
-            m_phonenumberTypeFont = JalbeVan.CachedFonts.GetFont(24);
-            m_listFont = JalbeVan.CachedFonts.GetFont(25);
+            m_nameFont = JalbeVan.CachedFonts.GetFont((int)TellyFonts.CallHistoryNameEntry);
+            m_phonenumberFont = JalbeVan.CachedFonts.GetFont((int)TellyFonts.CallHistoryNunberEntry);
+            m_phonenumberTypeFont = JalbeVan.CachedFonts.GetFont((int)TellyFonts.CallHistoryNumberTypeEntry);
+            m_listFont = JalbeVan.CachedFonts.GetFont((int)TellyFonts.CallHistoryCategoryWhileInListBrowse);
 
-            m_nameColor = JalbeVan.CachedColors.GetColor(22);
-            m_phonenumberColor = JalbeVan.CachedColors.GetColor(23);
-            m_phonenumberTypeColor = JalbeVan.CachedColors.GetColor(24);
-            m_listColor = JalbeVan.CachedColors.GetColor(25);
+            m_nameColor = JalbeVan.CachedColors.GetColor((int)TellyFonts.CallHistoryNameEntry);
+            m_phonenumberColor = JalbeVan.CachedColors.GetColor((int)TellyFonts.CallHistoryNunberEntry);
+            m_phonenumberTypeColor = JalbeVan.CachedColors.GetColor((int)TellyFonts.CallHistoryNumberTypeEntry);
+            m_listColor = JalbeVan.CachedColors.GetColor((int)TellyFonts.CallHistoryCategoryWhileInListBrowse);
 
-            m_nameColorSelected = JalbeVan.CachedColors.GetColor(48);
-            m_phonenumberColorSelected = JalbeVan.CachedColors.GetColor(49);
-            m_phonenumberTypeColorSelected = JalbeVan.CachedColors.GetColor(50);
-            m_listColorSelected = JalbeVan.CachedColors.GetColor(51);
+            m_nameColorSelected = JalbeVan.CachedColors.GetColor((int)TellyFonts.CallHistoryNameEntrySelected);
+            m_phonenumberColorSelected = JalbeVan.CachedColors.GetColor((int)TellyFonts.CallHistoryNunberEntrySelected);
+            m_phonenumberTypeColorSelected = JalbeVan.CachedColors.GetColor((int)TellyFonts.CallHistoryNumberTypeEntrySelected);
+            m_listColorSelected = JalbeVan.CachedColors.GetColor((int)TellyFonts.CallHistoryCategoryWhileInListBrowseSelected);
 
             m_height = JalbeVan.Win32Bitmap.FontHeight(this.m_nameFont, tec.hWnd) + JalbeVan.Win32Bitmap.FontHeight(this.m_phonenumberFont, tec.hWnd) + 5;
         }
@@ -83,7 +83,7 @@ namespace TellyPlugin
         {
             switch ((int)item.Type)
             {
-                case 10003:
+                case (int)TellyTypes.CallHistoryEntry:
                     {
                         if (selected)
                         {
@@ -191,7 +191,7 @@ namespace TellyPlugin
             JalbeVan.Win32Bitmap bitmap = WhichBitmap(item, selected);
             switch ((int)item.Type)
             {
-                case 10003:
+                case (int)TellyTypes.CallHistoryEntry:
                     extraX += 5;
                     break;
                 default:
@@ -219,7 +219,7 @@ namespace TellyPlugin
 
             switch ((int)item.Type)
             {
-                case 10003:
+                case (int)TellyTypes.CallHistoryEntry:
                     DrawName(gdi, index, selected, item, r);
                     break;
                 default:

@@ -36,7 +36,7 @@ namespace TellyPlugin
 			vc2.RenderType = (int)TellyRenderStyles.CallHistoryHeader;
 
 			m_treeBrowse = new TreeBrowse(histories.Data, (int)TellyRenderStyles.CallHistoryEntry, vc2);
-			m_treeBrowse.BackgroundPixelOffset = PointCache.GetPoint(120).Y;
+			m_treeBrowse.BackgroundPixelOffset = PointCache.GetPoint((int)TellySizesAndPositions.CallHistoryScreen).Y;
 			m_treeBrowse.TreeBrowseQueryEmptyStringEvent += new TreeBrowseQueryEmptyStringDelegate(m_treeBrowse_TreeBrowseQueryEmptyStringEvent);
 			m_treeBrowse.ItemPressAndHoldEvent += new ItemPressAndHoldDelegate(m_treeBrowse_ItemPressAndHoldEvent);
 			AddChildView(m_treeBrowse);
@@ -49,7 +49,7 @@ namespace TellyPlugin
 		public override void OnLosingVisibility()
 		{
 			Win32Bitmap bmp =
-				BitmapCache.GetBitmap(150);			
+				BitmapCache.GetBitmap((int)TellyBitmaps.CallHistoryBackGround);			
 			if (bmp!=null)
 				bmp.UnCache();
 		}
@@ -59,7 +59,7 @@ namespace TellyPlugin
 			HacksAndHelpers.Helpers.RemoveMissedCallIcon();
 
 			Win32Bitmap bmp =
-				BitmapCache.GetBitmap(150);			
+				BitmapCache.GetBitmap((int)TellyBitmaps.CallHistoryBackGround);			
 			if (bmp!=null)
 				bmp.Cache();
 		}
@@ -67,7 +67,7 @@ namespace TellyPlugin
 		public override void OnNewTheme()
 		{
 			m_treeBrowse.BackgroundPixelOffset=
-				PointCache.GetPoint(120).Y;
+				PointCache.GetPoint((int)TellySizesAndPositions.CallHistoryScreen).Y;
 			RecalcSizes();
 		}
 
@@ -81,7 +81,7 @@ namespace TellyPlugin
 				m_rectTB.Width=DX;
 
 				m_rectTB.Y=
-					PointCache.GetPoint(120).Y;
+					PointCache.GetPoint((int)TellySizesAndPositions.CallHistoryScreen).Y;
 
 				m_rectTB.Height=DY-m_rectTB.Y;
 
@@ -93,7 +93,7 @@ namespace TellyPlugin
 		{
 			Win32Bitmap bmp;
 			
-			bmp=BitmapCache.GetBitmap(150);
+			bmp=BitmapCache.GetBitmap((int)TellyBitmaps.CallHistoryBackGround);
 
 			if (bmp!=null)
 				bmp.BitBlt(hdc,StartX,StartY);
@@ -137,7 +137,7 @@ namespace TellyPlugin
 			string name=null;
 			string number=null;
 
-			if (item.Type==(JalbeVan.Types)10003)
+			if (item.Type==(JalbeVan.Types)TellyTypes.CallHistoryEntry)
 			{
 				CallHistoryEntry che=(CallHistoryEntry)item;
 
@@ -185,7 +185,7 @@ namespace TellyPlugin
 
 		private void m_treeBrowse_TreeBrowseQueryEmptyStringEvent(JalbeVan.TreeBrowseQueryEmptyStringArgs tbqsa)
 		{
-			tbqsa.Text=PelrorenPagesManager.DefaultLangaugePostLoadedString (2076);
+			tbqsa.Text=PelrorenPagesManager.DefaultLangaugePostLoadedString ((int)TellyStrings.ThisListIsCurrentlyEmpty);
 		}
 	}
 }

@@ -64,7 +64,7 @@ namespace TellyPlugin
 			m_ringingScreen			= new RingingScreen(m_cachedViewCreate, m_phoneCalls);
 
 			//hack to get rendertype on nrecalls attached to view
-			m_cachedViewCreate.RenderType = 10058;
+			m_cachedViewCreate.RenderType = (int)TellyRenderStyles.VMConnectingScreen;
 			m_vmConnectingScreen	= new VMConnectingScreen(m_cachedViewCreate, m_phoneCalls);
 			m_vmMainMenuScreen		= new VMMainMenuScreen(m_cachedViewCreate, m_vmDriver, m_phoneCalls);
 			m_vmListenScreen		= new VMListenScreen(m_cachedViewCreate, m_vmDriver, m_phoneCalls);
@@ -106,7 +106,7 @@ namespace TellyPlugin
 
 		public override void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY)
 		{
-			Win32Bitmap bmpWorking = JalbeVan.BitmapCache.GetBitmap(151);
+			Win32Bitmap bmpWorking = JalbeVan.BitmapCache.GetBitmap((int)TellyBitmaps.ConfirmAndConnectBackground);
 
 			if (bmpWorking != null)
 				bmpWorking.BitBlt(hdc, StartX, StartY);

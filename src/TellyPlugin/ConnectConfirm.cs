@@ -29,8 +29,8 @@ namespace TellyPlugin
 		
 			vc1.Visible=true;
 
-			m_StopSignButton = new Button(10008,
-				10020,vc1);
+			m_StopSignButton = new Button((int)TellyTapTypes.StopSignButton,
+				(int)TellyRenderStyles.CallStatusStopButton,vc1);
 			
 			m_StopSignButton.ButtonClickEvent+=
 				new ButtonClickDelegate(m_StopSignButton_ButtonClickEvent);
@@ -53,10 +53,10 @@ namespace TellyPlugin
 		{
 			try
 			{
-				Win32Bitmap standard1=BitmapCache.GetBitmap(117);
-				Win32Bitmap standard2=BitmapCache.GetBitmap(118);
+				Win32Bitmap standard1=BitmapCache.GetBitmap((int)TellyBitmaps.ThermometerEmpty);
+				Win32Bitmap standard2=BitmapCache.GetBitmap((int)TellyBitmaps.StopSign);
 
-				SizeView(m_StopSignButton, 100);
+				SizeView(m_StopSignButton, (int)TellySizesAndPositions.ConnectConfirmStopButton);
 			}
 			catch
 			{}
@@ -67,7 +67,7 @@ namespace TellyPlugin
 		public  override void OnLosingVisibility()
 		{
 			Win32Bitmap bmp =
-				BitmapCache.GetBitmap(151);
+				BitmapCache.GetBitmap((int)TellyBitmaps.ConfirmAndConnectBackground);
 			if (bmp!=null)
 				bmp.UnCache();
 		}
@@ -75,7 +75,7 @@ namespace TellyPlugin
 		public override void OnGettingVisibility()
 		{
 			Win32Bitmap bmp =
-				BitmapCache.GetBitmap(151);
+				BitmapCache.GetBitmap((int)TellyBitmaps.ConfirmAndConnectBackground);
 			if (bmp!=null)
 				bmp.Cache();
 		}
@@ -96,7 +96,7 @@ namespace TellyPlugin
 		{
 			Win32Bitmap bmp;
 
-			bmp=BitmapCache.GetBitmap(151);
+			bmp=BitmapCache.GetBitmap((int)TellyBitmaps.ConfirmAndConnectBackground);
 			if (bmp!=null)
 				bmp.TileBlt(hdc,StartX,StartY,ClipRect.Width,ClipRect.Height);
 			else
@@ -107,21 +107,21 @@ namespace TellyPlugin
 			try
 			{
 				JalbeVan.ThemeElement
-					textInfo=Theme.ThemeElement(10016);
+					textInfo=Theme.ThemeElement((int)TellyRenderStyles.CallStatusInstructions);
 				gdi.Font=
 					textInfo.FontNormal;
 				gdi.TextColor=
 					textInfo.ForeNormal;
 				gdi.ExtTextOut(textInfo.RenderX,textInfo.RenderY,Instruction);
 
-				textInfo=Theme.ThemeElement(10017);
+				textInfo=Theme.ThemeElement((int)TellyRenderStyles.CallStatusName);
 				gdi.Font=
 					textInfo.FontNormal;
 				gdi.TextColor=
 					textInfo.ForeNormal;
 				gdi.ExtTextOut(textInfo.RenderX,textInfo.RenderY,m_potentialCall.Name);
 
-				textInfo=Theme.ThemeElement(10018);
+				textInfo=Theme.ThemeElement((int)TellyRenderStyles.CallStatusNumber);
 				gdi.Font=
 					textInfo.FontNormal;
 				gdi.TextColor=
@@ -167,7 +167,7 @@ namespace TellyPlugin
 
 			vc1.Visible=true;
 
-			m_forceDialButton = new Button(10021,vc1);
+			m_forceDialButton = new Button((int)TellyRenderStyles.CallStatusForceDialButton,vc1);
 			
 			m_forceDialButton.ButtonClickEvent+=
 				new ButtonClickDelegate(m_forceDialButton_ButtonClickEvent);
@@ -179,7 +179,7 @@ namespace TellyPlugin
 
 		public override void RecalcSizes()
 		{
-			SizeView(m_forceDialButton, 105);
+			SizeView(m_forceDialButton, (int)TellySizesAndPositions.ConnectConfirmForceDial);
 			base.RecalcSizes();
 
 		}
@@ -229,7 +229,7 @@ namespace TellyPlugin
 		
 		public override string Instruction
 		{
-			get{return PelrorenPagesManager.DefaultLangaugePostLoadedString (2068);}
+			get{return PelrorenPagesManager.DefaultLangaugePostLoadedString ((int)TellyStrings.To_dial_press_and_hold);}
 		}
 
 		private void m_forceDialButton_ButtonClickEvent(int ID)
@@ -277,7 +277,7 @@ namespace TellyPlugin
 		
 		public override string Instruction
 		{
-			get{return PelrorenPagesManager.DefaultLangaugePostLoadedString (2069);}
+			get{return PelrorenPagesManager.DefaultLangaugePostLoadedString ((int)TellyStrings.Connecting_Call);}
 		}
 	}
 }

@@ -49,7 +49,7 @@ namespace TellyPlugin
 			m_browser.ItemTapEvent			+= new ItemTapDelegate(m_browser_ItemTapEvent);
 			m_browser.SayHintEvent			+= new SayHintDelegate(m_browser_SayHintEvent);
 			m_browser.EnterKeyPressedEvent	+= new EnterKeyPressedDelegate(m_browser_EnterKeyPressedEvent);
-			m_browser.TextWhenEmpty			= PelrorenPagesManager.DefaultLangaugePostLoadedString(2075);
+			m_browser.TextWhenEmpty			= PelrorenPagesManager.DefaultLangaugePostLoadedString((int)TellyStrings.NoContacts);
 			
 			PelrorenPagesManager.Heartbeat10.Tick +=new EventHandler(Heartbeat10_Tick);
 			AddChildView(m_browser);
@@ -134,7 +134,7 @@ namespace TellyPlugin
 							return true;
 						case 38:
 							return true;
-						case 114:
+						case (int)WinCE.Win32.VK.F3:
 							try
 							{
 								Item item	= (Item)m_browser.Items[m_browser.SelectedIndex];

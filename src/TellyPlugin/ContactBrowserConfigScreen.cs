@@ -49,14 +49,14 @@ namespace TellyPlugin
 			m_cachedViewCreate.Visible = true;
 			m_checkboxes = new ArrayList();
 			
-			m_checkboxes.Add(m_alphabarLeft = new Button(10063, false, 10080, vc));
-			m_checkboxes.Add(m_alphabarRight = new Button(10064, false, 10081, vc));
-			m_checkboxes.Add(m_readNames = new Button(10065, false, 10082, vc));
-			m_checkboxes.Add(m_readHints = new Button(10066, false, 10083, vc));
-			m_checkboxes.Add(m_horizontalScroll = new Button(10067, false, 10084, vc));
-			m_checkboxes.Add(m_XYNav = new Button(10068, false, 10085, vc));
+			m_checkboxes.Add(m_alphabarLeft = new Button((int)TellyTapTypes.Contacts_AlphabarLeft, false, (int)TellyRenderStyles.Contacts_AlphabarLeft, vc));
+			m_checkboxes.Add(m_alphabarRight = new Button((int)TellyTapTypes.Contacts_AlphabarRight, false, (int)TellyRenderStyles.Contacts_AlphabarRight, vc));
+			m_checkboxes.Add(m_readNames = new Button((int)TellyTapTypes.Contacts_ReadNames, false, (int)TellyRenderStyles.Contacts_ReadNames, vc));
+			m_checkboxes.Add(m_readHints = new Button((int)TellyTapTypes.Contacts_ReadHints, false, (int)TellyRenderStyles.Contacts_ReadHints, vc));
+			m_checkboxes.Add(m_horizontalScroll = new Button((int)TellyTapTypes.Contacts_HorizontalScroll, false, (int)TellyRenderStyles.Contacts_HorizontalScroll, vc));
+			m_checkboxes.Add(m_XYNav = new Button((int)TellyTapTypes.Contacts_XYNav, false, (int)TellyRenderStyles.Contacts_XYNav, vc));
 
-			m_exitButton				= new Button(10042, vc);
+			m_exitButton				= new Button((int)TellyRenderStyles.VMExitButton, vc);
 			m_exitButton.ButtonClickEvent				+= new ButtonClickDelegate(m_exitButton_ButtonClickEvent);
 			
 			AddChildView(m_exitButton);
@@ -83,7 +83,7 @@ namespace TellyPlugin
 
 		public override void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY)
 		{
-			Win32Bitmap bmpWorking = JalbeVan.BitmapCache.GetBitmap(149);
+			Win32Bitmap bmpWorking = JalbeVan.BitmapCache.GetBitmap((int)TellyBitmaps.ContactBackGround);
 			if (bmpWorking != null)
 				bmpWorking.Cache();
 
@@ -122,7 +122,7 @@ namespace TellyPlugin
 		{
 			if (GoToSettingsScreenEvent != null)
 			{
-				Win32Bitmap bmpWorking = JalbeVan.BitmapCache.GetBitmap(149);
+				Win32Bitmap bmpWorking = JalbeVan.BitmapCache.GetBitmap((int)TellyBitmaps.ContactBackGround);
 				if (bmpWorking != null)
 					bmpWorking.UnCache();
 

@@ -7,7 +7,7 @@ namespace TellyPlugin
 {
     public class DefaultTellyTheme : DefaultTheme
     {
-        nint m_hwnd;
+        IntPtr m_hwnd;
         PelrorenPagesManager m_ppm;
         Win32Bitmap MasterPreloadBitmap;
         Win32Bitmap MasterOpaqueBitmap;
@@ -15,7 +15,7 @@ namespace TellyPlugin
         string m_themeDLL;
         ResLoader m_resloader;
         int m_numberofRingingPages;
-        public DefaultTellyTheme(nint hwnd, PelrorenPagesManager srm, string themeDLL)
+        public DefaultTellyTheme(IntPtr hwnd, PelrorenPagesManager srm, string themeDLL)
         {
             m_themeDLL = themeDLL;
             m_hwnd = hwnd;
@@ -44,10 +44,10 @@ namespace TellyPlugin
         {
             //Load all the sizes and positions
 
-            m_numberofRingingPages = m_resloader.GetInteger(400);
+            m_numberofRingingPages = m_resloader.GetInteger((int)TellyBitmaps.PhoneRingingAnimationFrameCount);
 
 
-            for (TellySizesAndPositions id = TellySizesAndPositions.Start; (int)id < 307; id++)
+            for (TellySizesAndPositions id = TellySizesAndPositions.Start; id < TellySizesAndPositions.Finish; id++)
             {
 
                 Point p = m_resloader.GetLocation((int)id);
@@ -63,7 +63,7 @@ namespace TellyPlugin
                 }
             }
 
-            for (int i = 1; i <= 59; i++)
+            for (int i = (int)TellyFonts.Start; i <= (int)TellyFonts.Finish; i++)
             {
                 FontGdi fg = m_resloader.GetFont(i);
                 Color c = m_resloader.GetColor(i);
@@ -80,12 +80,12 @@ namespace TellyPlugin
         {
 
             //backup hwnd and m_ppm incase they get messed
-            nint hwndmain = m_hwnd;
+            IntPtr hwndmain = m_hwnd;
             PelrorenPagesManager ppmmain = m_ppm;
             Language lang = ppmmain.Language(ppmmain.DefaultLangauge);
             lang.LoadStrings("preload.txt");
             ThemeElementCreate w;
-            w = new ThemeElementCreate(this, hwndmain, 0, 0, 1, false,
+            w = new ThemeElementCreate(this, hwndmain, 0, 0, (int)RenderTypes.Default, false,
              Color.White, Color.Black, Color.White, Color.Black,
              "Tahoma", 8, FontStyle.Regular, "Tahoma", 8, FontStyle.Regular,
              null, null, false, null);
@@ -96,48 +96,48 @@ namespace TellyPlugin
             }
             LoadSizesAndPositionsAndFontsAndColors();
 
-            Size sz = SizeCache.GetSize(280);
-            MasterPreloadBitmap = m_resloader.GetBitmap(101, hwndmain, 0, 0, sz.Width, sz.Height, 255, 0, 255);
+            Size sz = SizeCache.GetSize((int)TellySizesAndPositions.MasterPreloadSize);
+            MasterPreloadBitmap = m_resloader.GetBitmap((int)TellyFixedBitmaps.Preload, hwndmain, 0, 0, sz.Width, sz.Height, 255, 0, 255);
 
-            AddBitmapToCache(m_resloader, MasterPreloadBitmap, 100);
-            AddBitmapToCache(m_resloader, MasterPreloadBitmap, 101);
-            AddBitmapToCache(m_resloader, MasterPreloadBitmap, 102);
-            AddBitmapToCache(m_resloader, MasterPreloadBitmap, 103);
-
-
-            AddBitmapToCache(m_resloader, MasterPreloadBitmap, 147);
-            AddBitmapToCache(m_resloader, MasterPreloadBitmap, 135);
+            AddBitmapToCache(m_resloader, MasterPreloadBitmap, (int)TellyBitmaps.TabButtonSpeedDial);
+            AddBitmapToCache(m_resloader, MasterPreloadBitmap, (int)TellyBitmaps.TabButtonSpeedDialPressed);
+            AddBitmapToCache(m_resloader, MasterPreloadBitmap, (int)TellyBitmaps.TabButtonBackground);
+            AddBitmapToCache(m_resloader, MasterPreloadBitmap, (int)TellyBitmaps.ItemFrame);
 
 
-            FontGdi fg = m_resloader.GetFont(9);
+            AddBitmapToCache(m_resloader, MasterPreloadBitmap, (int)TellyBitmaps.ItemFrameSelected);
+            AddBitmapToCache(m_resloader, MasterPreloadBitmap, (int)TellyBitmaps.HeaderFrame);
+
+
+            FontGdi fg = m_resloader.GetFont((int)TellyFonts.ButtonFont);
             Color col = Color.White;
             AddTextButton(lang, TellyStrings.Register, 0, 0, 110, 25, TellyRenderStyles.RegisterButton, TellyTapTypes.RegisterButton, fg, col);
             AddTextButton(lang, TellyStrings.RegsiterLater, 0, 0, 110, 25, TellyRenderStyles.RegsiterLaterButton, TellyTapTypes.RegsiterLaterButton, fg, col);
             AddTextButton(lang, TellyStrings.OK, 0, 0, 96, 36, TellyRenderStyles.SpeedDialStandardOKButton, TellyTapTypes.OKButton, fg, col);
-            BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, 297, "PNG", 0, 0, SizeCache.GetSize(297).Width, SizeCache.GetSize(297).Height), 153);
+            BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, (uint)TellyDisposableBitmaps.SpeedDial, "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.BitmapSpeedDial).Width, SizeCache.GetSize((int)TellySizesAndPositions.BitmapSpeedDial).Height), (int)TellyBitmaps.SpeedDialBackground);
 
-            w.RenderType = 10010;
-            w.idBackground = 153;
-            w.idItemBitmap = 103;
-            w.idItemBitmapSelected = 103;
+            w.RenderType = (int)TellyRenderStyles.SpeedDialCategoryHeader;
+            w.idBackground = (int)TellyBitmaps.SpeedDialBackground;
+            w.idItemBitmap = (int)TellyBitmaps.ItemFrame;
+            w.idItemBitmapSelected = (int)TellyBitmaps.ItemFrame;
             w.Width = -2; w.Height = -2;
 
-            w.FontGdi_Normal = CachedFonts.GetFont(1);
-            w.FontGdi_Selected = CachedFonts.GetFont(2);
-            w.ForeNormal = CachedColors.GetColor(1);
-            w.ForeSelected = CachedColors.GetColor(2);
+            w.FontGdi_Normal = CachedFonts.GetFont((int)TellyFonts.SpeedDialCategoryHeader);
+            w.FontGdi_Selected = CachedFonts.GetFont((int)TellyFonts.SpeedDialCategoryHeaderSel);
+            w.ForeNormal = CachedColors.GetColor((int)TellyFonts.SpeedDialCategoryHeader);
+            w.ForeSelected = CachedColors.GetColor((int)TellyFonts.SpeedDialCategoryHeaderSel);
             AddElement(new SpeedDialHeaderThemeElement(w));
-            w.RenderType = 10011;
-            w.idItemBitmap = 103;
-            w.idItemBitmapSelected = 103;
-            w.FontGdi_Normal = CachedFonts.GetFont(3);
-            w.FontGdi_Selected = CachedFonts.GetFont(4);
-            w.ForeNormal = CachedColors.GetColor(3);
-            w.ForeSelected = CachedColors.GetColor(4);
+            w.RenderType = (int)TellyRenderStyles.SpeedDialCategoryItem;
+            w.idItemBitmap = (int)TellyBitmaps.ItemFrame;
+            w.idItemBitmapSelected = (int)TellyBitmaps.ItemFrame;
+            w.FontGdi_Normal = CachedFonts.GetFont((int)TellyFonts.SpeedDialCategoryItem);
+            w.FontGdi_Selected = CachedFonts.GetFont((int)TellyFonts.SpeedDialCategoryItemSel);
+            w.ForeNormal = CachedColors.GetColor((int)TellyFonts.SpeedDialCategoryItem);
+            w.ForeSelected = CachedColors.GetColor((int)TellyFonts.SpeedDialCategoryItemSel);
             AddElement(new SpeedDialItemThemeElement(w));
 
-            AddElement(new ButtonThemeElement(BitmapCache.GetBitmap(100), BitmapCache.GetBitmap(101),
-                fg, Color.White, "", 10036, 0, 0, 0));
+            AddElement(new ButtonThemeElement(BitmapCache.GetBitmap((int)TellyBitmaps.TabButtonSpeedDial), BitmapCache.GetBitmap((int)TellyBitmaps.TabButtonSpeedDialPressed),
+                fg, Color.White, "", (int)TellyRenderStyles.TabButtonSpeedDial, 0, 0, 0));
         }
         private void AddBitmapButton(TellyBitmaps id, int x, int y, int dx, int dy, TellyRenderStyles rendertype, TellyTapTypes taptype)
         {
@@ -176,7 +176,7 @@ namespace TellyPlugin
         // all Telly Element Create Methods
         public void TellyThemePostLoad()
         {
-            nint hwndmain = m_hwnd;
+            IntPtr hwndmain = m_hwnd;
             PelrorenPagesManager ppmmain = m_ppm;
             Language lang = ppmmain.Language(ppmmain.DefaultLangauge);
             lang.LoadStrings("postload.txt");
@@ -190,141 +190,141 @@ namespace TellyPlugin
                 MasterTransparentBitmap.Dispose();
             }
 
-            MasterOpaqueBitmap = m_resloader.GetBitmap(102, hwndmain, 0, 0,
-                SizeCache.GetSize(281).Width, SizeCache.GetSize(281).Height);
-            MasterTransparentBitmap = m_resloader.GetBitmap(103, hwndmain, 0, 0,
-            SizeCache.GetSize(282).Width, SizeCache.GetSize(282).Height,255,0,255);
+            MasterOpaqueBitmap = m_resloader.GetBitmap((int)TellyFixedBitmaps.PostloadOpaque, hwndmain, 0, 0,
+                SizeCache.GetSize((int)TellySizesAndPositions.MasterPostLoadOpaqueSize).Width, SizeCache.GetSize((int)TellySizesAndPositions.MasterPostLoadOpaqueSize).Height);
+            MasterTransparentBitmap = m_resloader.GetBitmap((int)TellyFixedBitmaps.PostloadTransparent, hwndmain, 0, 0,
+            SizeCache.GetSize((int)TellySizesAndPositions.MasterPostLoadTransparentSize).Width, SizeCache.GetSize((int)TellySizesAndPositions.MasterPostLoadTransparentSize).Height,255,0,255);
 
 
             BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, 
-                290, "PNG", 0, 0, SizeCache.GetSize(290).Width,
-                    SizeCache.GetSize(290).Height), 152);
+                (uint)TellyDisposableBitmaps.Talking, "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.BitmapTalking).Width,
+                    SizeCache.GetSize((int)TellySizesAndPositions.BitmapTalking).Height), (int)TellyBitmaps.Talking);
             BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, 
-                291, "PNG", 0, 0, SizeCache.GetSize(291).Width,
-                    SizeCache.GetSize(291).Height), 151);
+                (uint)TellyDisposableBitmaps.ConnectAndConfirm, "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.BitmapConnectAndConfirm).Width,
+                    SizeCache.GetSize((int)TellySizesAndPositions.BitmapConnectAndConfirm).Height), (int)TellyBitmaps.ConfirmAndConnectBackground);
             BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, 
-                292, "PNG", 0, 0, SizeCache.GetSize(292).Width,
-                    SizeCache.GetSize(292).Height), 154);
+                (uint)TellyDisposableBitmaps.VoieceMailPane, "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.BitmapVoieceMailPane).Width,
+                    SizeCache.GetSize((int)TellySizesAndPositions.BitmapVoieceMailPane).Height), (int)TellyBitmaps.VoiceMail);
             BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, 
-                295, "PNG", 0, 0, SizeCache.GetSize(295).Width,
-                    SizeCache.GetSize(295).Height), 149);
+                (uint)TellyDisposableBitmaps.Contacts, "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.BitmapContacts).Width,
+                    SizeCache.GetSize((int)TellySizesAndPositions.BitmapContacts).Height), (int)TellyBitmaps.ContactBackGround);
             BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, 
-                296, "PNG", 0, 0, SizeCache.GetSize(296).Width,
-                    SizeCache.GetSize(296).Height), 150);
+                (uint)TellyDisposableBitmaps.History, "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.BitmapHistory).Width,
+                    SizeCache.GetSize((int)TellySizesAndPositions.BitmapHistory).Height), (int)TellyBitmaps.CallHistoryBackGround);
 
             BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, 
-                298, "PNG", 0, 0, SizeCache.GetSize(298).Width,
-                    SizeCache.GetSize(298).Height,255,0,255), 155);
+                (uint)TellyDisposableBitmaps.BigLetter, "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.BitmapBigLetter).Width,
+                    SizeCache.GetSize((int)TellySizesAndPositions.BitmapBigLetter).Height,255,0,255), (int)TellyBitmaps.HintBox);
 
             BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, 
-                299, "PNG", 0, 0, SizeCache.GetSize(299).Width,
-                    SizeCache.GetSize(299).Height), 156);
+                (uint)TellyDisposableBitmaps.Settings, "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.BitmapSettings).Width,
+                    SizeCache.GetSize((int)TellySizesAndPositions.BitmapSettings).Height), (int)TellyBitmaps.SettingsBackground);
 
             BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, 
-                300, "PNG", 0, 0, SizeCache.GetSize(293).Width,
-                    SizeCache.GetSize(293).Height), 157);
-
-            BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain,
-                301, "PNG", 0, 0, SizeCache.GetSize(300).Width,
-                    SizeCache.GetSize(300).Height), 158);
+                (uint)TellyDisposableBitmaps.RingingBackground, "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.RingingScreenPage).Width,
+                    SizeCache.GetSize((int)TellySizesAndPositions.RingingScreenPage).Height), (int)TellyBitmaps.Ringing);
 
             BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain,
-                302, "PNG", 0, 0, SizeCache.GetSize(301).Width,
-                    SizeCache.GetSize(301).Height), 159);
+                (uint)TellyDisposableBitmaps.RingtonesBackground, "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.RingtonesBackground).Width,
+                    SizeCache.GetSize((int)TellySizesAndPositions.RingtonesBackground).Height), (int)TellyBitmaps.RingtonesBackground);
 
-
-            BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, 
-                303, "PNG", 0, 0, SizeCache.GetSize(302).Width,
-                    SizeCache.GetSize(302).Height,255,0,255), 160);
-            BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, 
-                305, "PNG", 0, 0, SizeCache.GetSize(305).Width,
-                    SizeCache.GetSize(305).Height), 162);
-
-            BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, 
-                306, "PNG", 0, 0, SizeCache.GetSize(306).Width,
-                    SizeCache.GetSize(306).Height,255,0,255), 163);
-
-            uint contactitembg = (uint)m_resloader.GetInteger(304);
             BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain,
-                contactitembg, "PNG", 0, 0, SizeCache.GetSize(304).Width,
-                    SizeCache.GetSize(304).Height), 161);
+                (uint)TellyDisposableBitmaps.KeypadBackground, "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.KeypadBackground).Width,
+                    SizeCache.GetSize((int)TellySizesAndPositions.KeypadBackground).Height), (int)TellyBitmaps.KeypadBackground);
+
+
+            BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, 
+                (uint)TellyDisposableBitmaps.OnHoldCallBackground, "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.TalkingScreenOnCallHoldBk).Width,
+                    SizeCache.GetSize((int)TellySizesAndPositions.TalkingScreenOnCallHoldBk).Height,255,0,255), (int)TellyBitmaps.OnHoldCallBackground);
+            BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, 
+                (uint)TellyDisposableBitmaps.KeyguardBitmap, "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.KeygaurdScreenSize).Width,
+                    SizeCache.GetSize((int)TellySizesAndPositions.KeygaurdScreenSize).Height), (int)TellyBitmaps.KeyguardBackground);
+
+            BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain, 
+                (uint)TellyDisposableBitmaps.MissedCallIcon, "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.MissedCallIcon).Width,
+                    SizeCache.GetSize((int)TellySizesAndPositions.MissedCallIcon).Height,255,0,255), (int)TellyBitmaps.MissedCallIcon);
+
+            uint contactitembg = (uint)m_resloader.GetInteger((int)TellyDisposableBitmaps.EditSpeedDialBackground);
+            BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain,
+                contactitembg, "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.EditSpeedDialBackground).Width,
+                    SizeCache.GetSize((int)TellySizesAndPositions.EditSpeedDialBackground).Height), (int)TellyBitmaps.EditSpeedDialBackground);
             for (int i = 1; i <= m_numberofRingingPages; i++)
             {
                 BitmapCache.AddBitmap(new Win32Bitmap(m_resloader.DLLName, hwndmain,
-                    (uint)(400 + i), "PNG", 0, 0, SizeCache.GetSize(294).Width,
-                        SizeCache.GetSize(294).Height), 400 + i);
+                    (uint)(400 + i), "PNG", 0, 0, SizeCache.GetSize((int)TellySizesAndPositions.RingingScreenAnimationBitmapSize).Width,
+                        SizeCache.GetSize((int)TellySizesAndPositions.RingingScreenAnimationBitmapSize).Height), 400 + i);
             }
             //add bitmaps to cache that only mainwindow registers
 
-            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, 108);
-            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, 109);
-            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, 110);
-            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, 111);
-            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, 112);
-            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, 113);
-            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, 114);
-            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, 115);
-            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, 116);
+            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, (int)TellyBitmaps.TabButtonBrowser);
+            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, (int)TellyBitmaps.TabButtonBrowserPressed);
+            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, (int)TellyBitmaps.TabButtonCallHistory);
+            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, (int)TellyBitmaps.TabButtonCallHistoryPressed);
+            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, (int)TellyBitmaps.TabButtonVM);
+            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, (int)TellyBitmaps.TabButtonVMPressed);
+            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, (int)TellyBitmaps.TabButtonKeypad);
+            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, (int)TellyBitmaps.TabButtonKeypadPressed);
+            AddBitmapToCache(m_resloader, MasterOpaqueBitmap, (int)TellyBitmaps.ThermometerFull);
 
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 148);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.ThermometerThumb);
 
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 117);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 118);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 119);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 120);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.ThermometerEmpty);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.StopSign);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.AnsweringMachine);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.VMStartOverButton);
 
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 121);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 122);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 123);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 124);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.VMMoveBackwardsInMessageButton);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.VMPauseButton);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.VMResumeButton);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.VMMoveForwardInMessageButton);
 
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 125);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 126);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 127);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 128);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.VMSkipMessageButton);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.VMSaveMessageButton);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.VMDeleteMessageButton);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.VMCallSenderButton);
 
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 129);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 130);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 131);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 132);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.VMReplyToMessageButton);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.KeyPadScreenBackSpaceButton);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.KeyPadScreenClearButton);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.KeyPadScreenTalkButton);
 
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 133);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 134);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.GearsButton);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.GearsButtonPressed);
 
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 136);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 137);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 138);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 139);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 140);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 141);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 142);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 143);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 144);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 145);
-            AddBitmapToCache(m_resloader, MasterTransparentBitmap, 146);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.RingtonePlayButton);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.RingtoneUpButton);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.RingtoneDownButton);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.RingToneLittleButtonUp);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.RingToneLittleButtonDown);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.Keypad_number_up);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.Keypad_number_down);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.Keypad_talk_up);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.Keypad_talk_down);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.Keypad_backspace_up);
+            AddBitmapToCache(m_resloader, MasterTransparentBitmap, (int)TellyBitmaps.Keypad_backspace_down);
 
-            AddElement(new ButtonThemeElement(139, 140, 137, 10092, 10073,-1,0,false));
-            AddElement(new ButtonThemeElement(139, 140, 138,10093, 10074,-1,0,false));
+            AddElement(new ButtonThemeElement((int)TellyBitmaps.RingToneLittleButtonUp, (int)TellyBitmaps.RingToneLittleButtonDown, (int)TellyBitmaps.RingtoneUpButton, (int)TellyRenderStyles.EditSpeedDialUpButton, (int)TellyTapTypes.EditSpeedDialUpButton,-1,0,false));
+            AddElement(new ButtonThemeElement((int)TellyBitmaps.RingToneLittleButtonUp, (int)TellyBitmaps.RingToneLittleButtonDown, (int)TellyBitmaps.RingtoneDownButton,(int)TellyRenderStyles.EditSpeedDialDownButton, (int)TellyTapTypes.EditSpeedDialDownButton,-1,0,false));
 
             ThemeElementCreate w;
-            w = new ThemeElementCreate(this, hwndmain, 0, 0, 1, false,
+            w = new ThemeElementCreate(this, hwndmain, 0, 0, (int)RenderTypes.Default, false,
                      Color.White, Color.Black, Color.White, Color.Black,
                      "Tahoma", 8, FontStyle.Regular, "Tahoma", 8, FontStyle.Regular,
                      null, null, false, null);
 
-            w.idBackground = 149;
-            w.RenderType = 20;
+            w.idBackground = (int)TellyBitmaps.ContactBackGround;
+            w.RenderType = (int)RenderTypes.ScrollContactLarge;
             AddElement(new ScrollContactItemThemeElement(w));
-            w.idBackground = 161;
-            w.idBackgroundSelected = 161;
-            w.RenderType = 21;
+            w.idBackground = (int)TellyBitmaps.EditSpeedDialBackground;
+            w.idBackgroundSelected = (int)TellyBitmaps.EditSpeedDialBackground;
+            w.RenderType = (int)RenderTypes.ScrollContactSmall;
             AddElement(new ScrollContactItemThemeElement(w));
 
             w.BackgroundFileName = null;
-            w.idBackground = 150;
-            w.RenderType = 10015;
-            w.idItemBitmap = 103;
-            w.idItemBitmapSelected = 103;
+            w.idBackground = (int)TellyBitmaps.CallHistoryBackGround;
+            w.RenderType = (int)TellyRenderStyles.CallHistoryEntry;
+            w.idItemBitmap = (int)TellyBitmaps.ItemFrame;
+            w.idItemBitmapSelected = (int)TellyBitmaps.ItemFrame;
             w.Width = -2;
             w.Height = -2;
             w.FontNormalStyle = FontStyle.Bold;
@@ -337,71 +337,71 @@ namespace TellyPlugin
 
             AddElement(new CallHistoryItemThemeElement(w));
 
-            w.ForeNormal = w.ForeSelected = CachedColors.GetColor(14);
+            w.ForeNormal = w.ForeSelected = CachedColors.GetColor((int)TellyFonts.CallHistoryHeader);
 
-            w.FontGdi_Normal = CachedFonts.GetFont(14);
+            w.FontGdi_Normal = CachedFonts.GetFont((int)TellyFonts.CallHistoryHeader);
             
-            w.RenderType = 10014;
+            w.RenderType = (int)TellyRenderStyles.CallHistoryHeader;
             AddElement(new CallHistoryHeaderThemeElement(w));
 
 
-            w.RenderType = 10058;
+            w.RenderType = (int)TellyRenderStyles.VMConnectingScreen;
 
             w.ForeNormal = w.ForeSelected = Color.Black;
             AddElement(new ThemeElement(w));
-            w.RenderType = 10016;
-            w.ForeNormal = CachedColors.GetColor(29);
-            w.FontGdi_Normal = CachedFonts.GetFont(29);
-            w.RenderX = PointCache.GetPoint(102).X;
-            w.RenderY = PointCache.GetPoint(102).Y;
+            w.RenderType = (int)TellyRenderStyles.CallStatusInstructions;
+            w.ForeNormal = CachedColors.GetColor((int)TellyFonts.CallStatusInstructions);
+            w.FontGdi_Normal = CachedFonts.GetFont((int)TellyFonts.CallStatusInstructions);
+            w.RenderX = PointCache.GetPoint((int)TellySizesAndPositions.ConnectConfirmInstructions).X;
+            w.RenderY = PointCache.GetPoint((int)TellySizesAndPositions.ConnectConfirmInstructions).Y;
             AddElement(new ThemeElement(w));
-            w.RenderType = 10017;
-            w.ForeNormal = CachedColors.GetColor(30);
-            w.FontGdi_Normal = CachedFonts.GetFont(30);
-            w.RenderX = PointCache.GetPoint(103).X;
-            w.RenderY = PointCache.GetPoint(103).Y;
+            w.RenderType = (int)TellyRenderStyles.CallStatusName;
+            w.ForeNormal = CachedColors.GetColor((int)TellyFonts.CallStatusName);
+            w.FontGdi_Normal = CachedFonts.GetFont((int)TellyFonts.CallStatusName);
+            w.RenderX = PointCache.GetPoint((int)TellySizesAndPositions.ConnectConfirmName).X;
+            w.RenderY = PointCache.GetPoint((int)TellySizesAndPositions.ConnectConfirmName).Y;
             AddElement(new ThemeElement(w));
-            w.RenderType = 10018;
-            w.ForeNormal = CachedColors.GetColor(31);
-            w.FontGdi_Normal = CachedFonts.GetFont(31);
-            w.RenderX = PointCache.GetPoint(104).X;
-            w.RenderY = PointCache.GetPoint(104).Y;
+            w.RenderType = (int)TellyRenderStyles.CallStatusNumber;
+            w.ForeNormal = CachedColors.GetColor((int)TellyFonts.CallStatusNumber);
+            w.FontGdi_Normal = CachedFonts.GetFont((int)TellyFonts.CallStatusNumber);
+            w.RenderX = PointCache.GetPoint((int)TellySizesAndPositions.ConnectConfirmNumber).X;
+            w.RenderY = PointCache.GetPoint((int)TellySizesAndPositions.ConnectConfirmNumber).Y;
             AddElement(new ThemeElement(w));
 
-            w.RenderType = 10086;
+            w.RenderType = (int)TellyRenderStyles.MainSettingsScreen;
             w.idBackground = -1;
             w.idBackgroundSelected=-1;
             w.BackNormal=Color.DarkBlue;
-            w.ForeNormal = CachedColors.GetColor(12);
-            w.FontGdi_Normal = CachedFonts.GetFont(12);
+            w.ForeNormal = CachedColors.GetColor((int)TellyFonts.SettingsInstructionsFont);
+            w.FontGdi_Normal = CachedFonts.GetFont((int)TellyFonts.SettingsInstructionsFont);
             AddElement(new ThemeElement(w));
 
-            w.RenderType = 11;
+            w.RenderType = (int)RenderTypes.HintBox;
             
             w.BackNormal = Color.White;
-            w.FontGdi_Normal = CachedFonts.GetFont(13);
-            w.ForeNormal = CachedColors.GetColor(13);
-            w.Width = SizeCache.GetSize(298).Width;
-            w.Height = SizeCache.GetSize(298).Height;
-            w.idBackground = 155;
+            w.FontGdi_Normal = CachedFonts.GetFont((int)TellyFonts.BigLetterHintFont);
+            w.ForeNormal = CachedColors.GetColor((int)TellyFonts.BigLetterHintFont);
+            w.Width = SizeCache.GetSize((int)TellySizesAndPositions.BitmapBigLetter).Width;
+            w.Height = SizeCache.GetSize((int)TellySizesAndPositions.BitmapBigLetter).Height;
+            w.idBackground = (int)TellyBitmaps.HintBox;
             AddElement(new HintBoxThemeElement(w));
-            w.RenderType = 10012;
-            w.FontGdi_Normal = CachedFonts.GetFont(5);
-            w.FontGdi_Selected = CachedFonts.GetFont(6);
-            w.ForeNormal = CachedColors.GetColor(5);
-            w.ForeSelected = CachedColors.GetColor(6);
+            w.RenderType = (int)TellyRenderStyles.SpeedDialCategoryChoiceItem;
+            w.FontGdi_Normal = CachedFonts.GetFont((int)TellyFonts.SpeedDialCategoryChoiceItem);
+            w.FontGdi_Selected = CachedFonts.GetFont((int)TellyFonts.SpeedDialCategoryChoiceItemSel);
+            w.ForeNormal = CachedColors.GetColor((int)TellyFonts.SpeedDialCategoryChoiceItem);
+            w.ForeSelected = CachedColors.GetColor((int)TellyFonts.SpeedDialCategoryChoiceItemSel);
 
-            w.idBackground = 161;
-            w.idBackgroundSelected = 161;
+            w.idBackground = (int)TellyBitmaps.EditSpeedDialBackground;
+            w.idBackgroundSelected = (int)TellyBitmaps.EditSpeedDialBackground;
             AddElement(new SpeedDialCategoryThemeElement(w));
-            w.RenderType = 10013;
-            w.FontGdi_Normal = CachedFonts.GetFont(7);
-            w.FontGdi_Selected = CachedFonts.GetFont(8);
-            w.ForeNormal = CachedColors.GetColor(7);
-            w.ForeSelected = CachedColors.GetColor(8);
+            w.RenderType = (int)TellyRenderStyles.SpeedDialContactItem;
+            w.FontGdi_Normal = CachedFonts.GetFont((int)TellyFonts.SpeedDialContactItem);
+            w.FontGdi_Selected = CachedFonts.GetFont((int)TellyFonts.SpeedDialContactItemSel);
+            w.ForeNormal = CachedColors.GetColor((int)TellyFonts.SpeedDialContactItem);
+            w.ForeSelected = CachedColors.GetColor((int)TellyFonts.SpeedDialContactItemSel);
 
-            w.idBackground = 161;
-            w.idBackgroundSelected = 161;
+            w.idBackground = (int)TellyBitmaps.EditSpeedDialBackground;
+            w.idBackgroundSelected = (int)TellyBitmaps.EditSpeedDialBackground;
             AddElement(new SpeedDialContactThemeElement(w));
 
 
@@ -447,8 +447,8 @@ namespace TellyPlugin
             FontGdi fgkeypadlittlefont = (FontGdi)FontCache.CreateFont("Tahoma", 8, FontStyle.Regular);
 
 
-            int normalbuttonid = 141;
-            int pressedbuttonid = 142;
+            int normalbuttonid = (int)TellyBitmaps.Keypad_number_up;
+            int pressedbuttonid = (int)TellyBitmaps.Keypad_number_down;
             AddKeypadButton(lang, normalbuttonid, pressedbuttonid, TellyStrings.Digit_1, 0, 0, 50, 50, TellyRenderStyles.KeyPad_1, TellyTapTypes.KeyPad_1, fg, col, fgkeypadlittlefont);
             AddKeypadButton(lang, normalbuttonid, pressedbuttonid, TellyStrings.Digit_2, 0, 0, 50, 50, TellyRenderStyles.KeyPad_2,
                 TellyTapTypes.KeyPad_2, fg, col, fgkeypadlittlefont);
@@ -495,27 +495,27 @@ namespace TellyPlugin
             AddTextButton(lang, TellyStrings.Register, 0, 0, 110, 25, TellyRenderStyles.Settings_Register,
                 TellyTapTypes.Settings_Register, fg, col);
 
-            if (BitmapCache.GetBitmap(118) != null)
+            if (BitmapCache.GetBitmap((int)TellyBitmaps.StopSign) != null)
             {
                 AddElement(new ButtonThemeElement(
-                     118,
-                     118, -1, fg, Color.White, "",
-                     10020, 10008, 0, 0, -1, -1));
+                     (int)TellyBitmaps.StopSign,
+                     (int)TellyBitmaps.StopSign, -1, fg, Color.White, "",
+                     (int)TellyRenderStyles.CallStatusStopButton, (int)TellyTapTypes.StopSignButton, 0, 0, -1, -1));
             }
             else
             {
                 AddTextButton(lang, TellyStrings.Cancel, 0, 0, 0, 0, TellyRenderStyles.CallStatusStopButton,
                     TellyTapTypes.StopSignButton, fg, col);
             }
-            AddElement(new ButtonThemeElement(139, 140, 137, 10088, 10071, 0, 0,
+            AddElement(new ButtonThemeElement((int)TellyBitmaps.RingToneLittleButtonUp, (int)TellyBitmaps.RingToneLittleButtonDown, (int)TellyBitmaps.RingtoneUpButton, (int)TellyRenderStyles.RingtoneUpButton, (int)TellyTapTypes.RingtoneUpButton, 0, 0,
                                 false));
-            AddElement(new ButtonThemeElement(139, 140, 138, 10089, 10072, 0, 0,
+            AddElement(new ButtonThemeElement((int)TellyBitmaps.RingToneLittleButtonUp, (int)TellyBitmaps.RingToneLittleButtonDown, (int)TellyBitmaps.RingtoneDownButton, (int)TellyRenderStyles.RingtoneDownButton, (int)TellyTapTypes.RingtoneDownButton, 0, 0,
                                 false));
 
             AddBitmapButton(TellyBitmaps.RingtonePlayButton, 0, 0, 28, 28, TellyRenderStyles.RingtonePlayButton, TellyTapTypes.RingtonePlayButton);
 
-            fg = (FontGdi)m_resloader.GetFont(10);
-            col = m_resloader.GetColor(10);
+            fg = (FontGdi)m_resloader.GetFont((int)TellyFonts.SettingsCheckboxFont);
+            col = m_resloader.GetColor((int)TellyFonts.SettingsCheckboxFont);
 
             AddCheckBoxButton(lang, TellyStrings.Show_Tabs_on_Top, 0, 0, TellyRenderStyles.Settings_ShowTabsOnTop, TellyTapTypes.Settings_ShowTabsOnTop, fg, col);
             AddCheckBoxButton(lang, TellyStrings.Make_Noises, 0, 0, TellyRenderStyles.Settings_MakeSounds, TellyTapTypes.Settings_MakeSounds, fg, col);
@@ -533,9 +533,9 @@ namespace TellyPlugin
             AddCheckBoxButton(lang, TellyStrings.Manual_Keypad, 0, 0, TellyRenderStyles.Settings_ShowKeypad, TellyTapTypes.Settings_ShowKeypad, fg, col);
             AddCheckBoxButton(lang, TellyStrings.Voicemail, 0, 0, TellyRenderStyles.Settings_ShowVoiceMail, TellyTapTypes.Settings_ShowVoiceMail, fg, col);
             AddCheckBoxButton(lang, TellyStrings.Speed_Dial, 0, 0, TellyRenderStyles.Settings_ShowSpeedDial, TellyTapTypes.Settings_ShowSpeedDial, fg, col);
-            AddElement(new ButtonThemeElement(133, 134,
-                -1, fg, Color.White, "", 10005,
-                10007, 0, 0, -1, -1));
+            AddElement(new ButtonThemeElement((int)TellyBitmaps.GearsButton, (int)TellyBitmaps.GearsButtonPressed,
+                -1, fg, Color.White, "", (int)TellyRenderStyles.SpeedDialStandardGearsButton,
+                (int)TellyTapTypes.GearsButton, 0, 0, -1, -1));
 
             AddBitmapButton(TellyBitmaps.VMStartOverButton, 0, 0, 0, 0, TellyRenderStyles.VMStartOverButton, TellyTapTypes.VMStartOverButton);
             AddBitmapButton(TellyBitmaps.VMMoveBackwardsInMessageButton, 0, 0, 0, 0, TellyRenderStyles.VMMoveBackwardsInMessageButton, TellyTapTypes.VMMoveBackwardsInMessageButton);
@@ -549,37 +549,37 @@ namespace TellyPlugin
             AddBitmapButton(TellyBitmaps.VMReplyToMessageButton, 0, 0, 0, 0, TellyRenderStyles.VMReplyToMessageButton, TellyTapTypes.VMReplyToMessageButton);
 
            
-            AddBitmapButton(TellyBitmaps.VMCallSenderButton, 143,
-                144, 0, 0,
+            AddBitmapButton(TellyBitmaps.VMCallSenderButton, (int)TellyBitmaps.Keypad_talk_up,
+                (int)TellyBitmaps.Keypad_talk_down, 0, 0,
                 0, 0, TellyRenderStyles.KeyPadScreenTalkButton, (TellyTapTypes)0);
-            normalbuttonid = 145;
-            pressedbuttonid = 146;
+            normalbuttonid = (int)TellyBitmaps.Keypad_backspace_up;
+            pressedbuttonid = (int)TellyBitmaps.Keypad_backspace_down;
             AddBitmapButton(TellyBitmaps.KeyPadScreenBackSpaceButton, normalbuttonid, pressedbuttonid, 0, 0,
                 0, 0, TellyRenderStyles.KeyPadScreenBackSpaceButton, (TellyTapTypes)0);
             AddBitmapButton(TellyBitmaps.KeyPadScreenClearButton, normalbuttonid, pressedbuttonid, 0, 0,
                 0, 0, TellyRenderStyles.KeyPadScreenClearButton, (TellyTapTypes)0);
-            AddElement(new ButtonThemeElement(110, 111,
-                -1, fg, Color.White, "", 10037,
+            AddElement(new ButtonThemeElement((int)TellyBitmaps.TabButtonCallHistory, (int)TellyBitmaps.TabButtonCallHistoryPressed,
+                -1, fg, Color.White, "", (int)TellyRenderStyles.TabButtonCallHistory,
                 0, 0, 0, -1, -1));
-            AddElement(new ButtonThemeElement(108, 109,
-                -1, fg, Color.White, "", 10038,
+            AddElement(new ButtonThemeElement((int)TellyBitmaps.TabButtonBrowser, (int)TellyBitmaps.TabButtonBrowserPressed,
+                -1, fg, Color.White, "", (int)TellyRenderStyles.TabButtonBrowser,
                 0, 0, 0, -1, -1));
-            AddElement(new ButtonThemeElement(112, 113,
-               -1, fg, Color.White, "", 10039,
+            AddElement(new ButtonThemeElement((int)TellyBitmaps.TabButtonVM, (int)TellyBitmaps.TabButtonVMPressed,
+               -1, fg, Color.White, "", (int)TellyRenderStyles.TabButtonVM,
                0, 0, 0, -1, -1));
 
-            AddElement(new ButtonThemeElement(114, 115,
-                -1, fg, Color.White, "", 10040,
+            AddElement(new ButtonThemeElement((int)TellyBitmaps.TabButtonKeypad, (int)TellyBitmaps.TabButtonKeypadPressed,
+                -1, fg, Color.White, "", (int)TellyRenderStyles.TabButtonKeypad,
                 0, 0, 0, -1, -1));
-            BitmapCache.GetBitmap(153);
+            BitmapCache.GetBitmap((int)TellyBitmaps.SpeedDialBackground);
 
-            w.RenderType = 10090;
-            w.idBackground = 158;
-            w.idBackgroundSelected = 158;
+            w.RenderType = (int)TellyRenderStyles.RingtoneContactItem;
+            w.idBackground = (int)TellyBitmaps.RingtonesBackground;
+            w.idBackgroundSelected = (int)TellyBitmaps.RingtonesBackground;
             w.BackNormal = Color.DarkBlue;
-            w.ForeNormal = CachedColors.GetColor(12);
+            w.ForeNormal = CachedColors.GetColor((int)TellyFonts.SettingsInstructionsFont);
             w.ForeNormal = Color.White;
-            w.FontGdi_Normal = CachedFonts.GetFont(12);
+            w.FontGdi_Normal = CachedFonts.GetFont((int)TellyFonts.SettingsInstructionsFont);
 
             AddElement(new RingtoneContactItemThemeElement(w));
 

@@ -99,9 +99,9 @@ namespace TellyPlugin
 				rect = new WinCE.Win32.RECT(StartX + PointCache.GetPoint((int)TellySizesAndPositions.KeyGaurdText).X, StartY + PointCache.GetPoint((int)TellySizesAndPositions.KeyGaurdText).Y, 240, 40);
 				g.Font		= CachedFonts.GetFont((int)TellyFonts.Keyguard123ToExit);
 				g.TextColor = CachedColors.GetColor((int)TellyFonts.Keyguard123ToExit);
-				g.DrawText(PelrorenPagesManager.DefaultLangaugePostLoadedString(2067), rect, WinCE.Win32.DT.VCENTER);
+				g.DrawText(PelrorenPagesManager.DefaultLangaugePostLoadedString((int)TellyStrings._123_to_exit), rect, WinCE.Win32.DT.VCENTER);
 				rect.Y = rect.Y + 15;
-				g.DrawText(PelrorenPagesManager.DefaultLangaugePostLoadedString(2080) + " " + TellyApp.Version, rect, WinCE.Win32.DT.VCENTER);
+				g.DrawText(PelrorenPagesManager.DefaultLangaugePostLoadedString((int)TellyStrings.Version) + " " + TellyApp.Version, rect, WinCE.Win32.DT.VCENTER);
 			}
 		}
 
@@ -111,25 +111,25 @@ namespace TellyPlugin
             set { m_locked = value; }
         }
 
-		private void m_keypad_KeyPadEvent(KeyPadArgs vca)
+		private void m_keypad_KeyPadEvent(KeyPadArgs kpa)
 		{
 			switch(m_lastchar)
 			{
 				case ' ':
-					if(vca.Digit == '1')
-						m_lastchar = vca.Digit;
+					if(kpa.Digit == '1')
+						m_lastchar = kpa.Digit;
 					else
 						m_lastchar = ' ';
 					break;
 				case '1':
-					if(vca.Digit == '2')
-						m_lastchar = vca.Digit;
+					if(kpa.Digit == '2')
+						m_lastchar = kpa.Digit;
 					else
 						m_lastchar = ' ';
 					break;
 				case '2':
 					m_lastchar = ' ';
-					if(vca.Digit == '3')
+					if(kpa.Digit == '3')
 					{
 						m_locked = false;
 						if (GoToSettingsScreenEvent != null)

@@ -32,7 +32,7 @@ namespace TellyPlugin
 
 
 			
-			for(int i = 10022; i <= 10033; i++)
+			for(int i = (int)TellyRenderStyles.KeyPad_1; i <= (int)TellyRenderStyles.KeyPad_Pound; i++)
 			{
 				Button b = new Button(i, vc2);			// 10022 to 10033, in order on ztelly.bmp, is 1,2,3,4,5,6,7,8,9,*,0,#
 				m_buttons.Add(b);

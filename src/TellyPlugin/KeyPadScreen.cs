@@ -123,7 +123,7 @@ namespace TellyPlugin
 			switch(type)
 			{
 				case GestureTypes.KEYDOWN:
-					if(Param1 == 114)
+					if(Param1 == (int)WinCE.Win32.VK.F3)
 						m_talk_ButtonClickEvent((int)TellyRenderStyles.KeyPadScreenTalkButton);
 					return true;
 			}
@@ -142,11 +142,11 @@ namespace TellyPlugin
 		}
 
 
-		private void m_keypad_KeyPadEvent(KeyPadArgs vca)
+		private void m_keypad_KeyPadEvent(KeyPadArgs kpa)
 		{
 			CheckForFirstKeyStroke();
-			m_number += Convert.ToString(vca.Digit);
-			m_phoneCalls.GenerateDigitTones(Convert.ToString(vca.Digit),true);
+			m_number += Convert.ToString(kpa.Digit);
+			m_phoneCalls.GenerateDigitTones(Convert.ToString(kpa.Digit),true);
 			Refresh();
 		}
 

@@ -30,7 +30,7 @@ namespace TellyPlugin
 		public override void OnLosingVisibility()
 		{
 		
-			Win32Bitmap bmpBackground=BitmapCache.GetBitmap(156);
+			Win32Bitmap bmpBackground=BitmapCache.GetBitmap((int)TellyBitmaps.SettingsBackground);
 			if (bmpBackground!=null)
 				bmpBackground.UnCache();
 		}
@@ -42,7 +42,7 @@ namespace TellyPlugin
 		{
 			BuildButtons(m_cachedViewCreate);
 
-			Win32Bitmap bmpBackground=BitmapCache.GetBitmap(156);
+			Win32Bitmap bmpBackground=BitmapCache.GetBitmap((int)TellyBitmaps.SettingsBackground);
 			if (bmpBackground!=null)
 				bmpBackground.Cache();
 
@@ -82,10 +82,10 @@ namespace TellyPlugin
 			m_pagesCheckBoxes=new ArrayList();
 			m_needToInit=false;
 
-			m_makeSoundsCheckBox = new Button( (int)TellyTapTypes.Settings_MakeSounds,false,10063,vc);
+			m_makeSoundsCheckBox = new Button( (int)TellyTapTypes.Settings_MakeSounds,false,(int)TellyRenderStyles.Settings_MakeSounds,vc);
 			m_makeSoundsCheckBox.ButtonClickEvent+=new ButtonClickDelegate(OnButtonClickEvent);
 
-			m_confirmOutgoingCheckBox=new Button((int)TellyTapTypes.Settings_ConfirmOutgoing,false,10064,vc);
+			m_confirmOutgoingCheckBox=new Button((int)TellyTapTypes.Settings_ConfirmOutgoing,false,(int)TellyRenderStyles.Settings_ConfirmOutgoing,vc);
 			m_confirmOutgoingCheckBox.ButtonClickEvent+=new ButtonClickDelegate(OnButtonClickEvent);
 
 			m_themesButton = new Button( (int)TellyRenderStyles.Settings_Theme,vc);
@@ -156,7 +156,7 @@ namespace TellyPlugin
 		{
 			ThemeElement	e=Theme.ThemeElement((int)TellyRenderStyles.MainSettingsScreen);
 		
-			Win32Bitmap bmpBackground=BitmapCache.GetBitmap(156);
+			Win32Bitmap bmpBackground=BitmapCache.GetBitmap((int)TellyBitmaps.SettingsBackground);
 			if (bmpBackground!=null)
 				bmpBackground.BitBlt(hdc,StartX,StartY);
 			else
@@ -166,7 +166,7 @@ namespace TellyPlugin
 			{
 				gdi.Font=e.FontNormal;
 				gdi.TextColor=e.ForeNormal;
-				WinCE.Win32.RECT rectText = new WinCE.Win32.RECT(StartX+PointCache.GetPoint(261).X,StartY+PointCache.GetPoint(261).Y,SizeCache.GetSize(261).Width,SizeCache.GetSize(261).Height);
+				WinCE.Win32.RECT rectText = new WinCE.Win32.RECT(StartX+PointCache.GetPoint((int)TellySizesAndPositions.MainSettingsInstructions).X,StartY+PointCache.GetPoint((int)TellySizesAndPositions.MainSettingsInstructions).Y,SizeCache.GetSize((int)TellySizesAndPositions.MainSettingsInstructions).Width,SizeCache.GetSize((int)TellySizesAndPositions.MainSettingsInstructions).Height);
 				gdi.DrawText(PelrorenPagesManager.Language(PelrorenPagesManager.DefaultLangauge).Text((int)TellyStrings.Instructions_MainSettings),rectText,WinCE.Win32.DT.WORDBREAK);
 			}
 		}
@@ -175,23 +175,23 @@ namespace TellyPlugin
 		/// </summary>
 		public override void RecalcSizes()
 		{
-			SizeView(m_makeSoundsCheckBox,250);
-			SizeView(m_confirmOutgoingCheckBox,252);
-			SizeView(m_exitButton,263);
-			SizeView(m_keyGuardButton,265);
-			SizeView(m_themesButton,266);
-			SizeView(m_editContactsButton,259);
-			SizeView(m_editSpeedDialButton,257);
-			SizeView(m_ringTonesButton,267);
-			SizeView(m_tellAFriendButton,268);
-			SizeView(m_registerButton,269);
+			SizeView(m_makeSoundsCheckBox,(int)TellySizesAndPositions.MainSettingsScreenMakeNoises);
+			SizeView(m_confirmOutgoingCheckBox,(int)TellySizesAndPositions.MainSettingsScreenConfirm);
+			SizeView(m_exitButton,(int)TellySizesAndPositions.MainSettingsExit);
+			SizeView(m_keyGuardButton,(int)TellySizesAndPositions.MainSettingsKeygaurd);
+			SizeView(m_themesButton,(int)TellySizesAndPositions.MainSettingsTheme);
+			SizeView(m_editContactsButton,(int)TellySizesAndPositions.MainSettingsEditContacts);
+			SizeView(m_editSpeedDialButton,(int)TellySizesAndPositions.MainSettingsEditSpeedDial);
+			SizeView(m_ringTonesButton,(int)TellySizesAndPositions.MainSettingsRingtone);
+			SizeView(m_tellAFriendButton,(int)TellySizesAndPositions.MainSettingsTellAFriend);
+			SizeView(m_registerButton,(int)TellySizesAndPositions.MainSettingsRegister);
 			if (m_pagesCheckBoxes!=null)
 			{
-				Rectangle rect=new Rectangle(PointCache.GetPoint(254),SizeCache.GetSize(254));
+				Rectangle rect=new Rectangle(PointCache.GetPoint((int)TellySizesAndPositions.MainSettingsPagesCheckBoxes),SizeCache.GetSize((int)TellySizesAndPositions.MainSettingsPagesCheckBoxes));
 				for (int i=0;i<m_pagesCheckBoxes.Count;i++)
 				{
 					((Button)m_pagesCheckBoxes[i]).Size=rect;
-					rect.Y+=SizeCache.GetSize(256).Height;
+					rect.Y+=SizeCache.GetSize((int)TellySizesAndPositions.MainSettingsPagesCheckBoxesHeightIncludingWhiteSpace).Height;
 				}
 			}
 		}

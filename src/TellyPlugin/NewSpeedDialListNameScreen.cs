@@ -18,12 +18,12 @@ namespace TellyPlugin
 
       vc2.Visible = true;
 
-      m_help = vc.PelrorenPagesManager.DefaultLangaugePostLoadedString(2055);
+      m_help = vc.PelrorenPagesManager.DefaultLangaugePostLoadedString((int)TellyStrings.Please_enter_the_name_of_the_new_list);
 
-      m_OKButton = new JalbeVan.Button(10000, 10000, vc2);
+      m_OKButton = new JalbeVan.Button((int)TellyTapTypes.OKButton, (int)TellyRenderStyles.SpeedDialStandardOKButton, vc2);
       AddChildView(m_OKButton);
 
-      m_CancelButton = new JalbeVan.Button(10002, 10002, vc2);
+      m_CancelButton = new JalbeVan.Button((int)TellyTapTypes.CancelButton, (int)TellyRenderStyles.SpeedDialStandardCancelButton, vc2);
       AddChildView(m_CancelButton);
 
       m_OKButton.ButtonClickEvent += new JalbeVan.ButtonClickDelegate(m_OKButton_ButtonClickEvent);
@@ -108,14 +108,14 @@ namespace TellyPlugin
 
     public override void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY)
     {
-      Theme.ThemeElement(1).Background.TileBlt(hdc, StartX, StartY, ClipRect.Width, ClipRect.Height);
+      Theme.ThemeElement((int)RenderTypes.Default).Background.TileBlt(hdc, StartX, StartY, ClipRect.Width, ClipRect.Height);
 
 
       using(WinCE.Gdi g = WinCE.Gdi.FromHdc(hdc))
       {
 
-        g.Font = JalbeVan.CachedFonts.GetFont(34);
-        g.TextColor = JalbeVan.CachedColors.GetColor(34);
+        g.Font = JalbeVan.CachedFonts.GetFont((int)TellyFonts.ConfigSpeedDialGeneral);
+        g.TextColor = JalbeVan.CachedColors.GetColor((int)TellyFonts.ConfigSpeedDialGeneral);
 
         WinCE.Win32.RECT r = new WinCE.Win32.RECT(StartX + 10, StartY, ClipRect.Width - 20, 50);
 

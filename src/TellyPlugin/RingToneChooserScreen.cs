@@ -56,7 +56,7 @@ namespace TellyPlugin
 		/// </summary>
 		public override void OnGettingVisibility()
 		{
-			Win32Bitmap bmpMainTabs=BitmapCache.GetBitmap(158);
+			Win32Bitmap bmpMainTabs=BitmapCache.GetBitmap((int)TellyBitmaps.RingtonesBackground);
 			if (bmpMainTabs!=null)
 				bmpMainTabs.Cache();
 
@@ -68,7 +68,7 @@ namespace TellyPlugin
 
 		public override void OnLosingVisibility()
 		{
-			Win32Bitmap bmpMainTabs=BitmapCache.GetBitmap(158);
+			Win32Bitmap bmpMainTabs=BitmapCache.GetBitmap((int)TellyBitmaps.RingtonesBackground);
 			if (bmpMainTabs!=null)
 				bmpMainTabs.UnCache();
 		}
@@ -133,7 +133,7 @@ namespace TellyPlugin
 		/// </summary>
 		public override void OnPaintClientArea(IntPtr hdc, System.Drawing.Rectangle ClipRect, int StartX, int StartY)
 		{
-			Win32Bitmap bmpMainTabs=BitmapCache.GetBitmap(158);
+			Win32Bitmap bmpMainTabs=BitmapCache.GetBitmap((int)TellyBitmaps.RingtonesBackground);
 			if (bmpMainTabs!=null)
 				bmpMainTabs.BitBlt(hdc,StartX,StartY);
 			else
@@ -229,15 +229,15 @@ namespace TellyPlugin
 			Contact c=(Contact)ta.Item;
 			switch(ta.TapType)
 			{
-				case 10072:
+				case (int)TellyTapTypes.RingtoneDownButton:
 					c.RingTone=NextString(c.RingTone);
 					PlayRingtone(c.RingTone);
 					break;
-				case 10071:
+				case (int)TellyTapTypes.RingtoneUpButton:
 					c.RingTone=PrevString(c.RingTone);
 					PlayRingtone(c.RingTone);
 					break;
-				case 10070:
+				case (int)TellyTapTypes.RingtonePlayButton:
 					PlayRingtone(c.RingTone);
 					break;
 			}

@@ -124,7 +124,7 @@ namespace TellyPlugin
 		/// </summary>
 		override public void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY)
 		{
-			Win32Bitmap b = BitmapCache.GetBitmap(157);
+			Win32Bitmap b = BitmapCache.GetBitmap((int)TellyBitmaps.Ringing);
 			if (b != null)
 			{
 				b.BitBlt(hdc, StartX, StartY);
@@ -138,30 +138,30 @@ namespace TellyPlugin
 			
 			if(b != null)
 			{
-				b.BitBlt(hdc, StartX + PointCache.GetPoint(193).X, 
-					StartY + PointCache.GetPoint(193).Y);
+				b.BitBlt(hdc, StartX + PointCache.GetPoint((int)TellySizesAndPositions.RingingScreenAnimationPosition).X, 
+					StartY + PointCache.GetPoint((int)TellySizesAndPositions.RingingScreenAnimationPosition).Y);
 			}
 
 			using (Gdi gdi = WinCE.Gdi.FromHdc(hdc))
 			{
-				gdi.TextColor = CachedColors.GetColor(32);
-				gdi.Font = CachedFonts.GetFont(32);
-				Win32.RECT r = new WinCE.Win32.RECT(StartX + PointCache.GetPoint(192).X,
-					StartY + PointCache.GetPoint(192).Y,
-					SizeCache.GetSize(192).Width,
-					SizeCache.GetSize(192).Height);
+				gdi.TextColor = CachedColors.GetColor((int)TellyFonts.RingingText);
+				gdi.Font = CachedFonts.GetFont((int)TellyFonts.RingingText);
+				Win32.RECT r = new WinCE.Win32.RECT(StartX + PointCache.GetPoint((int)TellySizesAndPositions.RingingScreenPrompt).X,
+					StartY + PointCache.GetPoint((int)TellySizesAndPositions.RingingScreenPrompt).Y,
+					SizeCache.GetSize((int)TellySizesAndPositions.RingingScreenPrompt).Width,
+					SizeCache.GetSize((int)TellySizesAndPositions.RingingScreenPrompt).Height);
 
-				r.X = StartX + PointCache.GetPoint(190).X;
-				r.Y = StartY + PointCache.GetPoint(190).Y;
-				r.Width = SizeCache.GetSize(190).Width;
-				r.Height = SizeCache.GetSize(190).Height;
+				r.X = StartX + PointCache.GetPoint((int)TellySizesAndPositions.RingingScreenName).X;
+				r.Y = StartY + PointCache.GetPoint((int)TellySizesAndPositions.RingingScreenName).Y;
+				r.Width = SizeCache.GetSize((int)TellySizesAndPositions.RingingScreenName).Width;
+				r.Height = SizeCache.GetSize((int)TellySizesAndPositions.RingingScreenName).Height;
 				gdi.DrawText(m_incomingCall.Name, r, Win32.DT.CENTER|Win32.DT.VCENTER);
 
 
-				r.X = StartX + PointCache.GetPoint(191).X;
-				r.Y = StartY + PointCache.GetPoint(191).Y;
-				r.Width = SizeCache.GetSize(191).Width;
-				r.Height = SizeCache.GetSize(191).Height;
+				r.X = StartX + PointCache.GetPoint((int)TellySizesAndPositions.RingingScreenNumber).X;
+				r.Y = StartY + PointCache.GetPoint((int)TellySizesAndPositions.RingingScreenNumber).Y;
+				r.Width = SizeCache.GetSize((int)TellySizesAndPositions.RingingScreenNumber).Width;
+				r.Height = SizeCache.GetSize((int)TellySizesAndPositions.RingingScreenNumber).Height;
 				gdi.DrawText(m_incomingCall.Phone, r, Win32.DT.CENTER);
 			}
 		}

@@ -18,9 +18,9 @@ namespace TellyPlugin
 
 		public RingtoneContactItemThemeElement(ThemeElementCreate tec):base(tec)
 		{
-			m_upButton = AddButton(tec.Theme.ButtonThemeElement(10088));
-			m_downButton = AddButton(tec.Theme.ButtonThemeElement(10089));
-			m_playButton = AddButton(tec.Theme.ButtonThemeElement(10087));
+			m_upButton = AddButton(tec.Theme.ButtonThemeElement((int)TellyRenderStyles.RingtoneUpButton));
+			m_downButton = AddButton(tec.Theme.ButtonThemeElement((int)TellyRenderStyles.RingtoneDownButton));
+			m_playButton = AddButton(tec.Theme.ButtonThemeElement((int)TellyRenderStyles.RingtonePlayButton));
 			this.Height = 41;
 			m_playButton.RenderX = 3;
 			m_playButton.RenderY = Height / 2 - 14;
@@ -28,7 +28,7 @@ namespace TellyPlugin
 			m_upButton.RenderY = Height / 2 - 14;
 			m_downButton.RenderX = 34;
 			m_downButton.RenderY = Height / 2 + 1;
-			m_buttonSpaceRequired = tec.Theme.ButtonThemeElement(10088).Width+tec.Theme.ButtonThemeElement(10087).Width+9;
+			m_buttonSpaceRequired = tec.Theme.ButtonThemeElement((int)TellyRenderStyles.RingtoneUpButton).Width+tec.Theme.ButtonThemeElement((int)TellyRenderStyles.RingtonePlayButton).Width+9;
 		}
 		public void DrawButtons(IntPtr hdc,Rectangle r,int PressedButtonTapType,bool pressed,bool selected)
 		{
@@ -42,11 +42,11 @@ namespace TellyPlugin
 		{
 			r.X+=m_buttonSpaceRequired;
 			r.Width-=m_buttonSpaceRequired;
-			gdi.Font = CachedFonts.GetFont(43);
-			gdi.TextColor = CachedColors.GetColor(43);
+			gdi.Font = CachedFonts.GetFont((int)TellyFonts.Ringtone_Name);
+			gdi.TextColor = CachedColors.GetColor((int)TellyFonts.Ringtone_Name);
 			gdi.ExtTextOut(r.X,r.Y,c.Name);
-			gdi.Font = CachedFonts.GetFont(44);
-			gdi.TextColor = CachedColors.GetColor(44);
+			gdi.Font = CachedFonts.GetFont((int)TellyFonts.Ringtone_Tone);
+			gdi.TextColor = CachedColors.GetColor((int)TellyFonts.Ringtone_Tone);
 
 			if(c.RingTone != null)
 			{

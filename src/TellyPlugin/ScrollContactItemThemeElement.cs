@@ -35,22 +35,22 @@ namespace TellyPlugin
 			{
 				case 20:
 					{
-						m_firstNameFont  = CachedFonts.GetFont(36);
-						m_lastNameFont   = CachedFonts.GetFont(35);
-						m_phoneNumberFont = CachedFonts.GetFont(37);
-						m_phoneNumberTypeFont = CachedFonts.GetFont(38);
-						m_firstNameFontSelected = CachedFonts.GetFont(40);
-						m_lastNameFontSelected = CachedFonts.GetFont(39);
-						m_phoneNumberFontSelected = CachedFonts.GetFont(41);
-						m_phoneNumberTypeFontSelected = CachedFonts.GetFont(42);
-						m_firstNameColor = CachedColors.GetColor(36);
-						m_lastNameColor = CachedColors.GetColor(35);
-						m_phoneNumberColor = CachedColors.GetColor(37);
-						m_phoneNumberTypeColor = CachedColors.GetColor(38);
-						m_firstNameColorSelected = CachedColors.GetColor(40);
-						m_lastNameColorSelected = CachedColors.GetColor(39);
-						m_phoneNumberColorSelected = CachedColors.GetColor(41);
-						m_phoneNumberTypeColorSelected = CachedColors.GetColor(42);
+						m_firstNameFont  = CachedFonts.GetFont((int)TellyFonts.Contact_firstNameFont);
+						m_lastNameFont   = CachedFonts.GetFont((int)TellyFonts.Contact_lastNameFont);
+						m_phoneNumberFont = CachedFonts.GetFont((int)TellyFonts.Contact_phoneNumberFont);
+						m_phoneNumberTypeFont = CachedFonts.GetFont((int)TellyFonts.Contact_phoneNumberTypeFont);
+						m_firstNameFontSelected = CachedFonts.GetFont((int)TellyFonts.Contact_firstNameFontSelected);
+						m_lastNameFontSelected = CachedFonts.GetFont((int)TellyFonts.Contact_lastNameFontSelected);
+						m_phoneNumberFontSelected = CachedFonts.GetFont((int)TellyFonts.Contact_phoneNumberFontSelected);
+						m_phoneNumberTypeFontSelected = CachedFonts.GetFont((int)TellyFonts.Contact_phoneNumberTypeFontSelected);
+						m_firstNameColor = CachedColors.GetColor((int)TellyFonts.Contact_firstNameFont);
+						m_lastNameColor = CachedColors.GetColor((int)TellyFonts.Contact_lastNameFont);
+						m_phoneNumberColor = CachedColors.GetColor((int)TellyFonts.Contact_phoneNumberFont);
+						m_phoneNumberTypeColor = CachedColors.GetColor((int)TellyFonts.Contact_phoneNumberTypeFont);
+						m_firstNameColorSelected = CachedColors.GetColor((int)TellyFonts.Contact_firstNameFontSelected);
+						m_lastNameColorSelected = CachedColors.GetColor((int)TellyFonts.Contact_lastNameFontSelected);
+						m_phoneNumberColorSelected = CachedColors.GetColor((int)TellyFonts.Contact_phoneNumberFontSelected);
+						m_phoneNumberTypeColorSelected = CachedColors.GetColor((int)TellyFonts.Contact_phoneNumberTypeFontSelected);
 					}	
 					break;
 				case 21:

@@ -14,11 +14,11 @@ namespace TellyPlugin
 
 		public SpeedDialCategoryThemeElement(ThemeElementCreate tec):base(tec)
 		{
-			m_bitmapFolder = BitmapCache.GetBitmap(24);
-			m_bitmapFolderOpen = BitmapCache.GetBitmap(25);
+			m_bitmapFolder = BitmapCache.GetBitmap((int)PelrorenSubBitmaps.FolderClosed);
+			m_bitmapFolderOpen = BitmapCache.GetBitmap((int)PelrorenSubBitmaps.FolderOpen);
 			this.Height = Win32Bitmap.FontHeight(this.FontNormal,tec.hWnd) ;
-			this.AddButton(tec.Theme.ButtonThemeElement(10092));
-			this.AddButton(tec.Theme.ButtonThemeElement(10093));
+			this.AddButton(tec.Theme.ButtonThemeElement((int)TellyRenderStyles.EditSpeedDialUpButton));
+			this.AddButton(tec.Theme.ButtonThemeElement((int)TellyRenderStyles.EditSpeedDialDownButton));
 		}
 		public int ItemHeight(IItem item)
 		{

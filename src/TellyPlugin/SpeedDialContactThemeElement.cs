@@ -16,11 +16,11 @@ namespace TellyPlugin
 		
 		public SpeedDialContactThemeElement(ThemeElementCreate tec):base(tec)
 		{
-			m_nameFont = CachedFonts.GetFont(19);
-			m_phonenumberFont = CachedFonts.GetFont(20);
-			m_phonenumberTypeFont = CachedFonts.GetFont(21);
-			this.AddButton(tec.Theme.ButtonThemeElement(10092));
-			this.AddButton(tec.Theme.ButtonThemeElement(10093));
+			m_nameFont = CachedFonts.GetFont((int)TellyFonts.ConfigSpeedDialNameEntry);
+			m_phonenumberFont = CachedFonts.GetFont((int)TellyFonts.ConfigSpeedDialNunberEntry);
+			m_phonenumberTypeFont = CachedFonts.GetFont((int)TellyFonts.ConfigSpeedDialNumberTypeEntry);
+			this.AddButton(tec.Theme.ButtonThemeElement((int)TellyRenderStyles.EditSpeedDialUpButton));
+			this.AddButton(tec.Theme.ButtonThemeElement((int)TellyRenderStyles.EditSpeedDialDownButton));
 			m_height = Win32Bitmap.FontHeight(m_nameFont,tec.hWnd) +Win32Bitmap.FontHeight(m_phonenumberFont,tec.hWnd);
 		}
 		public int ItemHeight(IItem item)

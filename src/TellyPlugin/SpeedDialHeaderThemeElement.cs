@@ -17,9 +17,9 @@ namespace TellyPlugin
 		
 		public SpeedDialHeaderThemeElement(ThemeElementCreate tec):base(tec)
 		{
-			m_bitmapCategoryHeader = BitmapCache.GetBitmap(135);
-			m_bitmapContactHeader = BitmapCache.GetBitmap(135);
-			m_backButton = BitmapCache.GetBitmap(22);
+			m_bitmapCategoryHeader = BitmapCache.GetBitmap((int)TellyBitmaps.HeaderFrame);
+			m_bitmapContactHeader = BitmapCache.GetBitmap((int)TellyBitmaps.HeaderFrame);
+			m_backButton = BitmapCache.GetBitmap((int)PelrorenSubBitmaps.BackButton);
 			m_height  = Win32Bitmap.FontHeight(this.FontNormal,tec.hWnd) ;
 		}
 		~SpeedDialHeaderThemeElement()

@@ -44,32 +44,32 @@ namespace TellyPlugin
 		public SpeedDialItemThemeElement(ThemeElementCreate tec):base(tec)
 		{
 
-			m_bitmapCategoryItem = BitmapCache.GetBitmap(103);
-			m_bitmapContactItem = BitmapCache.GetBitmap(103);
-			m_bitmapAlternateItem = BitmapCache.GetBitmap(103);
+			m_bitmapCategoryItem = BitmapCache.GetBitmap((int)TellyBitmaps.ItemFrame);
+			m_bitmapContactItem = BitmapCache.GetBitmap((int)TellyBitmaps.ItemFrame);
+			m_bitmapAlternateItem = BitmapCache.GetBitmap((int)TellyBitmaps.ItemFrame);
 
-			m_bitmapCategoryItemSelected = BitmapCache.GetBitmap(147);
-			m_bitmapContactItemSelected = BitmapCache.GetBitmap(147);
-			m_bitmapAlternateItemSelected = BitmapCache.GetBitmap(147);
-			m_bitmapExpandButton  = BitmapCache.GetBitmap(23);
-			m_listFont  = CachedFonts.GetFont(18);
-			m_nameFont  = CachedFonts.GetFont(15);
-			m_phonenumberFont = CachedFonts.GetFont(16);
-			m_phonenumberTypeFont = CachedFonts.GetFont(17);
-			m_listColor = CachedColors.GetColor(18);
-			m_nameColor = CachedColors.GetColor(15);
-			m_phonenumberColor = CachedColors.GetColor(16);
-			m_phonenumberTypeColor = CachedColors.GetColor(17);
+			m_bitmapCategoryItemSelected = BitmapCache.GetBitmap((int)TellyBitmaps.ItemFrameSelected);
+			m_bitmapContactItemSelected = BitmapCache.GetBitmap((int)TellyBitmaps.ItemFrameSelected);
+			m_bitmapAlternateItemSelected = BitmapCache.GetBitmap((int)TellyBitmaps.ItemFrameSelected);
+			m_bitmapExpandButton  = BitmapCache.GetBitmap((int)PelrorenSubBitmaps.ExpandButton);
+			m_listFont  = CachedFonts.GetFont((int)TellyFonts.SpeedDialCategoryWhileInListBrowse);
+			m_nameFont  = CachedFonts.GetFont((int)TellyFonts.SpeedDialNameEntry);
+			m_phonenumberFont = CachedFonts.GetFont((int)TellyFonts.SpeedDialNunberEntry);
+			m_phonenumberTypeFont = CachedFonts.GetFont((int)TellyFonts.SpeedDialNumberTypeEntry);
+			m_listColor = CachedColors.GetColor((int)TellyFonts.SpeedDialCategoryWhileInListBrowse);
+			m_nameColor = CachedColors.GetColor((int)TellyFonts.SpeedDialNameEntry);
+			m_phonenumberColor = CachedColors.GetColor((int)TellyFonts.SpeedDialNunberEntry);
+			m_phonenumberTypeColor = CachedColors.GetColor((int)TellyFonts.SpeedDialNumberTypeEntry);
 
-			m_listFontSelected  = CachedFonts.GetFont(55);
-			m_nameFontSelected  = CachedFonts.GetFont(52);
-			m_phonenumberFontSelected = CachedFonts.GetFont(53);
-			m_phonenumberTypeFontSelected = CachedFonts.GetFont(54);
+			m_listFontSelected  = CachedFonts.GetFont((int)TellyFonts.SpeedDialCategoryWhileInListBrowseSelected);
+			m_nameFontSelected  = CachedFonts.GetFont((int)TellyFonts.SpeedDialNameEntrySelected);
+			m_phonenumberFontSelected = CachedFonts.GetFont((int)TellyFonts.SpeedDialNunberEntrySelected);
+			m_phonenumberTypeFontSelected = CachedFonts.GetFont((int)TellyFonts.SpeedDialNumberTypeEntrySelected);
 
-			m_listColorSelected = CachedColors.GetColor(55);
-			m_nameColorSelected = CachedColors.GetColor(52);
-			m_phonenumberColorSelected = CachedColors.GetColor(53);
-			m_phonenumberTypeColorSelected = CachedColors.GetColor(54);
+			m_listColorSelected = CachedColors.GetColor((int)TellyFonts.SpeedDialCategoryWhileInListBrowseSelected);
+			m_nameColorSelected = CachedColors.GetColor((int)TellyFonts.SpeedDialNameEntrySelected);
+			m_phonenumberColorSelected = CachedColors.GetColor((int)TellyFonts.SpeedDialNunberEntrySelected);
+			m_phonenumberTypeColorSelected = CachedColors.GetColor((int)TellyFonts.SpeedDialNumberTypeEntrySelected);
 			m_height = Win32Bitmap.FontHeight(m_nameFont,tec.hWnd) + Win32Bitmap.FontHeight(m_phonenumberFont,tec.hWnd) + 5;
 		}
 		~SpeedDialItemThemeElement()

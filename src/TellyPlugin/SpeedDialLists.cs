@@ -14,12 +14,12 @@ namespace TellyPlugin
 
 		public SpeedDialLists(PelrorenPagesManager ppm)
 		{
-			m_lists = new ItemCollection(10000, "Speed Dial Lists", null);
+			m_lists = new ItemCollection((int)TellyTypes.SpeedDialList, "Speed Dial Lists", null);
 
 			Language lang = ppm.Language(ppm.DefaultLangauge);
-			m_lists.Add(new SpeedDialList(lang.Text(1000), m_lists));
-			m_lists.Add(new SpeedDialList(lang.Text(1001), m_lists));
-			m_lists.Add(new SpeedDialList(lang.Text(1002), m_lists));
+			m_lists.Add(new SpeedDialList(lang.Text((int)TellyStrings.Friends), m_lists));
+			m_lists.Add(new SpeedDialList(lang.Text((int)TellyStrings.Family), m_lists));
+			m_lists.Add(new SpeedDialList(lang.Text((int)TellyStrings.Business), m_lists));
 		}
 
 		public ItemCollection Data

@@ -111,13 +111,13 @@ namespace TellyPlugin
 
     public override void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY)
     {
-      Theme.ThemeElement(1).Background.TileBlt(hdc, StartX, StartY, ClipRect.Width, ClipRect.Height);
+      Theme.ThemeElement((int)RenderTypes.Default).Background.TileBlt(hdc, StartX, StartY, ClipRect.Width, ClipRect.Height);
 
       using(WinCE.Gdi g = WinCE.Gdi.FromHdc(hdc))
       {
 
-        g.Font = JalbeVan.CachedFonts.GetFont(34);
-        g.TextColor = JalbeVan.CachedColors.GetColor(34);
+        g.Font = JalbeVan.CachedFonts.GetFont((int)TellyFonts.ConfigSpeedDialGeneral);
+        g.TextColor = JalbeVan.CachedColors.GetColor((int)TellyFonts.ConfigSpeedDialGeneral);
 
         WinCE.Win32.RECT r = new WinCE.Win32.RECT(StartX, StartY, ClipRect.Width, 50);
 

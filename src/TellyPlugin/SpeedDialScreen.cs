@@ -19,11 +19,11 @@ namespace TellyPlugin
       vc2.Visible = true;
 
       vc2.Style = (JalbeVan.StyleType)((int)JalbeVan.StyleType.ShrinksToOueue | (int)JalbeVan.StyleType.ExpandsToFullScreen);
-      vc2.RenderType = 10010;
+      vc2.RenderType = (int)TellyRenderStyles.SpeedDialCategoryHeader;
 
-      m_treeBrowse  = new TreeBrowse(sdl.Data, 10011, vc2);
+      m_treeBrowse  = new TreeBrowse(sdl.Data, (int)TellyRenderStyles.SpeedDialCategoryItem, vc2);
 
-      m_treeBrowse.BackgroundPixelOffset = PointCache.GetPoint(121).Y;
+      m_treeBrowse.BackgroundPixelOffset = PointCache.GetPoint((int)TellySizesAndPositions.SpeedDialScreenTBPos).Y;
 
       m_treeBrowse.TreeNodeChangingEvent        += new TreeNodeChangingDelegate(m_treeBrowse_TreeNodeChangingEvent);
       m_treeBrowse.TreeBrowseQueryEmptyStringEvent += new TreeBrowseQueryEmptyStringDelegate(m_treeBrowse_TreeBrowseQueryEmptyStringEvent);
@@ -37,7 +37,7 @@ namespace TellyPlugin
 
     public override void OnNewTheme()
     {
-      m_treeBrowse.BackgroundPixelOffset = PointCache.GetPoint(121).Y;
+      m_treeBrowse.BackgroundPixelOffset = PointCache.GetPoint((int)TellySizesAndPositions.SpeedDialScreenTBPos).Y;
       RecalcSizes();
     }
 
@@ -47,7 +47,7 @@ namespace TellyPlugin
       {
         m_rectTB.X = 0;
         m_rectTB.Width = DX;
-        m_rectTB.Y = PointCache.GetPoint(121).Y;
+        m_rectTB.Y = PointCache.GetPoint((int)TellySizesAndPositions.SpeedDialScreenTBPos).Y;
         m_rectTB.Height = DY - m_rectTB.Y;
 
         m_treeBrowse.Size = m_rectTB;
@@ -68,7 +68,7 @@ namespace TellyPlugin
         {
           case GestureTypes.KEYDOWN:
 
-            if (Param1 == 0x72)              
+            if (Param1 == (int)Win32.VK.F3)              
             {
               try
               {
@@ -122,7 +122,7 @@ namespace TellyPlugin
 
     public override void OnLosingVisibility()
     {
-      JalbeVan.Win32Bitmap b3 = BitmapCache.GetBitmap(153);
+      JalbeVan.Win32Bitmap b3 = BitmapCache.GetBitmap((int)TellyBitmaps.SpeedDialBackground);
 
       if (b3 != null)
       {
@@ -132,7 +132,7 @@ namespace TellyPlugin
 
     public override void OnGettingVisibility()
     {
-      JalbeVan.Win32Bitmap b3 = BitmapCache.GetBitmap(153);
+      JalbeVan.Win32Bitmap b3 = BitmapCache.GetBitmap((int)TellyBitmaps.SpeedDialBackground);
 
       if (b3 != null)
       {
@@ -142,7 +142,7 @@ namespace TellyPlugin
 
     public override void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY)
     {
-      JalbeVan.Win32Bitmap b3 = BitmapCache.GetBitmap(153);
+      JalbeVan.Win32Bitmap b3 = BitmapCache.GetBitmap((int)TellyBitmaps.SpeedDialBackground);
 
       if (b3 != null)
         b3.BitBlt(hdc, StartX, StartY);

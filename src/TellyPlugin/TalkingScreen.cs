@@ -61,8 +61,8 @@ namespace TellyPlugin
 				new EventHandler(Heartbeat1_Tick);
 
 
-			m_CallOnHoldButton = new Button(10044,
-				10061,vc1);			
+			m_CallOnHoldButton = new Button((int)TellyTapTypes.KeyPadScreenTalkButton,
+				(int)TellyRenderStyles.KeyPadScreenTalkButton,vc1);			
 			m_CallOnHoldButton.ButtonClickEvent+=
 				new ButtonClickDelegate(m_CallOnHoldButton_ButtonClickEvent);
 			
@@ -116,25 +116,25 @@ namespace TellyPlugin
 			try
 			{
 				Win32Bitmap standard1=
-					BitmapCache.GetBitmap(117);
+					BitmapCache.GetBitmap((int)TellyBitmaps.ThermometerEmpty);
 
 				m_keyPad.Size=
 					new Rectangle(
-					PointCache.GetPoint(111).X,
-					PointCache.GetPoint(111).Y,
+					PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenKeyPad).X,
+					PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenKeyPad).Y,
 					m_keyPad.DefaultWidth,
 					m_keyPad.DefaultHeight
 					);
 
 				m_vol.Size=
 					new Rectangle(
-					PointCache.GetPoint(110).X,
-					PointCache.GetPoint(110).Y,
+					PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenVol).X,
+					PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenVol).Y,
 					standard1.Width,
 					standard1.Height
 					);
 
-				SizeView(m_CallOnHoldButton, 303);
+				SizeView(m_CallOnHoldButton, (int)TellySizesAndPositions.TakeCallOffHoldButton);
 			}
 			catch
 			{
@@ -144,7 +144,7 @@ namespace TellyPlugin
 		public override void OnLosingVisibility()
 		{
 			Win32Bitmap bmp =	BitmapCache.GetBitmap(
-				152);
+				(int)TellyBitmaps.Talking);
 			RemoveChildView(m_CallOnHoldButton);
 			if (bmp!=null)
 				bmp.UnCache();
@@ -153,7 +153,7 @@ namespace TellyPlugin
 		public override void OnGettingVisibility()
 		{
 			Win32Bitmap bmp =	BitmapCache.GetBitmap(
-				152);
+				(int)TellyBitmaps.Talking);
 			if (bmp!=null)
 				bmp.Cache();
 
@@ -164,7 +164,7 @@ namespace TellyPlugin
 		public override void OnPaintClientArea(IntPtr hdc,Rectangle ClipRect,int StartX, int StartY)
 		{
 			Win32Bitmap bmp =	BitmapCache.GetBitmap(
-				152);
+				(int)TellyBitmaps.Talking);
 			if (bmp!=null) bmp.BitBlt(hdc,StartX,StartY);
 			else
 				Win32Bitmap.Fill(hdc,Color.Black,StartX,StartY,ClipRect.Width,ClipRect.Height);
@@ -176,28 +176,28 @@ namespace TellyPlugin
 			try
 			{
 				gdi.Font=
-					CachedFonts.GetFont(27);
+					CachedFonts.GetFont((int)TellyFonts.TalkingScreenNumberActive);
 				gdi.TextColor=
-					CachedColors.GetColor(27);
+					CachedColors.GetColor((int)TellyFonts.TalkingScreenNumberActive);
 				gdi.ExtTextOut(
-					StartX+PointCache.GetPoint(115).X,
-					StartY+PointCache.GetPoint(115).Y,
+					StartX+PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenNumber1).X,
+					StartY+PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenNumber1).Y,
 					m_numberText);
 
 				WinCE.Win32.RECT 
 					rc =new WinCE.Win32.RECT(
-					StartX+PointCache.GetPoint(113).X,
-					StartY+PointCache.GetPoint(113).Y,
-					SizeCache.GetSize(113).Width,
-					SizeCache.GetSize(113).Height);
+					StartX+PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenName1).X,
+					StartY+PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenName1).Y,
+					SizeCache.GetSize((int)TellySizesAndPositions.TalkingScreenName1).Width,
+					SizeCache.GetSize((int)TellySizesAndPositions.TalkingScreenName1).Height);
 
 				if (m_nameText!=null)
 				{
 					// Id Test
 					gdi.Font=
-						CachedFonts.GetFont(26);
+						CachedFonts.GetFont((int)TellyFonts.TalkingScreenNameActive);
 					gdi.TextColor=
-						CachedColors.GetColor(26);
+						CachedColors.GetColor((int)TellyFonts.TalkingScreenNameActive);
 					gdi.DrawText(m_nameText,
 						rc, WinCE.Win32.DT.TOP);
 				}
@@ -214,50 +214,50 @@ namespace TellyPlugin
 				}
 
 				gdi.Font=
-					CachedFonts.GetFont(28);
+					CachedFonts.GetFont((int)TellyFonts.TalkingScreenTimeActive);
 				gdi.TextColor=
-					CachedColors.GetColor(28);
+					CachedColors.GetColor((int)TellyFonts.TalkingScreenTimeActive);
 				gdi.ExtTextOut(
-					StartX+PointCache.GetPoint(116).X,
-					StartY+PointCache.GetPoint(116).Y,
+					StartX+PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenTime1).X,
+					StartY+PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenTime1).Y,
 					m_timeText);
 
 				// Now the second call, if any
 				if (m_talkingCall2!=null)
 				{
 					int callsOnHoldX=
-						PointCache.GetPoint(302).X;
+						PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenOnCallHoldBk).X;
 					int callsOnHoldY=
-						PointCache.GetPoint(302).Y;
+						PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenOnCallHoldBk).Y;
 					
 					Win32Bitmap wp;
-					wp=BitmapCache.GetBitmap(160);
+					wp=BitmapCache.GetBitmap((int)TellyBitmaps.OnHoldCallBackground);
 					if (wp!=null)
 						wp.BitBlt(hdc,StartX+callsOnHoldX,StartY+callsOnHoldY);
 
 					gdi.Font=
-						CachedFonts.GetFont(45);
+						CachedFonts.GetFont((int)TellyFonts.TalkingScreenNameOnHold);
 					gdi.TextColor=
-						CachedColors.GetColor(46);
+						CachedColors.GetColor((int)TellyFonts.TalkingScreenNumberOnHold);
 					gdi.ExtTextOut(
-						StartX+PointCache.GetPoint(118).X,
-						StartY+PointCache.GetPoint(118).Y,
+						StartX+PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenNumber2).X,
+						StartY+PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenNumber2).Y,
 						m_numberText2);
 
 					WinCE.Win32.RECT 
 						rc2 =new WinCE.Win32.RECT(
-						StartX+PointCache.GetPoint(117).X,
-						StartY+PointCache.GetPoint(117).Y,
-						SizeCache.GetSize(117).Width,
-						SizeCache.GetSize(117).Height);
+						StartX+PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenName2).X,
+						StartY+PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenName2).Y,
+						SizeCache.GetSize((int)TellySizesAndPositions.TalkingScreenName2).Width,
+						SizeCache.GetSize((int)TellySizesAndPositions.TalkingScreenName2).Height);
 
 					if (m_nameText2!=null)
 					{
 						// Id Test
 						gdi.Font=
-							CachedFonts.GetFont(45);
+							CachedFonts.GetFont((int)TellyFonts.TalkingScreenNameOnHold);
 						gdi.TextColor=
-							CachedColors.GetColor(45);
+							CachedColors.GetColor((int)TellyFonts.TalkingScreenNameOnHold);
 						gdi.DrawText(m_nameText2,
 							rc2, WinCE.Win32.DT.TOP);
 					}
@@ -274,12 +274,12 @@ namespace TellyPlugin
 					}
 
 					gdi.Font=
-						CachedFonts.GetFont(47);
+						CachedFonts.GetFont((int)TellyFonts.TalkingScreenTimeOnHold);
 					gdi.TextColor=
-						CachedColors.GetColor(47);
+						CachedColors.GetColor((int)TellyFonts.TalkingScreenTimeOnHold);
 					gdi.ExtTextOut(
-						StartX+PointCache.GetPoint(119).X,
-						StartY+PointCache.GetPoint(119).Y,
+						StartX+PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenTime2).X,
+						StartY+PointCache.GetPoint((int)TellySizesAndPositions.TalkingScreenTime2).Y,
 						m_timeText2);
 
 				}
@@ -381,7 +381,7 @@ namespace TellyPlugin
 					holdList.Count>0)
 				{
 					m_timeText2=
-						PelrorenPagesManager.DefaultLangaugePostLoadedString (2072);
+						PelrorenPagesManager.DefaultLangaugePostLoadedString ((int)TellyStrings.On_hold);
 					m_nameText2=
 						m_talkingCall2.Name;
 					m_numberText2=
@@ -399,9 +399,9 @@ namespace TellyPlugin
 			else
 				m_controlsVisible=false;
 		}
-		private void m_keyPad_KeyPadEvent(KeyPadArgs vca)
+		private void m_keyPad_KeyPadEvent(KeyPadArgs kpa)
 		{
-			m_phoneCalls.GenerateDigitTones(Convert.ToString(vca.Digit),true);
+			m_phoneCalls.GenerateDigitTones(Convert.ToString(kpa.Digit),true);
 		}
 
 		private void m_CallOnHoldButton_ButtonClickEvent(int ID)

@@ -158,7 +158,7 @@ namespace TellyPlugin
 
 		private void BuildRequiredPages( ViewCreate newvc )
 		{
-			m_tabbedViewCollection = new TabbedViewCollection( newvc, BitmapCache.GetBitmap( 102 ) );
+			m_tabbedViewCollection = new TabbedViewCollection( newvc, BitmapCache.GetBitmap( (int)TellyBitmaps.TabButtonBackground ) );
 			m_tabbedViewCollection.TabsOnTop = true;
 			m_tabbedViewCollection.ViewCollectionViewChangedEvent += new ViewCollectionViewChangedDelegate( m_tabbedViewCollection_ViewCollectionViewChangedEvent );
 			m_tabbedViewCollection.ClickedOnTabEvent += new ClickedOnTabDelegate( m_tabbedViewCollection_ClickedOnTabEvent );
@@ -265,7 +265,7 @@ namespace TellyPlugin
 							m_speedDialScreen.SaveSpeedDialListEvent += new SaveSpeedDialListDelegate( m_speedDialScreen_SaveSpeedDialListEvent );
 						}
 						if( m_speedDialScreenTab == null )
-							m_speedDialScreenTab = new Button( 10036, m_cachedViewCreate );
+							m_speedDialScreenTab = new Button( (int)TellyRenderStyles.TabButtonSpeedDial, m_cachedViewCreate );
 					}
 					page = m_speedDialScreen;
 					tab  = m_speedDialScreenTab;
@@ -280,7 +280,7 @@ namespace TellyPlugin
 							buildLater = false;
 						}
 						if( m_contactBrowserScreenTab == null )
-							m_contactBrowserScreenTab = new Button( 10038, m_cachedViewCreate );
+							m_contactBrowserScreenTab = new Button( (int)TellyRenderStyles.TabButtonBrowser, m_cachedViewCreate );
 					}
 					tab = m_contactBrowserScreenTab;
 					break;
@@ -294,7 +294,7 @@ namespace TellyPlugin
 							buildLater = false;
 						}
 						if( m_callHistoryScreenTab == null )
-							m_callHistoryScreenTab = new Button( 10037, m_cachedViewCreate );
+							m_callHistoryScreenTab = new Button( (int)TellyRenderStyles.TabButtonCallHistory, m_cachedViewCreate );
 					}
 					tab = m_callHistoryScreenTab;
 					break;
@@ -308,7 +308,7 @@ namespace TellyPlugin
 							buildLater = false;
 						}
 						if( m_voiceMailScreenTab == null )
-							m_voiceMailScreenTab = new Button( 10039, m_cachedViewCreate );
+							m_voiceMailScreenTab = new Button( (int)TellyRenderStyles.TabButtonVM, m_cachedViewCreate );
 					}
 					tab = m_voiceMailScreenTab;
 					break;
@@ -322,7 +322,7 @@ namespace TellyPlugin
 							buildLater = false;
 						}
 						if( m_keyPadScreenTab == null )
-							m_keyPadScreenTab = new Button( 10040, m_cachedViewCreate );
+							m_keyPadScreenTab = new Button( (int)TellyRenderStyles.TabButtonKeypad, m_cachedViewCreate );
 					}
 					tab = m_keyPadScreenTab;
 					break;
@@ -532,7 +532,7 @@ namespace TellyPlugin
 
 		public void DoneLoading()
 		{
-			m_gearsButton = new Button( 10005, m_cachedViewCreate );
+			m_gearsButton = new Button( (int)TellyRenderStyles.SpeedDialStandardGearsButton, m_cachedViewCreate );
 			m_gearsButton.ButtonClickEvent += new ButtonClickDelegate( m_gearsButton_ButtonClickEvent );
 			m_loading = false;
 			m_tabbedViewCollection.StatusBitmap = null;
@@ -611,7 +611,7 @@ namespace TellyPlugin
 		public override void OnNewTheme()
 		{
 			if( m_tabbedViewCollection != null )
-				m_tabbedViewCollection.ButtonBarBitmap = BitmapCache.GetBitmap( 102 );
+				m_tabbedViewCollection.ButtonBarBitmap = BitmapCache.GetBitmap( (int)TellyBitmaps.TabButtonBackground );
 		}
 
 		private void m_tabbedViewCollection_ClickedOnTabEvent( ClickedOnTabArgs args )

@@ -34,7 +34,7 @@ namespace TellyPlugin
 			m_browser=new ListBrowse(m_items,tmpViewCreate);
 			m_browser.ItemTapEvent+=new ItemTapDelegate(this.m_browser_ItemTapEvent);
 			AddChildView(m_browser);
-			m_exitButton = new Button(10042,vc);
+			m_exitButton = new Button((int)TellyRenderStyles.VMExitButton,vc);
 			m_exitButton.ButtonClickEvent+=new ButtonClickDelegate(this.m_exitButton_ButtonClickEvent);
 			AddChildView(m_exitButton);
 			ConstructorComplete();

@@ -33,14 +33,14 @@ namespace TellyPlugin
 
 		public override void RecalcSizes()
 		{		
-			SizeView(m_exitButton,130);
+			SizeView(m_exitButton,(int)TellySizesAndPositions.VMConnectingScreenExitButton);
 		}
 
 		public override void OnPaintClientArea(IntPtr hdc,Rectangle ClipRect,int StartX, int StartY)
 		{
 			Win32Bitmap bmp;
 			
-			bmp=BitmapCache.GetBitmap(154);
+			bmp=BitmapCache.GetBitmap((int)TellyBitmaps.VoiceMail);
 
 			if (bmp!=null)
 				bmp.BitBlt(hdc,StartX,StartY);
@@ -72,13 +72,13 @@ namespace TellyPlugin
 					break;
 			}
 
-			bmp=BitmapCache.GetBitmap(119);
+			bmp=BitmapCache.GetBitmap((int)TellyBitmaps.AnsweringMachine);
 
 			if (bmp!=null)
 				bmp.BitBlt(hdc,StartX+offxDots					+
-					PointCache.GetPoint(132).X,
+					PointCache.GetPoint((int)TellySizesAndPositions.VMConnectingScreenShakingBitmap).X,
 					StartY+offyDots+
-					PointCache.GetPoint(132).Y);
+					PointCache.GetPoint((int)TellySizesAndPositions.VMConnectingScreenShakingBitmap).Y);
 
 			WinCE.Gdi gdi=WinCE.Gdi.FromHdc(hdc);
 			try
@@ -94,9 +94,9 @@ namespace TellyPlugin
 					msg+=".";
 
 				gdi.ExtTextOut(StartX+
-					PointCache.GetPoint (133).X,
+					PointCache.GetPoint ((int)TellySizesAndPositions.VMConnectingScreenConnectingText).X,
 					StartY+
-					PointCache.GetPoint (133).Y,msg);
+					PointCache.GetPoint ((int)TellySizesAndPositions.VMConnectingScreenConnectingText).Y,msg);
 			}
 			finally
 			{

@@ -61,17 +61,17 @@ namespace TellyPlugin
 		/// </summary>
 		override public void RecalcSizes()
 		{
-			SizeView(m_exitButton,							157);
-			SizeView(m_playButton,							156);
-			SizeView(m_buttonStartOver,						140);
-			SizeView(m_buttonMoveBackwardsInMessage,		142);
-			SizeView(m_buttonMoveForwardInMessage,			144);
-			SizeView(m_buttonSkipMessage,					146);
-			SizeView(m_buttonSaveMessage,					148);
-			SizeView(m_buttonDeleteMessage,					150);
-			SizeView(m_buttonCallSender,					152);
-			SizeView(m_buttonReplyToMessage,				154);
-			SizeView(m_pauseButton,							156);
+			SizeView(m_exitButton,							(int)TellySizesAndPositions.VMListenScreenExitButton);
+			SizeView(m_playButton,							(int)TellySizesAndPositions.VMListenScreenPlayorResume);
+			SizeView(m_buttonStartOver,						(int)TellySizesAndPositions.VMListenScreenStartOver);
+			SizeView(m_buttonMoveBackwardsInMessage,		(int)TellySizesAndPositions.VMListenScreenMoveBackwards);
+			SizeView(m_buttonMoveForwardInMessage,			(int)TellySizesAndPositions.VMListenScreenMoveForwards);
+			SizeView(m_buttonSkipMessage,					(int)TellySizesAndPositions.VMListenScreenSkipMessage);
+			SizeView(m_buttonSaveMessage,					(int)TellySizesAndPositions.VMListenScreenSave);
+			SizeView(m_buttonDeleteMessage,					(int)TellySizesAndPositions.VMListenScreenDelete);
+			SizeView(m_buttonCallSender,					(int)TellySizesAndPositions.VMListenScreenCallSender);
+			SizeView(m_buttonReplyToMessage,				(int)TellySizesAndPositions.VMListenScreenReply);
+			SizeView(m_pauseButton,							(int)TellySizesAndPositions.VMListenScreenPlayorResume);
 		}
 		
 		public override void OnGettingVisibility()
@@ -107,21 +107,21 @@ namespace TellyPlugin
 			m_buttons = new ArrayList();
 
 
-			m_buttonStartOver				= AddButton(vc, m_voiceMailDriver.StartOver,							10048);
-			m_buttonMoveBackwardsInMessage	= AddButton(vc, m_voiceMailDriver.MoveBackwardsInMessage,				10049);
-			m_buttonMoveForwardInMessage	= AddButton(vc, m_voiceMailDriver.MoveForwardInMessage,					10052);
-			m_buttonSkipMessage				= AddButton(vc, m_voiceMailDriver.SkipMessage,							10053);
-			m_buttonSaveMessage				= AddButton(vc, m_voiceMailDriver.SaveMessage,							10054);
-			m_buttonDeleteMessage			= AddButton(vc, m_voiceMailDriver.DeleteMessage,						10055);
-			m_buttonCallSender				= AddButton(vc, m_voiceMailDriver.CallSender,							10057);
-			m_buttonReplyToMessage			= AddButton(vc, m_voiceMailDriver.ReplyToMessage,						10056);
+			m_buttonStartOver				= AddButton(vc, m_voiceMailDriver.StartOver,							(int)TellyRenderStyles.VMStartOverButton);
+			m_buttonMoveBackwardsInMessage	= AddButton(vc, m_voiceMailDriver.MoveBackwardsInMessage,				(int)TellyRenderStyles.VMMoveBackwardsInMessageButton);
+			m_buttonMoveForwardInMessage	= AddButton(vc, m_voiceMailDriver.MoveForwardInMessage,					(int)TellyRenderStyles.VMMoveForwardInMessageButton);
+			m_buttonSkipMessage				= AddButton(vc, m_voiceMailDriver.SkipMessage,							(int)TellyRenderStyles.VMSkipMessageButton);
+			m_buttonSaveMessage				= AddButton(vc, m_voiceMailDriver.SaveMessage,							(int)TellyRenderStyles.VMSaveMessageButton);
+			m_buttonDeleteMessage			= AddButton(vc, m_voiceMailDriver.DeleteMessage,						(int)TellyRenderStyles.VMDeleteMessageButton);
+			m_buttonCallSender				= AddButton(vc, m_voiceMailDriver.CallSender,							(int)TellyRenderStyles.VMCallSenderButton);
+			m_buttonReplyToMessage			= AddButton(vc, m_voiceMailDriver.ReplyToMessage,						(int)TellyRenderStyles.VMReplyToMessageButton);
 			
 			if(m_voiceMailDriver.Pause != null)
 			{
-				m_playButton					= new Button(10051, vc);
+				m_playButton					= new Button((int)TellyRenderStyles.VMResumeButton, vc);
 				m_playButton.ButtonClickEvent	+= new ButtonClickDelegate(OnButtonClickEvent);
 
-				m_pauseButton					= new Button(10050, vc);
+				m_pauseButton					= new Button((int)TellyRenderStyles.VMPauseButton, vc);
 				m_pauseButton.ButtonClickEvent	+= new ButtonClickDelegate(OnButtonClickEvent);
 				AddChildView(m_pauseButton);	
 			}
@@ -134,7 +134,7 @@ namespace TellyPlugin
 		/// </summary>
 		override public void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY)
 		{
-			Win32Bitmap b = BitmapCache.GetBitmap(154);
+			Win32Bitmap b = BitmapCache.GetBitmap((int)TellyBitmaps.VoiceMail);
 			if (b != null)
 			{
 				b.BitBlt(hdc, StartX, StartY);

@@ -59,11 +59,11 @@ namespace TellyPlugin
 		/// </summary>
 		void BuildButtons(ViewCreate vc)
 		{
-			AddButton(vc, m_voiceMailDriver.Listen,			10043);
-			AddButton(vc, m_voiceMailDriver.Record,			10044);
-			AddButton(vc, m_voiceMailDriver.Greetings,		10045);
-			AddButton(vc, m_voiceMailDriver.PersonalOptions,10046);
-			AddButton(vc, "Tom loves Ann!",					10047);
+			AddButton(vc, m_voiceMailDriver.Listen,			(int)TellyRenderStyles.VMListenButton);
+			AddButton(vc, m_voiceMailDriver.Record,			(int)TellyRenderStyles.VMRecordButton);
+			AddButton(vc, m_voiceMailDriver.Greetings,		(int)TellyRenderStyles.VMGreetingsButton);
+			AddButton(vc, m_voiceMailDriver.PersonalOptions,(int)TellyRenderStyles.VMPersonalOptionsButton);
+			AddButton(vc, "Tom loves Ann!",					(int)TellyRenderStyles.VMBigExitButton);
 			RecalcSizes();
 
 		}
@@ -73,17 +73,17 @@ namespace TellyPlugin
 		/// </summary>
 		override public void RecalcSizes()
 		{
-			m_rectTB.X		= PointCache.GetPoint(170).X;
-			m_rectTB.Y		= PointCache.GetPoint(170).Y;
-			m_rectTB.Width	= SizeCache.GetSize(170).Width;
-			m_rectTB.Height	= SizeCache.GetSize(170).Height;
+			m_rectTB.X		= PointCache.GetPoint((int)TellySizesAndPositions.VMMainMenu).X;
+			m_rectTB.Y		= PointCache.GetPoint((int)TellySizesAndPositions.VMMainMenu).Y;
+			m_rectTB.Width	= SizeCache.GetSize((int)TellySizesAndPositions.VMMainMenu).Width;
+			m_rectTB.Height	= SizeCache.GetSize((int)TellySizesAndPositions.VMMainMenu).Height;
 
 			int count = m_buttons.Count;
 			for (int index = 0;index < count;index++)
 			{
 				Button mmb = (Button)m_buttons[index];
 				mmb.Size = m_rectTB;
-				m_rectTB.Y += SizeCache.GetSize(172).Height;
+				m_rectTB.Y += SizeCache.GetSize((int)TellySizesAndPositions.VMMainMenuButtonHeightWithWhiteSpace).Height;
 			}
 		}
 		/// <summary>
@@ -91,7 +91,7 @@ namespace TellyPlugin
 		/// </summary>
 		override public void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY)
 		{
-			Win32Bitmap b = BitmapCache.GetBitmap(154);
+			Win32Bitmap b = BitmapCache.GetBitmap((int)TellyBitmaps.VoiceMail);
 			if (b != null)
 			{
 				b.BitBlt(hdc, StartX, StartY);

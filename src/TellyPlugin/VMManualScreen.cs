@@ -52,7 +52,7 @@ namespace TellyPlugin
 		{
 			m_rectTB.X		= DX - m_keyPad.DefaultWidth;
 			m_rectTB.Width	= m_keyPad.DefaultWidth;
-			m_rectTB.Y		= PointCache.GetPoint(180).Y;
+			m_rectTB.Y		= PointCache.GetPoint((int)TellySizesAndPositions.VMManualScreenKeyPad).Y;
 			m_rectTB.Height = m_keyPad.DefaultHeight;
 			m_keyPad.Size = m_rectTB;
 		}
@@ -62,7 +62,7 @@ namespace TellyPlugin
 		/// </summary>
 		override public void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY)
 		{
-			Win32Bitmap b = BitmapCache.GetBitmap(154);
+			Win32Bitmap b = BitmapCache.GetBitmap((int)TellyBitmaps.VoiceMail);
 			if (b != null)
 			{
 				b.BitBlt(hdc, StartX, StartY);
@@ -80,9 +80,9 @@ namespace TellyPlugin
 			if(ConfirmWindowCloseEvent != null)
 				ConfirmWindowCloseEvent(false);
 		}
-		private void m_keyPad_KeyPadEvent(KeyPadArgs vca)
+		private void m_keyPad_KeyPadEvent(KeyPadArgs kpa)
 		{
-			m_phoneCalls.GenerateDigitTones(Convert.ToString(vca.Digit), true);
+			m_phoneCalls.GenerateDigitTones(Convert.ToString(kpa.Digit), true);
 		}
 		#endregion
 		#endregion

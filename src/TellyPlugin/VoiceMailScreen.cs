@@ -30,12 +30,12 @@ namespace TellyPlugin
 
     public override void OnLosingVisibility()
     {
-      JalbeVan.Win32Bitmap b1 = BitmapCache.GetBitmap(154);
+      JalbeVan.Win32Bitmap b1 = BitmapCache.GetBitmap((int)TellyBitmaps.VoiceMail);
 
       if (b1 != null)
         b1.UnCache();
 
-      b1 = BitmapCache.GetBitmap(119);
+      b1 = BitmapCache.GetBitmap((int)TellyBitmaps.AnsweringMachine);
 
       if (b1 != null)
         b1.UnCache();
@@ -43,12 +43,12 @@ namespace TellyPlugin
 
     public override void OnGettingVisibility()
     {
-      JalbeVan.Win32Bitmap b1 = BitmapCache.GetBitmap(154);
+      JalbeVan.Win32Bitmap b1 = BitmapCache.GetBitmap((int)TellyBitmaps.VoiceMail);
 
       if (b1 != null)
         b1.Cache();
 
-      b1 = BitmapCache.GetBitmap(119);
+      b1 = BitmapCache.GetBitmap((int)TellyBitmaps.AnsweringMachine);
 
       if (b1 != null)
         b1.Cache();
@@ -73,14 +73,14 @@ namespace TellyPlugin
 
     public override void OnPaintClientArea(IntPtr hdc, Rectangle ClipRect, int StartX, int StartY)
     {
-      JalbeVan.Win32Bitmap b = BitmapCache.GetBitmap(154);
+      JalbeVan.Win32Bitmap b = BitmapCache.GetBitmap((int)TellyBitmaps.VoiceMail);
 
       if (b != null)
         b.BitBlt(hdc, StartX, StartY);
       else
         JalbeVan.Win32Bitmap.Fill(hdc, System.Drawing.Color.Black, StartX, StartY, DX, DY);
 
-      JalbeVan.Win32Bitmap b2 = BitmapCache.GetBitmap(119);
+      JalbeVan.Win32Bitmap b2 = BitmapCache.GetBitmap((int)TellyBitmaps.AnsweringMachine);
 
       if (b2 != null)
         b2.BitBlt(hdc, StartX + 34, StartY + 59);

@@ -11,7 +11,7 @@ namespace TellyPlugin
 	public delegate void GoToSettingsScreenDelegate(GoToSettingsScreenArgs gtsca);
 	public delegate void CallStatusScreenOpeningDelegate();
 	public delegate void CallStatusScreenClosingDelegate();
-	public delegate void KeyPadEventDelegate(KeyPadArgs vca);
+	public delegate void KeyPadEventDelegate(KeyPadArgs kpa);
 	public delegate void SaveSpeedDialListDelegate();
 	public delegate void SettingsButtonPressedDelegate();
 	public delegate void SettingsChangedDelegate(TellyTapTypes ID);
