@@ -1,8 +1,5 @@
 namespace TapiLib
 {
-	/// <summary>
-	/// Summary description for EnumDelegation.
-	/// </summary>
 	public enum ECallerIDType
 	{	
 		Blocked		    = 0x00000001,

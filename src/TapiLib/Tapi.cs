@@ -367,7 +367,6 @@ namespace TapiLib
 			m_hline = GetHline(m_tapi);
 			m_radioOn = RadioOn;
 			m_canCall = CanCall;
-			bool m = Mute;
 			m_phone = new TapiPhone(m_appName, false);
 			m_phone.VolumeChanged += new EventHandler(m_phone_VolumeChanged);
 			lineSetStatusMessages(m_hline, ELineDevState.Ringing | ELineDevState.RoamMode, 0);
@@ -377,9 +376,7 @@ namespace TapiLib
 
 		public void SetAppPriority()
 		{
-			string fileName = System.IO.Path.GetFileName(System.Reflection.Assembly.GetCallingAssembly().GetName().CodeBase);
-			fileName = System.Reflection.Assembly.GetCallingAssembly().GetName().CodeBase;
-			fileName = "TestDialer.exe";
+			string fileName = "TestDialer.exe";
 			LineExtensionID extId = new LineExtensionID();
 			uint priority;
 			lineGetAppPriority(fileName, ELineMediaMode.InteractiveVoice, extId, 0, null, out priority);
@@ -498,11 +495,9 @@ namespace TapiLib
 		{
 			get
 			{
-				bool present = false;
 				ERadioPresence radio;
 				int res = lineGetRadioPresence(m_hline, out radio);
-				present = res == 0 && radio == ERadioPresence.Present;
-				return present;
+				return res == 0 && radio == ERadioPresence.Present;
 			}
 		}
 
@@ -515,10 +510,8 @@ namespace TapiLib
 			{
 				EEquipmentState equip;
 				ERadioState radio;
-				bool rval;
 				int res = lineGetEquipmentState(m_hline, out equip, out radio);
-				rval = res == 0 && radio == ERadioState.On;
-				return rval;
+				return res == 0 && radio == ERadioState.On;
 			}
 			set
 			{

@@ -92,7 +92,7 @@ namespace TapiLib
 
         IntPtr m_pPhone;
         IntPtr m_hPhone;
-        private EventHandler   cc;
+        private EventHandler   m_volumeChanged;
 
         public event EventHandler VolumeChanged
         {
@@ -100,14 +100,14 @@ namespace TapiLib
             {
                 lock (this)
                 {
-                    cc+=value;
+                    m_volumeChanged+=value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    cc-=value;
+                    m_volumeChanged-=value;
                 }
             }
         }
@@ -201,9 +201,9 @@ namespace TapiLib
             if (msg == EPhoneMessage.State)
             {
                 EPhoneState state = (EPhoneState)Params[ 1 ];
-                if ((state & EPhoneState.HandsetVolume) == EPhoneState.HandsetVolume && cc!=null)
+                if ((state & EPhoneState.HandsetVolume) == EPhoneState.HandsetVolume && m_volumeChanged!=null)
                 {
-                    cc(this, EventArgs.Empty);
+                    m_volumeChanged(this, EventArgs.Empty);
                 }
             }
         }

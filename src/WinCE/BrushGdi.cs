@@ -4,7 +4,7 @@ namespace WinCE
 {
   public class BrushGdi
   {
-    public static BrushGdi Empty = new BrushGdi((System.IntPtr)0);
+    public static BrushGdi Empty = new BrushGdi(IntPtr.Zero);
 
     public BrushGdi(IntPtr hbrush)
     {
@@ -34,10 +34,10 @@ namespace WinCE
 
     private void Release()
     {
-      if (m_hbrush != (System.IntPtr)0)
+      if (m_hbrush != IntPtr.Zero)
       {
         Win32.DeleteObject(m_hbrush);
-        m_hbrush = (System.IntPtr)0;
+        m_hbrush = IntPtr.Zero;
       }
     }
 

@@ -1,8 +1,5 @@
 namespace TellyPlugin
 {
-	/// <summary>
-	/// Summary description for EventDelegates.
-	/// </summary>
 	public delegate void SpeedDialScreenCloseEventDelegate(SpeedDialScreenCloseEventArgs sdscea);
 	public delegate void PhoneCallsEventDelegate(PhoneCallsEventArgs pcea);
 	public delegate void MakeACallDelegate(MakeACallArgs mca);

@@ -173,7 +173,7 @@ namespace WinCE.Database
 		bool SeekValue(ESeekType seekType, CePropVal val)
 		{
 			int index;
-			IntPtr ptr = DatabaseCE.LocalAlloc(0x40, Marshal.SizeOf(val));
+			IntPtr ptr = DatabaseCE.LocalAlloc((int)Win32.LocalAllocFlags.LPTR, Marshal.SizeOf(val));
 			Marshal.StructureToPtr(val, ptr, false);
 			IntPtr retOid = CeSeekDatabase(m_db, seekType, (int)ptr, out index);
 			LocalFree(ptr);
@@ -261,7 +261,7 @@ namespace WinCE.Database
 		}
 		public void WriteProperty(IntPtr oid, CePropId propId, IntPtr pData, int length)
 		{
-			CePropVal val = new CePropVal((CePropId)propId, (IntPtr)pData, length);
+			CePropVal val = new CePropVal(propId, pData, length);
 			IntPtr ret = CeWriteRecordProps(m_db, oid, 1, val);
 
 			if (ret == IntPtr.Zero)
@@ -269,15 +269,13 @@ namespace WinCE.Database
 		}
 		public void WriteProperty(IntPtr oid, CePropId propId, int val)
 		{
-			CePropVal val2 = new CePropVal((CePropId)propId, val);
-			IntPtr ret = CeWriteRecordProps(m_db, oid, 1, val2);
+			IntPtr ret = CeWriteRecordProps(m_db, oid, 1, new CePropVal(propId, val));
 			if (ret == IntPtr.Zero)
 				throw new Win32Exception(Marshal.GetLastWin32Error());
 		}
 		public void WriteProperty(IntPtr oid, CePropId propId, string val)
 		{
-			string val2 = val + "\0";
-			char[] str = val2.ToCharArray();
+			char[] str = (val + "\0").ToCharArray();
 			
 			IntPtr ptr = Win32.LocalAlloc(Win32.LocalAllocFlags.LPTR, Convert.ToUInt32(2 * str.Length));
 			Marshal.Copy(str, 0, ptr, str.Length);
