@@ -46,8 +46,8 @@ namespace JalbeVan
 		{
 			switch (baseRt)
 			{
-				case 2:
-					return 7;
+				case (int)RenderTypes.ListBrowse:
+					return (int)RenderTypes.ChooserItem;
 			}
 			return baseRt;
 		}

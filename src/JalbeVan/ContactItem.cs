@@ -404,8 +404,8 @@ namespace JalbeVan
 			ScrollContactItemThemeElement te;
 			switch (rendertype)
 			{
-				case 20://big size expanded
-				case 21://medium size expanded
+				case (int)RenderTypes.ScrollContactLarge://big size expanded
+				case (int)RenderTypes.ScrollContactSmall://medium size expanded
 					te = (ScrollContactItemThemeElement)theme.ThemeElement(rendertype);
 					for (int i = 0; i < m_numbers.Count; i++)
 					{

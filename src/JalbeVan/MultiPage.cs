@@ -54,9 +54,9 @@ namespace JalbeVan
 
 		private void Constructor(ArrayList browsers,ItemCollection items,int Levels,ArrayList heights,ViewCreate vc)
 		{
-			if(vc.RenderType == 1)
+			if(vc.RenderType == (int)RenderTypes.Default)
 			{
-				m_RenderType = 8; //RenderType.ItemHeight;
+				m_RenderType = (int)RenderTypes.MultiPage;
 			}
 			else
 				m_RenderType = vc.RenderType;

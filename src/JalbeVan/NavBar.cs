@@ -72,10 +72,10 @@ namespace JalbeVan
 		public NavBar(ViewCreate vc, ArrayList elements, bool left, bool right, ListBrowseItems host) : base(vc)
 		{
 			// If nav bar rendertype not explicitly set, use one arbitrarily
-			if (vc.RenderType==1) {vc.RenderType=19;}
+			if (vc.RenderType==(int)RenderTypes.Default) {vc.RenderType=(int)RenderTypes.AlphaBar;}
 
 			m_hintString = new ArrayList();
-			m_hintBox = Theme.ThemeElement(11);
+			m_hintBox = Theme.ThemeElement((int)RenderTypes.HintBox);
 
 			m_snapShotDC = IntPtr.Zero;
 			m_topYPos = 0;
@@ -410,7 +410,7 @@ namespace JalbeVan
 			{
 				string text = ((AlphaBarElement)m_elements[m_selectedIndex]).Letter;
 
-				m_hintBox = Theme.ThemeElement(11);	// construct theme element
+				m_hintBox = Theme.ThemeElement((int)RenderTypes.HintBox);	// construct theme element
 
 				Rectangle r = new Rectangle(
 					StartX+DX/2-m_hintBox.Width/2,

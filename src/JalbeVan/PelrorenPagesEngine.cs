@@ -50,7 +50,7 @@ namespace JalbeVan
 
             //Create the Top Level Window
             Rectangle rect = new Rectangle(m_parent.Left, m_parent.Top - 26, m_parent.Width, m_parent.Height);
-            ViewCreate vc = new ViewCreate(1, StyleType.Default, m_srm, rect, false, m_theme, "Pelroren Pages");
+            ViewCreate vc = new ViewCreate((int)RenderTypes.Default, StyleType.Default, m_srm, rect, false, m_theme, "Pelroren Pages");
             m_ToplevelChooser = new ChooserWindow(parent, null, vc);
             if (singleApp)
             {
@@ -84,7 +84,7 @@ namespace JalbeVan
         public void AddPlugin(IPlugIn plugin)
         {
             Rectangle rect = new Rectangle(0, 0, 0, 0);
-            ViewCreate vc = new ViewCreate(1, StyleType.Default, m_srm, rect, true, m_theme);
+            ViewCreate vc = new ViewCreate((int)RenderTypes.Default, StyleType.Default, m_srm, rect, true, m_theme);
             plugin.RefreshChooserListEvent += new RefreshChooserListDelegate(RefreshChooser);
             plugin.AddChooserItemEvent += new AddChooserItemDelegate(AddItemToChooser);
             plugin.DeleteChooserItemEvent += new DeleteChooserItemDelegate(RemoveItemFromChooser);

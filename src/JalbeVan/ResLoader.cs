@@ -110,7 +110,7 @@ namespace JalbeVan
         {
             if (m_hInstance != IntPtr.Zero)
             {
-                int nId = id + 1000;
+                int nId = id + (int)ResourceOffsets.Bitmaps;
                 IntPtr p;
 
                 IntPtr condc = Win32.GetDC(hwnd);
@@ -133,7 +133,7 @@ namespace JalbeVan
         {
             if (m_hInstance != IntPtr.Zero)
             {
-                int nId = id + 1000;
+                int nId = id + (int)ResourceOffsets.Bitmaps;
                 IntPtr p;
 
                 IntPtr condc = Win32.GetDC(hwnd);
@@ -193,7 +193,7 @@ namespace JalbeVan
 
             try
             {
-                string name = GetString(id + 2000, 40);
+                string name = GetString(id + (int)ResourceOffsets.SubBitmaps, 40);
                 String[] data = name.Split(new char[] { ',' });
                 int left = Convert.ToInt32(data[0]);
                 int top = Convert.ToInt32(data[1]);
@@ -218,7 +218,7 @@ namespace JalbeVan
 
             id = id + 100;                               // Different font id
 
-            string name = GetString(id + 3000, 64);
+            string name = GetString(id + (int)ResourceOffsets.Fonts, 64);
 
             if (name == "")
             {
@@ -263,7 +263,7 @@ namespace JalbeVan
                 return new Point(-1, -1);
             }
 
-            String name = GetString(id + 4000, 20);
+            String name = GetString(id + (int)ResourceOffsets.Locations, 20);
 
             if (name == "")
             {
@@ -284,7 +284,7 @@ namespace JalbeVan
                 return new Size(-1, -1);
             }
 
-            String name = GetString(id + 5000, 20);
+            String name = GetString(id + (int)ResourceOffsets.Sizes, 20);
 
             if (name == "")
             {
@@ -307,7 +307,7 @@ namespace JalbeVan
 
             id = id + 100;                               // Different color id
 
-            string name = GetString(id + 6000, 13);
+            string name = GetString(id + (int)ResourceOffsets.Colors, 13);
 
             if (name == "")
             {

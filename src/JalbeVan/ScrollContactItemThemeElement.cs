@@ -26,7 +26,7 @@ namespace JalbeVan
 		{
 			switch (tec.RenderType)
 			{
-				case 20: //CtRenderBigCondensedItem:
+				case (int)RenderTypes.ScrollContactLarge: //CtRenderBigCondensedItem:
 				{
 					m_firstNameFont = (FontGdi) FontCache.CreateFont ("Tahoma", 14) ;
 					m_lastNameFont = (FontGdi) FontCache.CreateFont ("Tahoma", 14, System.Drawing.FontStyle.Bold) ;
@@ -35,7 +35,7 @@ namespace JalbeVan
 					break ;
 				}
 
-				case 21: //CtRenderSmallCondensedItem:
+				case (int)RenderTypes.ScrollContactSmall: //CtRenderSmallCondensedItem:
 				{
 					m_firstNameFont = (FontGdi) FontCache.CreateFont ("Tahoma", 10) ;
 					m_lastNameFont = (FontGdi) FontCache.CreateFont ("Tahoma", 10, System.Drawing.FontStyle.Bold) ;					

@@ -87,7 +87,7 @@ namespace JalbeVan
             this.Width = 0;
             this.Height = 0;
 
-            this.RenderType = 1;
+            this.RenderType = (int)RenderTypes.Default;
 
             this.DrawBackground = false;
 

@@ -735,7 +735,7 @@ namespace JalbeVan
         {
             ITheme theme = Theme;
 
-            Win32Bitmap bit = theme.ThemeElement(1).Background;
+            Win32Bitmap bit = theme.ThemeElement((int)RenderTypes.Default).Background;
             bit.TileBlt(hdc, x, y, dx, dy);
 
             if (m_name != null)

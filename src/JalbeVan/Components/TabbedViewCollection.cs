@@ -53,7 +53,7 @@ namespace JalbeVan
             m_showTabs = true;
 
             // Help button always exists
-            m_helpButton = new Button(-1, 22, m_cachedViewCreate);
+            m_helpButton = new Button((int)PelrorenTapTypes.HelpButton, (int)RenderTypes.HelpButton, m_cachedViewCreate);
             m_helpButton.ButtonClickEvent += new ButtonClickDelegate(m_helpButton_ButtonClickEvent);
             m_userButtons.Add(m_helpButton);
             AddChildView(m_helpButton);

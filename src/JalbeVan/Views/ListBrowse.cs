@@ -39,7 +39,7 @@ namespace JalbeVan
             
             m_showVert = false;
 
-            m_vertScrollWidth = Theme.ThemeElement(9).Width;
+            m_vertScrollWidth = Theme.ThemeElement((int)RenderTypes.VertScrollListBrowse).Width;
 
             ViewCreate vclist = vc.MakeCopy;
             if (HasStyle(StyleType.Caption))
@@ -95,7 +95,7 @@ namespace JalbeVan
             {
                 if (m_navBar == null)//i can keep it around if it doesn't change
                 {
-                    m_vc.RenderType = 1;
+                    m_vc.RenderType = (int)RenderTypes.Default;
                     m_navBar = new NavBar(m_vc, data.AlphaBarElements, HasStyle(StyleType.AlphaBarLeft), HasStyle(StyleType.AlphaBarRight), m_listBrowseItems);
                     m_navBar.NavBarAlphaBarChangedEvent += new NavBarAlphaBarChangedDelegate(m_navBar_NavBarAlphaBarChangedEvent);
                     m_navBar.SayHintEvent += new SayHintDelegate(m_navBar_SayHintEvent);
@@ -189,9 +189,9 @@ namespace JalbeVan
                 if (Items.HasIndexers)
                 {
                     ViewCreate vc = m_vc.MakeCopy;
-                    vc.RenderType = 10;
+                    vc.RenderType = (int)RenderTypes.VertScrollTreeView;
                     
-                    m_vertScroll = new TreeBrowse(null, 9, vc);
+                    m_vertScroll = new TreeBrowse(null, (int)RenderTypes.VertScrollListBrowse, vc);
 
                     m_vertScroll.SelChangedEvent += new SelChangedDelegate(m_vertScroll_SelChangedEvent);
                     m_vertScroll.ItemTapEvent += new ItemTapDelegate(m_vertScroll_ItemTapEvent);

@@ -22,9 +22,9 @@ namespace JalbeVan
         {
             PaintsClient = false;
 
-            if (vc.RenderType == 1)
+            if (vc.RenderType == (int)RenderTypes.Default)
             {
-                m_renderType = 5;
+                m_renderType = (int)RenderTypes.TreeBrowse;
             }
             else
             {
