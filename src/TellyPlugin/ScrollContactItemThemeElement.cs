@@ -33,7 +33,7 @@ namespace TellyPlugin
 		{
 			switch(tec.RenderType)
 			{
-				case 20:
+				case (int)RenderTypes.ScrollContactLarge:
 					{
 						m_firstNameFont  = CachedFonts.GetFont((int)TellyFonts.Contact_firstNameFont);
 						m_lastNameFont   = CachedFonts.GetFont((int)TellyFonts.Contact_lastNameFont);
@@ -53,7 +53,7 @@ namespace TellyPlugin
 						m_phoneNumberTypeColorSelected = CachedColors.GetColor((int)TellyFonts.Contact_phoneNumberTypeFontSelected);
 					}	
 					break;
-				case 21:
+				case (int)RenderTypes.ScrollContactSmall:
 					{
 						m_firstNameFont =  (FontGdi)FontCache.CreateFont("Tahoma",10,FontStyle.Regular);
 						m_lastNameFont =  (FontGdi)FontCache.CreateFont("Tahoma",10,FontStyle.Bold);
