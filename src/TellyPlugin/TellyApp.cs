@@ -166,7 +166,7 @@ namespace TellyPlugin
 			AddChildView( m_tabbedViewCollection );
 			RecalcSizes();
 
-			AddorDeleteTallyTabPage( true, TellyTabPages.SpeedDial );
+			AddOrDeleteTellyTabPage( true, TellyTabPages.SpeedDial );
 		}
 
 		public void BuildOptionalPages()
@@ -203,7 +203,7 @@ namespace TellyPlugin
 				}
 
 				if( show )
-					AddorDeleteTallyTabPage( true, page );
+					AddOrDeleteTellyTabPage( true, page );
 			}
 
 			m_tabbedViewCollection.RecalcAndRefresh();
@@ -219,7 +219,7 @@ namespace TellyPlugin
 
 			for( TellyTabPages page = TellyTabPages.ContactList; page <= TellyTabPages.Keypad; page++ )
 			{
-				AddorDeleteTallyTabPage( false, page );
+				AddOrDeleteTellyTabPage( false, page );
 			}
 
 			for( TellyTabPages page = TellyTabPages.ContactList; page <= TellyTabPages.Keypad; page++ )
@@ -239,14 +239,14 @@ namespace TellyPlugin
 						show = m_settingsPageHandler.ShowManualDial;
 						break;
 				}
-				AddorDeleteTallyTabPage( show, page );
+				AddOrDeleteTellyTabPage( show, page );
 			}
 
 			m_tabbedViewCollection.RecalcSizes();
 			m_tabbedViewCollection.ForceButtonClick( 0 );
 		}
 
-		private void AddorDeleteTallyTabPage( bool add, TellyTabPages type )
+		private void AddOrDeleteTellyTabPage( bool add, TellyTabPages type )
 		{
 			bool   buildLater = true;
 			View   page       = null;
@@ -352,10 +352,10 @@ namespace TellyPlugin
 
 		private void m_tabbedViewCollection_BuildPageEvent( BuildPageArgs bpa )
 		{
-			bpa.NewView = BuildTallyTabPage( (TellyTabPages)bpa.ID );
+			bpa.NewView = BuildTellyTabPage( (TellyTabPages)bpa.ID );
 		}
 
-		private View BuildTallyTabPage( TellyTabPages type )
+		private View BuildTellyTabPage( TellyTabPages type )
 		{
 			switch( type )
 			{
@@ -458,7 +458,7 @@ namespace TellyPlugin
 			{
 				RemoveChildView( m_dialogView );
 				m_dialogView.Visible = false;
-				if( (object)m_dialogView == (object)m_settingsPageHandler )
+				if( m_dialogView == m_settingsPageHandler )
 					m_keyguardLockState = false;
 			}
 
@@ -492,7 +492,7 @@ namespace TellyPlugin
 
 		private void m_callStatusScreen_CallStatusScreenOpeningEvent()
 		{
-			if( (object)m_dialogView == (object)m_callStatusScreen )
+			if( m_dialogView == m_callStatusScreen )
 				return;
 
 			m_previousDialogView = m_dialogView;

@@ -169,7 +169,7 @@ namespace JalbeVan
 
         void m_list_ItemTapEvent(TapArgs ta)
         {
-            if (((ChooserItem)(object)ta.Item).Ready)
+            if (((ChooserItem)ta.Item).Ready)
             {
                 ShowView();
             }
