@@ -15,7 +15,7 @@ namespace JalbeVan
 	/// <summary>
 	/// Summary description for View.
 	/// </summary>
-	public partial class View : IView
+	public class View : IView
 	{
 		private Rectangle m_clientSize;
 		private IView m_parent;	//Our parent control

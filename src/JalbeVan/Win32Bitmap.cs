@@ -16,7 +16,7 @@ namespace JalbeVan
     /// Win32Bitmap is a managed wrapped of a Win32 bitmap
     /// and memory Device Context (DC) containing the bitmap
     /// </summary>
-    public partial class Win32Bitmap
+    public class Win32Bitmap
     {
 	[DllImport ("coredll.dll")]
 	public static extern IntPtr LoadImage(IntPtr hinst, string lpszName, UInt32 uType,
