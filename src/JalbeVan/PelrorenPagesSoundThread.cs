@@ -1,10 +1,6 @@
 using System;
-using System.Windows.Forms;
 using System.Collections;
-using System.Drawing;
-using System.Runtime.InteropServices;
 using System.Threading;
-using WinCE;
 using System.IO;
 using System.Reflection;
 

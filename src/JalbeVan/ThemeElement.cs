@@ -1,12 +1,7 @@
 using System;
-using System.Windows.Forms;
 using System.Collections;
 using System.Drawing;
-using System.Runtime.InteropServices;
-using System.Threading;
 using WinCE;
-using System.IO;
-using System.Reflection;
 
 namespace JalbeVan
 {
