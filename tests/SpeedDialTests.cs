@@ -61,6 +61,28 @@ namespace Tests
 		}
 
 		[Test]
+		public void SpeedDialEditing_MovesASelectedEntryUpAndKeepsTheOrderAfterDone()
+		{
+			Device.Fresh();
+			SeedSpeedDial();
+			using (MellaTo.MellaTo app = Device.Start())
+			{
+				Device.Tap(app, 60, 40);
+				Device.Tap(app, 225, 32);		// gears
+				Device.Tap(app, 65, 165);		// Speed Dial
+				Device.Tap(app, 64, 280);		// Edit... the first list, Friends
+				Device.Tap(app, 64, 234);		// Add...
+				Device.Tap(app, 64, 280);		// OK: Ann Adams, her cell phone, after Bob Baker
+				Device.Tap(app, 150, 117);		// Ann Adams
+				Device.Tap(app, 20, 117);		// her Up button
+				Device.Tap(app, 20, 84);		// Up again: she is first already
+				Device.Tap(app, 120, 272);		// Done
+				string[] saved = File.ReadAllLines(SpeedDialFile);
+				Assert.AreEqual(new string[] { "Friends", "2", "65537", "Ann Adams" }, new string[] { saved[2], saved[3], saved[4], saved[5] });
+			}
+		}
+
+		[Test]
 		public void SpeedDialEditor_LeavesTheKeysToTheKeypadWhenItIsDone()
 		{
 			Device.Fresh();
@@ -74,7 +96,7 @@ namespace Tests
 				Device.Tap(app, 18, 32);		// the Keypad tab
 				Device.Tap(app, 225, 32);		// gears
 				Device.Tap(app, 65, 165);		// Speed Dial
-				Device.Tap(app, 40, 75);		// Friends
+				Device.Tap(app, 100, 75);		// Friends
 				Device.Tap(app, 64, 272);		// Edit...
 				Device.Tap(app, 64, 232);		// Add...
 				Device.Tap(app, 176, 274);		// Cancel

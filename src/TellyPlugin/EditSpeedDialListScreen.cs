@@ -33,7 +33,7 @@ namespace TellyPlugin
 
 			ViewCreate vc2 = vc.MakeCopy;
 			vc2.Visible = true;
-			vc2.RenderType = (int)TellyRenderStyles.SpeedDialCategoryItem;
+			vc2.RenderType = (int)TellyRenderStyles.SpeedDialContactItem;
 			m_listBrowse = new ListBrowse(new ItemCollection((int)Types.RegularList, "Edit Speed Dial List", null), vc2);
 			m_listBrowse.ItemTapEvent += new ItemTapDelegate(m_listBrowse_ItemTapEvent);
 			AddChildView(m_listBrowse);

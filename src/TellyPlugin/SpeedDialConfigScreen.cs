@@ -158,6 +158,7 @@ namespace TellyPlugin
       switch (sdscea.PressedButton)
       {
         case TellyTapTypes.DoneButton:
+          Save();
           SetMode(SpeedDialConfigScreenModes.SelectList);
           break;
         case TellyTapTypes.AddButton:
@@ -206,6 +207,7 @@ namespace TellyPlugin
       switch (sdscea.PressedButton)
       {
         case TellyTapTypes.DoneButton:
+            Save();
             if (goToSettingsScreenEvent != null)
             {
               Win32Bitmap b = BitmapCache.GetBitmap((int)TellyBitmaps.SettingsBackground);

@@ -20,7 +20,7 @@ namespace TellyPlugin
 
       JalbeVan.ViewCreate vc2 = vc.MakeCopy;
       vc2.Visible = true;
-      vc2.RenderType = (int)TellyRenderStyles.SpeedDialCategoryItem;
+      vc2.RenderType = (int)TellyRenderStyles.SpeedDialCategoryChoiceItem;
       m_listBrowse = new JalbeVan.ListBrowse(sdl.Data, vc2);
       m_listBrowse.ItemTapEvent += new ItemTapDelegate(m_listBrowse_ItemTapEvent);
       m_listBrowse.SelChangedEvent += new SelChangedDelegate(m_listBrowse_SelChangedEvent);
